@@ -1,0 +1,161 @@
+using PlayFab;
+using PlayFab.ClientModels;
+using System;
+using System.Collections.Generic;
+using SyvaNix.SomethingIO.Managers;
+using UniRx;
+using UnityEngine;
+
+namespace SyvaNix.SomethingIO.Cloud
+{
+    public class StatisticController : MonoBehaviour
+    {
+        private readonly CompositeDisposable _lifeTimeDisposables = new CompositeDisposable();
+
+        /// <summary>
+        /// Number of stat names the game defines; used to detect a player whose profile lacks some
+        /// of them.
+        /// </summary>
+        private int StatsCount => Enum.GetValues(typeof(StatisticNameEnum)).Length;
+
+        private List<StatisticUpdate> _toSendStatistics;
+
+        private CPlayFabManager _playFab;
+
+        private CStatisticController _contract;
+
+        private async void OnEnable()
+        {
+            _playFab = await App.Common.ResolveAsync<CPlayFabManager>();
+
+            _playFab.OnLogin.Subscribe(_ =>
+            {
+                OnPlayFabLoginHandler();
+            }).AddTo(_lifeTimeDisposables);
+
+            _contract = _playFab.Statistics;
+
+            _contract.UpdateStatistics.Subscribe(UpdatePointsStatistics).AddTo(_lifeTimeDisposables);
+        }
+
+        private void OnDisable()
+        {
+            _lifeTimeDisposables.Dispose();
+        }
+
+        /// <summary>
+        /// A missing profile, or a stat count different from the enum's, resets every stat to zero,
+        /// including values the player already had.
+        /// </summary>
+        private void OnPlayFabLoginHandler()
+        {
+            var statistics = _playFab.Payload.Value.PlayerProfile;
+
+            if (statistics == null)
+            {
+                UploadAllStatisticsValues();
+                return;
+            }
+
+            var singledStatsList = _contract.GetOnlyLastVersionsOfStats(statistics.Statistics);
+
+            if (singledStatsList == null || singledStatsList.Count != StatsCount)
+            {
+                UploadAllStatisticsValues();
+                return;
+            }
+        }
+
+        #region Statistic Update
+
+        /// <summary>
+        /// Initialize empty values for statistics on first login.
+        /// </summary>
+        private void UploadAllStatisticsValues()
+        {
+            var statsUploadList = new List<StatisticUpdate>();
+
+            var values = Enum.GetValues(typeof(StatisticNameEnum));
+
+            foreach (var value in values)
+            {
+                statsUploadList.Add(new StatisticUpdate
+                {
+                    StatisticName = value.ToString(),
+                    Value = 0
+                });
+            }
+
+            PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
+            {
+                Statistics = statsUploadList
+            }, 
+            result =>
+            {
+                Debug.Log("Successfully uploaded all statistics with default values!");
+
+                _playFab.UpdatePayload.Execute();
+            },
+            error => 
+            {
+                Debug.LogError(error.ErrorMessage);
+            }, null, null);
+        }
+
+        private void UpdatePointsStatistics(int points)
+        {
+            // Scores earned while logged out are dropped, not queued.
+            if (!_playFab.IsLogged) return;
+
+            var stats = new List<StatisticUpdate>
+            {
+                new StatisticUpdate
+                {
+                    StatisticName = StatisticNameEnum.Daily_Points.ToString(),
+                    Value = points,
+                },
+                new StatisticUpdate
+                {
+                    StatisticName = StatisticNameEnum.Weekly_Points.ToString(),
+                    Value = points,
+                },
+                new StatisticUpdate
+                {
+                    StatisticName = StatisticNameEnum.Monthly_Points.ToString(),
+                    Value = points,
+                },
+                new StatisticUpdate
+                {
+                    StatisticName = StatisticNameEnum.Highscore.ToString(),
+                    Value = points,
+                }
+            };
+
+            // Points are sent together with anything queued through UpdateStatValue. The queue is
+            // cleared only on success, so after a failure the same four point entries are added
+            // again on the next call.
+            _contract.StatisticsForUpdate.AddRange(stats);
+
+            PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
+            {
+                Statistics = _contract.StatisticsForUpdate
+            }, 
+            result => 
+            {
+                Debug.Log("Successfully updated player points statistics!");
+
+                // Cleared only after the server accepts the batch, so queued changes survive a
+                // failed request.
+                _contract.StatisticsForUpdate.Clear();
+
+                _playFab.UpdatePayload.Execute();
+            }, 
+            error =>
+            {
+                Debug.LogError(error.ErrorMessage);
+            }, null, null);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Lean.Pool;
+using UniRx;
+using PlayFab.ClientModels;
+using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.Items;
+using SyvaNix.SomethingIO.Data;
+using SyvaNix.SomethingIO.Cloud;
+using SyvaNix.SomethingIO;
+
+namespace SyvaNix.SomethingIO.UI
+{
+    public partial class UICurrencyTab : MonoBehaviour
+    {
+        /// <summary>
+        /// Runs each time the tab is enabled and spawns a fresh set of packs into the holders and
+        /// the scroll content.
+        /// </summary>
+        private async void OnEnable()
+        {
+            var main = App.Common.Resolve<CMain>();
+            var playFabManager = App.Common.Resolve<CPlayFabManager>();
+            var config = App.Common.Resolve<CConfig>();
+            var uiManager = App.Common.Resolve<CUIManager>();
+            // A loading popup is shown and closed at once. It is shown again only when the
+            // catalogue or Unity IAP is not yet initialised, and closed right after, so nothing
+            // here waits for initialisation.
+            uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+            _storeMenu.InternetStatusText.enabled = false;
+            if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
+                uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+
+            // Only catalogue entries whose ItemClass is exactly "BundleItem" become packs. If none
+            // match, this whole block is skipped and only the pack data below fills the tab.
+            List<ItemPreview> catalogItems = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
+            if (catalogItems.Count > 0)
+            {
+                 // Ownership is matched by substring. Any inventory item whose id contains
+                 // "starter" counts as an owned starter pack. Find returns null when nothing
+                 // matches, which is the "not owned" case tested below.
+                 ItemInstance itemInstance1 = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+
+                _currencyPacks = new List<UICurrencyPackItem>();
+                foreach (var currencyStoreItem in catalogItems)
+                {
+                    CurrencyItem currencyItem = new CurrencyItem();
+                    currencyItem.Init(currencyStoreItem);
+
+
+                    // An owned starter bundle fails this test. It also fails the "free" test and
+                    // is excluded by the last branch, so it is not shown anywhere.
+                    if (currencyStoreItem.ItemId.Contains("starter")&& itemInstance1==null)
+                    {
+                        // The holder gets its display size only when a starter pack is actually
+                        // placed in it. _containsStarter is set at the same point.
+                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
+                        _containsStarter = true;
+                        UICurrencyPackItem currencyPack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
+                        // Catalogue packs receive this tab as a second argument. Packs built from
+                        // pack data below are initialised without it.
+                        currencyPack.Init(currencyItem, this);
+                        _currencyPacks.Add(currencyPack);
+                    }
+                    else if (currencyStoreItem.ItemId.Contains("free"))
+					{
+                        // The free pack is spawned only while _freeCoinsIsAvailable is set.
+                        // Otherwise the entry is dropped and the holder keeps its current size.
+                        if (_freeCoinsIsAvailable)
+                        {
+                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+                            _containsFreeCoins = true;
+                            UICurrencyPackItem currencyPack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+                            currencyPack.Init(currencyItem, this);
+                            _currencyPacks.Add(currencyPack);
+                        }
+					}
+                    else if (!currencyStoreItem.ItemId.Contains("starter") && !currencyStoreItem.ItemId.Contains("free"))
+                    {
+                        UICurrencyPackItem currencyPack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                        currencyPack.Init(currencyItem, this);
+                        _currencyPacks.Add(currencyPack);
+
+                    }
+                }
+                // Sorting comes before the effect pass, so AutoControlVisibilityFX works on the
+                // sorted order. The effect pass itself waits on a 0.5 second timer.
+                SortPacks();
+                // The method resumes here after the timer. Execution continues only after the
+                // timer fires.
+                await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+                AutoControlVisibilityFX();
+            }
+
+            // currencyPacks is read directly, so ItemsData.Value and its list must be non-null
+            // when the tab is enabled.
+            List<CurrencyPackDataElement> itemss = main.ItemsData.Value.currencyPacks;
+			Debug.Log("dev10------------------------:number:"+itemss.Count);
+			if (itemss.Count>0 )
+            {
+				ItemInstance itemInstance = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+
+				// A new list replaces _currencyPacks. From here on, SortPacks and
+				// AutoControlVisibilityFX see only packs built from pack data. Packs spawned from
+				// the catalogue above stay in their holders.
+				_currencyPacks = new List<UICurrencyPackItem>();
+				foreach (var currencyStoreItem in itemss)
+				{
+					CurrencyItem currencyItem = new CurrencyItem(currencyStoreItem);
+
+
+					Debug.Log("dev10------------------------:currencyPackId:" + currencyStoreItem.currencyPackId);
+					Debug.Log("dev10------------------------:currencyPackIcon:" + currencyStoreItem.currencyPackIcon);
+					Debug.Log("dev10------------------------:fxPrefab:" + currencyStoreItem.fxPrefab);
+					Debug.Log("dev10------------------------:quality:" + currencyStoreItem.quality);
+					// Pack data is matched by exact id, not by substring as in the catalogue
+					// block. The starter pack is spawned here without an ownership check.
+					if (currencyStoreItem.currencyPackId=="coin_pack_starterpack")
+					{
+						_starterHolder.sizeDelta = _sizeDeltaStarterHolder;
+						_containsStarter = true;
+						UICurrencyPackItem currencyPack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
+						currencyPack.Init(currencyItem);
+						_currencyPacks.Add(currencyPack);
+					}else if (currencyStoreItem.currencyPackId=="burger_pack_free")
+					{
+						if (_freeCoinsIsAvailable)
+						{
+							_freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+							_containsFreeCoins = true;
+							UICurrencyPackItem currencyPack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+							currencyPack.Init(currencyItem);
+							_currencyPacks.Add(currencyPack);
+						}
+					}
+					else  
+					{
+						UICurrencyPackItem currencyPack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+						currencyPack.Init(currencyItem);
+						_currencyPacks.Add(currencyPack);
+
+					}
+				}
+				SortPacks();
+				await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+				AutoControlVisibilityFX();
+			}
+
+		}
+
+        /// <summary>
+        /// Follows the same steps as OnEnable: catalogue bundles first, then pack data, each
+        /// followed by a sort and a delayed effect pass.
+        /// </summary>
+        private async void ShowCurrencyPacks()
+        {
+            var main = App.Common.Resolve<CMain>();
+            var playFabManager = App.Common.Resolve<CPlayFabManager>();
+            var config = App.Common.Resolve<CConfig>();
+            var uiManager = App.Common.Resolve<CUIManager>();
+            uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+            _storeMenu.InternetStatusText.enabled = false;
+            if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
+                uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+
+            List<ItemPreview> bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
+            if (bundles.Count > 0)
+            {
+                // Any owned inventory item whose id contains "starter" hides catalogue starter
+                // bundles.
+                ItemInstance ownedStarter = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+                _currencyPacks = new List<UICurrencyPackItem>();
+                foreach (var bundle in bundles)
+                {
+                    CurrencyItem currencyItem = new CurrencyItem();
+                    currencyItem.Init(bundle);
+
+                    // Starter bundles are shown only while no owned item matches "starter".
+                    if (bundle.ItemId.Contains("starter") && ownedStarter == null)
+                    {
+                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
+                        _containsStarter = true;
+                        UICurrencyPackItem pack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
+                        pack.Init(currencyItem, this);
+                        _currencyPacks.Add(pack);
+                    }
+                    else if (bundle.ItemId.Contains("free"))
+                    {
+                        if (_freeCoinsIsAvailable)
+                        {
+                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+                            _containsFreeCoins = true;
+                            UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+                            pack.Init(currencyItem, this);
+                            _currencyPacks.Add(pack);
+                        }
+                    }
+                    else if (!bundle.ItemId.Contains("starter") && !bundle.ItemId.Contains("free"))
+                    {
+                        UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                        pack.Init(currencyItem, this);
+                        _currencyPacks.Add(pack);
+                    }
+                }
+                SortPacks();
+                await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+                AutoControlVisibilityFX();
+            }
+
+            List<CurrencyPackDataElement> packData = main.ItemsData.Value.currencyPacks;
+            Debug.Log("dev10------------------------:number:" + packData.Count);
+            if (packData.Count > 0)
+            {
+                ItemInstance ownedStarterPack = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+                // Replacing the list means the later sort and effect pass cover only pack-data
+                // packs.
+                _currencyPacks = new List<UICurrencyPackItem>();
+                foreach (var element in packData)
+                {
+                    CurrencyItem currencyItem = new CurrencyItem(element);
+
+                    Debug.Log("dev10------------------------:currencyPackId:" + element.currencyPackId);
+                    Debug.Log("dev10------------------------:currencyPackIcon:" + element.currencyPackIcon);
+                    Debug.Log("dev10------------------------:fxPrefab:" + element.fxPrefab);
+                    Debug.Log("dev10------------------------:quality:" + element.quality);
+                    // Exact id match. Here the starter pack is shown whether or not it is owned.
+                    if (element.currencyPackId == "coin_pack_starterpack")
+                    {
+                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
+                        _containsStarter = true;
+                        UICurrencyPackItem pack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
+                        pack.Init(currencyItem);
+                        _currencyPacks.Add(pack);
+                    }
+                    else if (element.currencyPackId == "burger_pack_free")
+                    {
+                        if (_freeCoinsIsAvailable)
+                        {
+                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+                            _containsFreeCoins = true;
+                            UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+                            pack.Init(currencyItem);
+                            _currencyPacks.Add(pack);
+                        }
+                    }
+                    else
+                    {
+                        UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                        pack.Init(currencyItem);
+                        _currencyPacks.Add(pack);
+                    }
+                }
+                SortPacks();
+                await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+                AutoControlVisibilityFX();
+            }
+        }
+
+        /// <summary>
+        /// Differs from ShowCurrencyPacks only in the pack-data block, which has no starter branch.
+        /// </summary>
+        private async void RefreshCurrencyPacks()
+        {
+            var main = App.Common.Resolve<CMain>();
+            var playFabManager = App.Common.Resolve<CPlayFabManager>();
+            var config = App.Common.Resolve<CConfig>();
+            var uiManager = App.Common.Resolve<CUIManager>();
+            uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+            _storeMenu.InternetStatusText.enabled = false;
+            if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
+                uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            uiManager.ClosePopup.Execute();
+
+            List<ItemPreview> bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
+            if (bundles.Count > 0)
+            {
+                ItemInstance ownedStarter = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+                _currencyPacks = new List<UICurrencyPackItem>();
+                foreach (var bundle in bundles)
+                {
+                    CurrencyItem currencyItem = new CurrencyItem();
+                    currencyItem.Init(bundle);
+
+                    // A catalogue starter bundle is placed in the starter holder only when no
+                    // owned item id contains "starter".
+                    if (bundle.ItemId.Contains("starter") && ownedStarter == null)
+                    {
+                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
+                        _containsStarter = true;
+                        UICurrencyPackItem pack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
+                        pack.Init(currencyItem, this);
+                        _currencyPacks.Add(pack);
+                    }
+                    else if (bundle.ItemId.Contains("free"))
+                    {
+                        if (_freeCoinsIsAvailable)
+                        {
+                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+                            _containsFreeCoins = true;
+                            UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+                            pack.Init(currencyItem, this);
+                            _currencyPacks.Add(pack);
+                        }
+                    }
+                    else if (!bundle.ItemId.Contains("starter") && !bundle.ItemId.Contains("free"))
+                    {
+                        UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                        pack.Init(currencyItem, this);
+                        _currencyPacks.Add(pack);
+                    }
+                }
+                SortPacks();
+                await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+                AutoControlVisibilityFX();
+            }
+
+            List<CurrencyPackDataElement> packData = main.ItemsData.Value.currencyPacks;
+            Debug.Log("dev10------------------------:number:" + packData.Count);
+            if (packData.Count > 0)
+            {
+                ItemInstance ownedStarterPack = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+
+                // New list, so the sort and effect pass below cover only pack-data packs.
+                _currencyPacks = new List<UICurrencyPackItem>();
+                foreach (var element in packData)
+                {
+                    CurrencyItem currencyItem = new CurrencyItem(element);
+
+                    Debug.Log("dev10------------------------:currencyPackId:" + element.currencyPackId);
+                    Debug.Log("dev10------------------------:currencyPackIcon:" + element.currencyPackIcon);
+                    Debug.Log("dev10------------------------:fxPrefab:" + element.fxPrefab);
+                    Debug.Log("dev10------------------------:quality:" + element.quality);
+                    // There is no starter branch here. "coin_pack_starterpack" lands in the scroll
+                    // list with the ordinary packs, and the starter holder is left as it was.
+                    if (element.currencyPackId == "burger_pack_free")
+                    {
+                        if (_freeCoinsIsAvailable)
+                        {
+                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
+                            _containsFreeCoins = true;
+                            UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
+                            pack.Init(currencyItem);
+                            _currencyPacks.Add(pack);
+                        }
+                    }
+                    else
+                    {
+                        UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                        pack.Init(currencyItem);
+                        _currencyPacks.Add(pack);
+                    }
+                }
+                // Sorts before the delayed effect pass, as in the other two methods.
+                SortPacks();
+                await Observable.Timer(TimeSpan.FromSeconds(0.5)).GetAwaiter();
+                AutoControlVisibilityFX();
+            }
+        }
+    }
+}

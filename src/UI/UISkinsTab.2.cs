@@ -1,0 +1,120 @@
+using SyvaNix.SomethingIO.Data;
+using SyvaNix.SomethingIO.Items;
+using SyvaNix.SomethingIO.Managers;
+using System.Collections.Generic;
+using Lean.Pool;
+using UnityEngine;
+using UnityEngine.UI;
+using System.Linq;
+using SyvaNix.SomethingIO.Cloud;
+using UniRx;
+
+namespace SyvaNix.SomethingIO.UI
+{
+    public partial class UISkinsTab : MonoBehaviour
+    {
+        private async void Start()
+        {
+            _priceTextOffsetX = _priceText.rectTransform.anchoredPosition.x;
+            _uiManager = await App.Common.ResolveAsync<CUIManager>();
+        }
+
+        public async void Show(bool checkInternet)
+        {
+            var main = App.Common.Resolve<CMain>();
+            var config = App.Common.Resolve<CConfig>();
+            // Show can run before the async Start finishes resolving the manager, so it is
+            // resolved here directly.
+            if (_uiManager == null)
+                _uiManager = App.Common.Resolve<CUIManager>();
+
+            if (checkInternet)
+            {
+                // The view is reset only when an internet check is requested; otherwise earlier
+                // spawned items remain.
+                ResetView();
+            }
+
+            _storeMenu.InternetStatusText.enabled = false;
+            _skinCategoryText.gameObject.SetActive(true);
+            _uiManager.ClosePopup.Execute();
+                switch (_uiManager.TabBar.TabState)
+                {
+                    case MenuTabButton.TabType.Store:
+                        {
+                            // Only catalog items whose item class equals the SkinItem type name
+                            // are listed here.
+                            var skinList = _playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == typeof(SkinItem).Name);
+
+                            var itemList = new List<SkinItem>();
+                            foreach (var sis in skinList)
+                            {
+                                var si = new SkinItem();
+                                si.Init(sis);
+                                itemList.Add(si);
+                            }
+
+                            // OrderBy is a stable sort, so skins sharing a sorting order keep
+                            // their catalog order.
+                            var sortList = itemList.OrderBy(s => s.SortingOrder)
+                                                   .ToList();
+                            _skinItems = new List<UISkinItem>();
+                            foreach (var sl in sortList)
+                            {
+                                // Find returns null when no skin data has this id, and reading
+                                // category then throws, so every catalog skin needs a matching
+                                // entry in the skin data.
+                                var isCategory = main.ItemsData.Value.skins.Find(s => s.skindId == sl.Id)
+                                                                                .category;
+                                var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
+                                                              GetCategoryHolder(isCategory));
+                                skinItem.Init(sl, this);
+                                _skinItems.Add(skinItem);
+                            }
+                        }
+                        break;
+                    case MenuTabButton.TabType.Inventory:
+                        {
+                            List<SkinDataElement> skinsDataList = main.ItemsData.Value.skins;
+                            var itemList = new List<SkinItem>();
+                            foreach (var sis in skinsDataList)
+                            {
+                                var si = new SkinItem(sis);
+                                itemList.Add(si);
+                            }
+
+                            var sortList = itemList.OrderBy(s => s.SortingOrder)
+                                                   .ToList();
+                            _skinItems = new List<UISkinItem>();
+                            foreach (var sl in sortList)
+                            {
+                                var isCategory = main.ItemsData.Value.skins.Find(s => s.skindId == sl.Id)
+                                                                                .category;
+
+                                var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
+                                                              GetCategoryHolder(isCategory));
+                                skinItem.Init(sl, this);
+                                _skinItems.Add(skinItem);
+                            }
+                        }
+                        break;
+                }
+
+            // The half-second wait lets the layout settle so the category anchored positions and
+            // sizes read below are final; reading them right after spawning would give stale
+            // values.
+            await UniRx.Observable.Timer(System.TimeSpan.FromSeconds(0.5f));
+
+            foreach (var category in _skinCategories)
+            {
+                // Each page stop is the category's left edge, e.g. anchored x 300 with width 200
+                // gives 200.
+                _pages.Add(category.RectTrans.anchoredPosition.x - category.RectTrans.sizeDelta.x / 2);
+            }
+
+            // Category checks stay off until the page stops are recorded, so nothing reads a
+            // partly filled page list.
+            _canCheckCategory = true;
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using SyvaNix.DataStructures;
+using SyvaNix.SomethingIO.Singletons;
+using SyvaNix.SomethingIO.Utilities;
+using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.System;
+using SyvaNix.SomethingIO.Items;
+using Lean.Pool;
+using System.Linq;
+using UniRx;
+using System.Collections.Generic;
+using UnityEngine;
+using SyvaNix.SomethingIO.UI;
+using TMPro;
+using PlayFab.ClientModels;
+using UnityEngine.UI;
+using SyvaNix.SomethingIO.Data;
+
+namespace SyvaNix.SomethingIO.UI
+{
+    public partial class UISkinsTab : MonoBehaviour
+    {
+        /// <summary>
+        /// async void: callers cannot await this or catch its exceptions; anything thrown after the
+        /// first await surfaces on Unity's synchronization context.
+        /// </summary>
+        public async void UpdateCatalog(bool checkInternet = true)
+        {
+            var cMain = App.Common.Resolve<CMain>();
+            var cConfig = App.Common.Resolve<CConfig>();
+
+            if (_uiManager == null)
+                _uiManager = App.Common.Resolve<CUIManager>();
+
+            // Passing false keeps the current view, so items and page offsets from an earlier call
+            // are not cleared here.
+            if (checkInternet)
+                ResetView();
+
+            _storeMenu.InternetStatusText.enabled = false;
+            _skinCategoryText.gameObject.SetActive(true);
+
+            _uiManager.ClosePopup.Execute();
+
+            // Only catalogue entries whose ItemClass is exactly "SkinItem" become skins; other
+            // classes are ignored.
+            var playfabSkins = _playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem"); 
+
+            var skinItems = new List<SkinItem>();
+
+           
+            foreach (var itemPreview in playfabSkins)
+            {
+                var skinItem = new SkinItem();
+                skinItem.Init(itemPreview);
+                skinItems.Add(skinItem);
+            }
+
+
+
+            // OrderBy is stable, so skins with equal SortingOrder keep their catalogue order.
+            var sortedSkins = skinItems.OrderBy(s => s.SortingOrder).ToList();
+           
+            _skinItems = new List<UISkinItem>();
+
+            for (int i = 0; i < sortedSkins.Count; i++)
+            {
+                var skin = sortedSkins[i];
+
+                // Find returns null when no local skin has this Id, and reading category then
+                // throws, stopping the rest of the method.
+                var category = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id).category;
+
+                var categoryHolder = GetCategoryHolder(category);
+                // Pooled items are parented to their category holder, so each category's layout
+                // shows the sorted order within that category.
+                var uiSkinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity, categoryHolder);
+                uiSkinItem.Init(skin, this);
+                _skinItems.Add(uiSkinItem);
+            }
+
+
+
+
+
+                    var localSkins22= cMain.ItemsData.Value.skins;
+                    List<SkinItem> temp22 = new List<SkinItem>();
+                    foreach (var localSkin in localSkins22) {
+                    UnityEngine.Debug.Log("dbg11------------------------:skindId:"+ localSkin.skindId);
+                    UnityEngine.Debug.Log("dbg11------------------------:skinIcon:"+localSkin.skinIcon);
+                    UnityEngine.Debug.Log("dbg11------------------------:category:"+localSkin.category);
+                    UnityEngine.Debug.Log("dbg11------------------------:quality:"+localSkin.quality);
+                    UnityEngine.Debug.Log("dbg11------------------------:rarity:"+localSkin.rarity);
+                    UnityEngine.Debug.Log("dbg11------------------------:skinFromBasePack:"+localSkin.skinFromBasePack.ToString());
+                    UnityEngine.Debug.Log("dbg11------------------------:skinType:"+localSkin.skinType);
+                    UnityEngine.Debug.Log("dbg11------------------------:sortingOrder:"+localSkin.sortingOrder);
+                    SkinItem newItem= new SkinItem(localSkin);
+                    temp22.Add(newItem);
+                    }
+                    var sortedSkins456 = temp22.OrderBy(s => s.SortingOrder).ToList();
+
+
+                    // Replacing the list drops references to the catalogue items spawned above,
+                    // while those objects stay spawned under their holders.
+                    _skinItems = new List<UISkinItem>();
+
+                    for (int i = 0; i < sortedSkins456.Count; i++)
+                    {
+                        var skin = sortedSkins456[i];
+
+                        var category = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id).category;
+
+                        var categoryHolder = GetCategoryHolder(category);
+                        var uiSkinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity, categoryHolder);
+                        uiSkinItem.Init(skin, this);
+                        _skinItems.Add(uiSkinItem);
+                    }
+
+
+                // Waits half a second so category layouts settle before their positions are read.
+                await Observable.Timer(TimeSpan.FromSeconds(0.5));
+
+            foreach (var v_skinCategory in _skinCategories)
+                _pages.Add(v_skinCategory.RectTrans.anchoredPosition.x - v_skinCategory.RectTrans.sizeDelta.x / 2);
+
+            // Category checks are enabled only once the page offsets exist.
+            _canCheckCategory = true;
+        }
+    }
+}
