@@ -97,10 +97,10 @@ Debug.Log("zys8------------------------:018");
 			}
 Debug.Log("zys8------------------------:019");
 
-			if (_userData.SelectedMode.Value == GameModes.Standard)
+			if (_userData.SelectedMode.Value == GameModes.Classic)
 			{
 Debug.Log("zys8------------------------:020");
-				_pointsText.SubscribeToText(player.Points).AddTo(_showtimeDisposables);
+				player.Points.SubscribeToText(_pointsText).AddTo(_showtimeDisposables);
 Debug.Log("zys8------------------------:021");
 			}
 			else if(_userData.SelectedMode.Value == GameModes.Single)
@@ -216,7 +216,7 @@ Debug.Log("zys8------------------------:033");
 			if (timeIsOver) {
 				_endCountdownText.alignment = TextAnchor.LowerCenter;
 				_endCountdownText.fontSize = 100;
-				_endCountdownText.text = LocalizationManager.GetTranslation("Лист1/STR_TIME_IS_OVER");
+				_endCountdownText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_TIME_IS_OVER");
 			}
 			else {
 				_endCountdownText.alignment = TextAnchor.UpperCenter;

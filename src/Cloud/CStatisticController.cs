@@ -59,7 +59,7 @@ namespace SyvaNix.SomethingIO.Cloud
             // The second sort key repeats the first, so ties in version fall through to value
             // descending. Last in each group is therefore the highest version and, within it, the
             // smallest value.
-            return stats
+            return (stats ?? new List<StatisticModel>())
                 .OrderBy(s => s.Version)
                 .ThenBy(s => s.Version)
                 .ThenByDescending(s => s.Value)

@@ -159,7 +159,7 @@ namespace SyvaNix.SomethingIO.Cloud
 
     private void ClosePopup()
     {
-      var uiManager = Common.Resolve<CUIManager>();
+      var uiManager = App.Common.Resolve<CUIManager>();
       uiManager.ClosePopup.Execute();
     }
 
@@ -171,14 +171,14 @@ namespace SyvaNix.SomethingIO.Cloud
         return;
       }
 
-      var uiManager = Common.Resolve<CUIManager>();
+      var uiManager = App.Common.Resolve<CUIManager>();
 
       if (!_playFab.IsLogged)
       {
         PopupData pd = new PopupData()
         {
           okButtonAction = ClosePopup,
-          informationMessage = LocalizationManager.GetTranslation("Лист1/STR_NO_INTERNET_CONNECTION")
+          informationMessage = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_NO_INTERNET_CONNECTION")
         };
 
         uiManager.ShowInfoPopup.Execute(pd);
@@ -367,7 +367,7 @@ namespace SyvaNix.SomethingIO.Cloud
         return;
       }
 
-      Common.Resolve<CUIManager>().ShowPopup.Execute(PopupType.LoadingProcess);
+      App.Common.Resolve<CUIManager>().ShowPopup.Execute(PopupType.LoadingProcess);
     }
 
     private void OnPurchaseItemEventHandler(ItemPreview ip,

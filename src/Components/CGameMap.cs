@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SyvaNix.SomethingIO.Extensions;
 using Common;
 using UnityEngine;
 

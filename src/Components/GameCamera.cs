@@ -2,7 +2,6 @@ using System;
 using Common;
 using DG.Tweening;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 using UnityEngine.Serialization;
 

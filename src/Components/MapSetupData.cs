@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SyvaNix.SomethingIO.Managers;
 using Common;
-using Components;
 using DG.Tweening;
 using UniRx;
 using UnityEngine;

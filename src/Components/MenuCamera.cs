@@ -1,6 +1,5 @@
 using System;
 using SyvaNix.SomethingIO.Components;
-using SyvaNix.SomethingIO.Extensions;
 using SyvaNix.SomethingIO.Managers;
 using Common;
 using UniRx;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SyvaNix.SomethingIO.Systems;
 using Common;
-using Gameplay.Position;
 using UniRx;
 using UnityEngine;
 using UnityEngine.AI;

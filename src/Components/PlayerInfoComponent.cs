@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SyvaNix.SomethingIO.Systems;
-using Gameplay.Position;
 using UnityEngine;
 using UniRx;
 using UnityEngine.AI;

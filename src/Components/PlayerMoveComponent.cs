@@ -38,10 +38,10 @@ namespace SyvaNix.SomethingIO.Components
                 .Subscribe(OnInputUpdate)
                 .AddTo(_lifetimeDisposables);
 
-            // The per-frame move only runs once the match state reaches COUNTDOWN or any later
+            // The per-frame move only runs once the match state reaches StartCountdown or any later
             // state, so the enum order matters.
             _updateMove = Observable.EveryUpdate()
-                .Where(x => _match.State.Value >= CMatchManager.StateVariant.COUNTDOWN)
+                .Where(x => _match.State.Value >= MatchState.StartCountdown)
                 .Subscribe(_ => UpdateMoveJoystick());
 
             IsMoving = new BoolReactiveProperty();

@@ -18,7 +18,7 @@ namespace SyvaNix.SomethingIO.Items
         {
             base.Init(ip);
 
-            var currencyPackDataElement = ItemsData.currencyPacks.Find((CurrencyPackDataElement c) => c.currencyPackId == Id);
+            currencyPackDataElement = ItemsData.currencyPacks.Find((CurrencyPackDataElement c) => c.currencyPackId == Id);
 
             // Packs with no catalogue entry default to Common quality.
             Quality = currencyPackDataElement != null ? currencyPackDataElement.quality : ItemQuality.Common;

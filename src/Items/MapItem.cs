@@ -39,11 +39,11 @@ namespace SyvaNix.SomethingIO.Items
 
         public override void Init(ItemPreview ip)
         {
-            base.Init(ip);
-
             // Init overwrites the values from the constructor with the catalogue entry matching
             // the preview id; an id missing from maps throws here.
-            var mapDataElement = ItemsData.maps.Find((MapDataElement i) => i.mapId == Id);
+            mapDataElement = ItemsData.maps.Find((MapDataElement i) => i.mapId == ip.ItemId);
+            base.Init(ip);
+
             Quality = mapDataElement.quality;
             SortingOrder = mapDataElement.sortingOrder;
             Scene = mapDataElement.scene;
@@ -61,8 +61,7 @@ namespace SyvaNix.SomethingIO.Items
 
             Debug.Log("MapDataElement mapDataElement = base.ItemsData.maps.Find((MapDataElement i) => i.mapId == base.Id);");
             Debug.Log("zys10---------------------:0003:" + Scene);
-            // Reads the field assigned in the constructor; an item created with the parameterless
-            // constructor has it null and throws here.
+            // Reads the field assigned in the constructor or Init.
             var isFromBasePack = mapDataElement.mapFromBasePack;
             Debug.Log("zys10---------------------:0004:" + isFromBasePack.ToString());
             Debug.Log("zys10---------------------:0005");

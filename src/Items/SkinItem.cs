@@ -1,7 +1,6 @@
 using PlayFab.ClientModels;
 using UnityEngine;
 using SyvaNix.SomethingIO.Cloud;
-using SyvaNix.SomethingIO.Core;
 using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Systems;
 using UniRx;
@@ -10,7 +9,7 @@ namespace SyvaNix.SomethingIO.Items
 {
     /// <summary>
     /// Shop entry for one skin; fields come either from Init with a preview or from the constructor
-    /// with a data element, and only the constructor sets skinDataElement.
+    /// with a data element.
     /// </summary>
     public class SkinItem : BaseStoreItem
     {
@@ -21,12 +20,15 @@ namespace SyvaNix.SomethingIO.Items
         public bool FromBox { get; private set; }
         public int SortingOrder { get; private set; }
         public bool IsOnlyForRealMoney { get; private set; }
+        /// <summary>A skin sold only for real money comes with the starter pack.</summary>
+        public bool FromStarterPack => IsOnlyForRealMoney;
 
         public int itemPrice;
         public string itemName;
 
         public override void Init(ItemPreview ip)
         {
+            skinDataElement = ItemsData.skins.Find(s => s.skindId == ip.ItemId);
             base.Init(ip);
             // Find returns null when no skin matches Id, so the next line then throws.
             SkinDataElement sd = ItemsData.skins.Find(s => s.skindId == Id);
@@ -37,6 +39,16 @@ namespace SyvaNix.SomethingIO.Items
             SortingOrder = sd.sortingOrder;
             // B07 is always real-money only, whether or not the preview is an in-app purchase.
             IsOnlyForRealMoney = ItemPreview.IsInAppPurchase || Id == "B07";
+        }
+
+        /// <summary>
+        /// Works the state out again from the current inventory, selection and mission, keeps it
+        /// and returns it.
+        /// </summary>
+        public ItemStoreState CheckCurrentState()
+        {
+            State = GetState(Mission);
+            return State;
         }
 
         protected override ItemStoreState GetState(Mission mission)

@@ -1,6 +1,8 @@
 using System;
 using UnityEngine;
 using System.Text.RegularExpressions;
+using Common;
+using UniRx;
 namespace SyvaNix.SomethingIO.Managers
 {
     public class AdsManager : MonoBehaviour
@@ -9,6 +11,7 @@ namespace SyvaNix.SomethingIO.Managers
         protected AndroidJavaObject androidJavaObject;
         public GameObject gameObj;
         protected string objMethName = "";
+        private readonly BoolReactiveProperty _rewardedVideoFinished = new BoolReactiveProperty();
 
         /// <summary>
         /// Each array is indexed by casting its enum, so its length must match the matching COUNT
@@ -74,6 +77,26 @@ namespace SyvaNix.SomethingIO.Managers
             // Marks that no remote switch value has arrived yet. See setCPSwitchValue.
             isFirstCpSwitch = true;
             Debug.Log("zys99--------------------:" + gameObject.name);
+
+            // The contract's rewarded video goes through the same path as the coin packs' one, so
+            // its result comes back to adsFunc_ts below.
+            var contract = this.Get<CAdsManager>();
+            contract.RewardedVideoFinished = _rewardedVideoFinished.ToReadOnlyReactiveProperty();
+            contract.IsRewardedAvailable.Value = getIsVideoOpen(VIDEO_TYPE_INDEX.VIDEO_INDEX0);
+            contract.TryShowRewarded.Subscribe(_ => playVideoAds(gameObject, "adsFunc_ts", VIDEO_TYPE_INDEX.VIDEO_INDEX0));
+            App.Common.Register(contract);
+        }
+
+        private async void adsFunc_ts(SendInfo info)
+        {
+            // The ad closes on a later frame, after the request's other handlers ran, as a real one
+            // does.
+            await Observable.Timer(TimeSpan.Zero);
+            var contract = this.Get<CAdsManager>();
+            _rewardedVideoFinished.Value = info.isScucc;
+            if (info.isScucc)
+                contract.OnRewardedVideoFinished.Execute();
+            contract.OnRewardedVideoClosed.Execute();
         }
         void Start()
         {
@@ -334,6 +357,7 @@ namespace SyvaNix.SomethingIO.Managers
                     if (index < (int)VIDEO_TYPE_INDEX.VIDEO_INDEX2)
                     {
                         video_switchs[index] = isopen;
+                        this.Get<CAdsManager>().IsRewardedAvailable.Value = getIsVideoOpen(VIDEO_TYPE_INDEX.VIDEO_INDEX0);
                     }
                     else
                     {

@@ -1,5 +1,5 @@
 using System;
-using SyvaNix.SomethingIO.Common;
+using Common;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Audio;

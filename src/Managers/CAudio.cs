@@ -1,6 +1,5 @@
 using UniRx;
 using UnityEngine;
-using SyvaNix.SomethingIO.ContentEditor;
 using Common;
 
 namespace SyvaNix.SomethingIO.Managers

@@ -1,4 +1,4 @@
-using SyvaNix.SomethingIO.Common;
+using Common;
 using SyvaNix.SomethingIO.Components;
 using UniRx;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using SyvaNix.SomethingIO.Components;
-using SyvaNix.SomethingIO.Extensions;
 using Common;
 using UniRx;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using UniRx;
 using Common;
-using PathologicalGames;
 using SyvaNix.SomethingIO.Components;
 using SyvaNix.SomethingIO.Cloud;
 using UnityEngine.Networking;

@@ -52,7 +52,7 @@ namespace SyvaNix.SomethingIO.Managers
             // single-mode config.
             _userData.SelectedMode.Subscribe(val =>
                                              {
-                                                 if (val == GameModes.classic)
+                                                 if (val == GameModes.Classic)
                                                  {
                                                      BindConfig(_classicMode);
                                                  }

@@ -1,17 +1,10 @@
 using System;
 using UnityEngine;
 using UniRx;
-using SyvaNix.SomethingIO.Managers.Currencies;
-using SyvaNix.SomethingIO.Contracts;
-using SyvaNix.SomethingIO.Managers.Items;
-using SyvaNix.SomethingIO.Utils;
 using Common;
 using DG.Tweening;
-using Sound;
-using SyvaNix.SomethingIO.Scripts.Missions;
 using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Scenarios;
-using SyvaNix.SomethingIO.Statuses;
 using SyvaNix.SomethingIO.UI;
 using UnityEngine.SceneManagement;
 using Common.Scenario;
@@ -19,9 +12,6 @@ using UnityEngine.UI;
 
 namespace SyvaNix.SomethingIO.Managers
 {
-	using System.ComponentModel;
-	using Leaderboards;
-
 	/// <summary>
 	/// Top-level controller that publishes data to the CMain contract and binds scene loading,
 	/// scenarios and in-game roots to it.

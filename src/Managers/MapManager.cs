@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyvaNix.SomethingIO.Components;
-using SyvaNix.SomethingIO.Config;
-using SyvaNix.SomethingIO.Extensions;
-using SyvaNix.SomethingIO.Interaction;
-using SyvaNix.SomethingIO.Interfaces;
 using Common;
 using UniRx;
 using UnityEngine;

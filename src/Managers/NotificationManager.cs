@@ -68,8 +68,8 @@ namespace SyvaNix.SomethingIO.Managers
             SaveSystem.Save24hNotificationAndroidId(
                 AndroidNotificationCenter.SendNotification(new AndroidNotification
                 {
-                    Title = LocalizationManager.GetTranslation("Лист1/STR_PUSH_24_HOURS"),
-                    Text = LocalizationManager.GetTranslation("Лист1/STR_PUSH_24_HOURS_1"),
+                    Title = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_PUSH_24_HOURS"),
+                    Text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_PUSH_24_HOURS_1"),
                     FireTime = DateTime.Now.AddHours(24),
                     LargeIcon = "large_1"
                 }, "1")

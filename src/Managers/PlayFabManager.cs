@@ -79,6 +79,18 @@ namespace SyvaNix.SomethingIO.Managers
                 .Subscribe(_ => { UpdatePayload(); })
                 .AddTo(_lifetimeDisposables);
 
+            // Every payload refreshes the inventory contract before the other payload readers run.
+            _contract.Payload
+                .Where(payload => payload != null)
+                .Subscribe(payload =>
+                {
+                    _contract.UserInventory.Items.Clear();
+                    _contract.UserInventory.Items.AddRange(payload.UserInventory);
+                    _contract.UserInventory.SoftCurrency.Value = payload.UserVirtualCurrency["CO"];
+                    _contract.UserInventory.InventoryUpdated.Execute();
+                })
+                .AddTo(_lifetimeDisposables);
+
             // The contract is registered only after its command handlers are subscribed, so
             // commands sent right after resolving are not lost.
             App.Common.Register(_contract);

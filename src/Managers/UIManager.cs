@@ -1,30 +1,15 @@
 using System.Collections;
 using System.Collections.Generic;
-using SyvaNix.SomethingIO.CatchUp.CatchUpMonster;
-using SyvaNix.SomethingIO.CatchUp.Match.Collector;
-using SyvaNix.SomethingIO.CatchUp.Match.Money;
-using SyvaNix.SomethingIO.CatchUp.Settings;
 using SyvaNix.SomethingIO.Cloud;
-using SyvaNix.SomethingIO.Crests;
 using SyvaNix.SomethingIO.Data;
-using SyvaNix.SomethingIO.Data.Entities;
-using SyvaNix.SomethingIO.Helper;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.UI;
-using SyvaNix.SomethingIOMobile.UI;
 using Common;
 using DG.Tweening;
 using I2.Loc;
 using App;
-using SyvaNix.SomethingIO.CatchUp;
-using SyvaNix.SomethingIO.CatchUp.Effects;
-using SyvaNix.SomethingIO.CatchUp.Levels;
-using SyvaNix.SomethingIO.CatchUp.Match.Camera;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.Ads;
-using SyvaNix.SomethingIO.CatchUp.Match.Rules;
 using SyvaNix.SomethingIO.Components;
-using SyvaNix.SomethingIO.PlayerLogic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -391,9 +376,9 @@ namespace SyvaNix.SomethingIO.Managers {
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                // Any popup state from Run upward counts as open, and Escape closes it first. The
+                // A popup that is showing or shown counts as open, and Escape closes it first. The
                 // main menu's burger is shown again because the exit path below hides it.
-                if (_uiRoot.Popup.State >= UIInformationPopup.PopupState.Run)
+                if (_uiRoot.Popup.State >= VisbilityStates.Showing)
                 {
                     _contract.ClosePopup.Execute();
                     var menu = PeekMenu();
@@ -451,7 +436,7 @@ namespace SyvaNix.SomethingIO.Managers {
                         (menu as UIMainMenu)?.ShowBurger();
                     _contract.ClosePopup.Execute();
                 },
-                choiceMessage = LocalizationManager.GetTranslation("Лист1/STR_LEAVE")
+                choiceMessage = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_LEAVE")
             };
             _contract.ShowChoicePopup.Execute(pData);
         }

@@ -3,7 +3,6 @@ using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Systems;
 using Common;
 using DG.Tweening;
-using Newtonsoft.Json.Utilities;
 using UniRx;
 using UnityEngine;
 
@@ -38,7 +37,7 @@ namespace SyvaNix.SomethingIO.Managers
 
             var loginStateAsync =
                 _playFab.LoginState
-                        .Where((state) => state > PlayFabManager.LoginState.Banned)
+                        .Where((state) => state > PlayFabManager.LoginState.None)
                         .First();
 
             await loginStateAsync;

@@ -30,21 +30,21 @@ namespace SyvaNix.SomethingIO.Scenarios
 
 			CNetworkManager network = await Common.ResolveAsync<CNetworkManager>();
 			Debug.Log("zys2------------------------003");
-            if (network.InternetStatus.Value == NetworkManager.InternetStatus.NotConnected)
+            if (network.InternetStatus.Value == NetworkManager.InternetStatus.None)
             {
                 Debug.Log("zys2------------------------004");
 				network.UpdateConnectionStatus.Execute(config.Core.DurationCheckOnLoadMenu);
-				// Completes on the first status above NotConnected, so any better status resumes
+				// Completes on the first status above None, so any better status resumes
 				// the flow and the subscription ends after one value.
-				await network.InternetStatus.Where(s => s > NetworkManager.InternetStatus.NotConnected).First();
+				await network.InternetStatus.Where(s => s > NetworkManager.InternetStatus.None).First();
 				Debug.Log("zys2------------------------005");
             }
 
 			Debug.Log("zys2------------------------006");
 			CPlayFabManager playfab = await Common.ResolveAsync<CPlayFabManager>();
-			// Resumes as soon as the login state moves past NotSet, without checking which state
+			// Resumes as soon as the login state moves past None, without checking which state
 			// it reached.
-			await playfab.LoginState.Where(state => state > PlayFabManager.LoginState.NotSet).First();
+			await playfab.LoginState.Where(state => state > PlayFabManager.LoginState.None).First();
             
             main.SetIngameManagersActive.Execute(false);
             main.SetIngameSystemsActive.Execute(false);
@@ -92,7 +92,7 @@ namespace SyvaNix.SomethingIO.Scenarios
 			}
 			else
 			{
-				uiManager.ShowMenu.Execute(Menus.Main);
+				uiManager.ShowMenu.Execute(Menus.MainMenu);
 			}
 
 			Debug.Log("zys2------------------------018");

@@ -128,7 +128,7 @@ namespace SyvaNix.SomethingIO.Systems
 
             // endless shake
             UniRx.Observable.Interval(System.TimeSpan.FromSeconds(_settings.ShakeInterval))
-                .Where(a => _match.State.Value >= CMatchManager.EState.Started)
+                .Where(a => _match.State.Value >= MatchState.Game)
                 .Subscribe(a =>
                 {
                     SendCameraShake();
@@ -162,8 +162,8 @@ namespace SyvaNix.SomethingIO.Systems
 
         private IEnumerator CrashCeiling()
         {
-            // Ends once the match state drops below Started; OnDisable also stops it.
-            while (_match.State.Value >= CMatchManager.EState.Started)
+            // Ends once the match state drops below Game; OnDisable also stops it.
+            while (_match.State.Value >= MatchState.Game)
             {
                 SpawnPiece(_settings.FallRadius);
                 yield return new WaitForSeconds(

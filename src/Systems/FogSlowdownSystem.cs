@@ -3,7 +3,6 @@ using System.Linq;
 using SyvaNix.SomethingIO.Components;
 using SyvaNix.SomethingIO.Managers;
 using Common;
-using SyvaNix.DI;
 using UniRx;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.DI;
 using UnityEngine;
 using Common;
 using UniRx;

@@ -1,5 +1,4 @@
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.DI;
 using UniRx;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using Common;
-using SyvaNix.DI;
 using SyvaNix.SomethingIO.Managers;
 
 namespace SyvaNix.SomethingIO.Systems

@@ -1,6 +1,5 @@
 using SyvaNix.SomethingIO.Components;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.NetworkSystem.Utils;
 using Common;
 using UniRx;
 using UnityEngine;

@@ -6,7 +6,6 @@ using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.Systems;
 using PlayFab.ClientModels;
-using TMPro;
 using UniRx;
 using UnityEngine;
 using Observable = UniRx.Observable;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using App;
-using SyvaNix.SomethingIO.Core.Activities.Actions;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.Utils;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -178,7 +176,7 @@ namespace SyvaNix.SomethingIO.UI
         {
             _timer?.Dispose();
             _uiManager.Comics.Hide.Execute();
-            _uiManager.ShowMenu.Execute(Menus.Main);
+            _uiManager.ShowMenu.Execute(Menus.MainMenu);
         }
 
         /// <summary>

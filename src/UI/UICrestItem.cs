@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Items;
-using SyvaNix.SomethingIO.Misc;
 using UniRx;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.Systems;

@@ -4,13 +4,10 @@ using System.Linq;
 using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.Services;
-using SyvaNix.SomethingIO.Utils;
 using I2.Loc;
 using Lean.Pool;
 using PlayFab;
 using PlayFab.ClientModels;
-using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,109 +18,7 @@ namespace SyvaNix.SomethingIO.UI
     public partial class UICurrencyTab : MonoBehaviour
     {
         /// <summary>
-        /// Builds the currency packs from catalog items whose ItemClass is "BundleItem". async void
-        /// means a caller cannot await this method, and an exception thrown after an await is not
-        /// returned to that caller.
-        /// </summary>
-        public async void Init()
-        {
-            var main = App.Common.Resolve<CMain>();
-            var playfab = App.Common.Resolve<CPlayFabManager>();
-            var config = App.Common.Resolve<CConfig>();
-            var popup = App.Common.Resolve<CUIManager>();
-
-            popup.ShowPopup.Execute(PopupType.LoadingProcess);
-            popup.ClosePopup.Execute();
-            _storeMenu.InternetStatusText.enabled = false;
-            
-            if (!playfab.Store.CatalogIsInitialized.Value || !playfab.Store.UnityIAPIsInitialized.Value)
-                popup.ShowPopup.Execute(PopupType.LoadingProcess);
-            popup.ClosePopup.Execute();
-            
-            if (playfab.Store.CatalogItems.Value.Any(c=> c.ItemClass == "BundleItem"))
-            {
-                var bundles = playfab.Store.CatalogItems.Value.FindAll(c=> c.ItemClass == "BundleItem");
-
-                // The check is a substring match, so any owned item whose id contains "starter"
-                // counts as owning the starter pack. The lookup runs once, before the loop.
-                var starter = playfab.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
-                
-                _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var item in bundles)
-                {
-                    var itemData = new CurrencyItem();
-                    itemData.Init(item);
-
-                    // A catalog starter pack is shown only while the player owns no starter item.
-                    // If the player already owns one, the pack falls through to the later
-                    // branches. It contains "starter", so the last branch rejects it, and it is
-                    // not shown at all.
-                    if (item.ItemId.Contains("starter") && starter == null)
-                    {
-                        // The starter holder is resized only when a starter pack is spawned. With
-                        // no starter pack it keeps whatever size it already had.
-                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
-                        _containsStarter = true;
-                        var pack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity,
-                            _starterHolder);
-                        pack.Init(itemData, this);
-                        _currencyPacks.Add(pack);
-                    }
-                    else if (item.ItemId.Contains("free"))
-                    {
-                        if (_freeCoinsIsAvailable)
-                        {
-                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
-                            _containsFreeCoins = true;
-                            var pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity,
-                                _freeCoinsHolder);
-                            pack.Init(itemData, this);
-                            _currencyPacks.Add(pack);
-                        }
-                        
-                    }
-                    else if (!item.ItemId.Contains("starter") && !item.ItemId.Contains("free"))
-                    {
-                        var pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity,
-                            _scrollRect.content);
-                        pack.Init(itemData, this);
-                        _currencyPacks.Add(pack);
-                    }
-                }
-
-                // Sorting happens after every pack has been spawned. The visual effects are then
-                // updated half a second later, and that delay is timed by a UniRx timer, not by
-                // frames.
-                SortPacks();
-                await Observable.Timer(TimeSpan.FromSeconds(0.5));
-                AutoControlVisibilityFX();
-            }
-
-            // This second pass runs regardless of the catalog pass above. When currencyPacks has
-            // entries, it replaces _currencyPacks with a new list and sorts it again.
-            var content = main.ItemsData.Value.currencyPacks;
-            if (content.Count > 0)
-            {
-                // starter is looked up again here, but the loop below never reads it.
-                var starter = playfab.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
-
-                _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var item in content)
-                {
-                }
-
-                // Because the loop above adds nothing, this sorts and updates effects on an empty
-                // _currencyPacks. The packs spawned by the catalog pass are no longer in that
-                // list.
-                SortPacks();
-                await Observable.Timer(TimeSpan.FromSeconds(0.5));
-                AutoControlVisibilityFX();
-            }
-        }
-
-        /// <summary>
-        /// This has the same steps and order as Init. The catalog pass runs first, then the
-        /// currencyPacks pass replaces _currencyPacks.
+        /// The catalog pass runs first, then the currencyPacks pass replaces _currencyPacks.
         /// </summary>
         public async void OldInit()
         {
@@ -209,7 +104,7 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// This matches Init, plus one log of the currencyPacks count before the second pass.
+        /// This matches OldInit, plus one log of the currencyPacks count before the second pass.
         /// </summary>
         public async void InitWithLog()
         {

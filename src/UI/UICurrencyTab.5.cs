@@ -6,6 +6,7 @@ using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
 using PlayFab;
 using PlayFab.ClientModels;
+using UniRx;
 using UnityEngine;
 
 namespace SyvaNix.SomethingIO.UI
@@ -13,140 +14,8 @@ namespace SyvaNix.SomethingIO.UI
     public partial class UICurrencyTab : MonoBehaviour
     {
         /// <summary>
-        /// Runs each time the tab is enabled. As async void, it gives the caller nothing to await,
-        /// and an exception after the first await is not returned to the caller.
-        /// </summary>
-        private async void OnEnable()
-        {
-            var mainManager = App.Common.Resolve<CMain>();
-            var playfabManager = App.Common.Resolve<CPlayFabManager>();
-            var configManager = App.Common.Resolve<CConfig>();
-            var uiManager = App.Common.Resolve<CUIManager>();
-            uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
-            uiManager.ClosePopup.Execute();
-            _storeMenu.InternetStatusText.enabled = false;
-            // The loading popup is shown only while either the catalogue or Unity IAP is still not
-            // initialized. Both flags must be true to skip it.
-            if (!(playfabManager.Store.CatalogIsInitialized.Value && playfabManager.Store.UnityIAPIsInitialized.Value))
-            {
-                uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
-            }
-
-            uiManager.ClosePopup.Execute();
-
-            // Only catalogue entries whose ItemClass is exactly "BundleItem" become packs. If
-            // there are none, this whole block is skipped and nothing is spawned from the
-            // catalogue.
-            var items = playfabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
-
-            if (items.Count > 0)
-            {
-                // If the player's inventory holds any item whose id contains "starter", the
-                // starter offer is not shown. The match is case-sensitive, so "Starter" would not
-                // count.
-                var starterPack = playfabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
-
-                _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var itemPreview in items)
-                {
-                    var currencyPack = new CurrencyItem();
-                    currencyPack.Init(itemPreview);
-                    // The branch order matters. An id that contains both "starter" and "free" goes
-                    // here while no starter is owned, and to the free branch once one is owned.
-                    if (itemPreview.ItemId.Contains("starter") && starterPack == null)
-                    {
-                        // The starter holder is given its size only when a starter pack is
-                        // actually spawned into it.
-                        _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
-                        _containsStarter = true;
-
-                        // Pooled spawn. The instance may be a reused object, so Init below must
-                        // fully set it up from this catalogue entry.
-                        var starterPackItem = Lean.Pool.LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero,
-                            Quaternion.identity, _starterHolder);
-
-                        starterPackItem.Init(currencyPack, this);
-                        _currencyPacks.Add(starterPackItem);
-                    }
-                    else if (itemPreview.ItemId.Contains("free"))
-                    {
-                        // A free pack listed in the catalogue is dropped entirely, not just
-                        // hidden, while free coins are unavailable.
-                        if (_freeCoinsIsAvailable)
-                        {
-                            _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
-                            _containsFreeCoins = true;
-
-                            var freeCoinsItem = Lean.Pool.LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
-
-                            freeCoinsItem.Init(currencyPack, this);
-                            _currencyPacks.Add(freeCoinsItem);
-                        }
-                    }
-                    else if (!itemPreview.ItemId.Contains("starter") && !itemPreview.ItemId.Contains("free"))
-                    {
-                        // Regular packs go into the scroll view content, separate from the starter
-                        // and free holders.
-                        var obj = Lean.Pool.LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
-                        obj.Init(currencyPack, this);
-                        _currencyPacks.Add(obj);
-                    }
-                }
-
-                // Sorting runs only after every pack for this pass has been added to
-                // _currencyPacks.
-                SortPacks();
-
-                // Awaiting the UniRx timer resumes this method 0.5 seconds later. Effects are
-                // switched on only after that pause.
-                await UniRx.Observable.Timer(TimeSpan.FromSeconds(0.5f));
-
-                AutoControlVisibilityFX();
-            }
-
-            // This second source comes from the game's own pack data and runs whether or not the
-            // catalogue gave any bundles.
-            var currencyPacksData = mainManager.ItemsData.Value.currencyPacks;
-            Debug.Log("dev10------------------------:number:" + currencyPacksData.Count);
-
-            if (currencyPacksData.Count > 0)
-            {
-                // _currencyPacks is given a new list here. SortPacks and AutoControlVisibilityFX
-                // in this block work only on the packs spawned below.
-                _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var packData in currencyPacksData)
-                {
-                    var currencyPack = new CurrencyItem(packData);
-                    Debug.Log("dev10------------------------:currencyPackId:" + packData.currencyPackId);
-                    Debug.Log("dev10------------------------:currencyPackIcon:" + packData.currencyPackIcon);
-                    Debug.Log("dev10------------------------:fxPrefab:" + packData.fxPrefab);
-                    Debug.Log("dev10------------------------:quality:" + packData.quality);
-
-                    // Every entry from the pack data is placed in the starter holder, with no
-                    // check of its id or of the player's inventory.
-                    _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
-                    _containsStarter = true;
-
-                    // One starter item is spawned per pack data entry. With three entries, three
-                    // items go into the starter holder.
-                    var starterPackItem = Lean.Pool.LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero,
-                        Quaternion.identity, _starterHolder);
-
-                    starterPackItem.Init(currencyPack, this);
-                    _currencyPacks.Add(starterPackItem);
-                }
-
-                SortPacks();
-
-                await UniRx.Observable.Timer(TimeSpan.FromSeconds(0.5f));
-
-                AutoControlVisibilityFX();
-            }
-        }
-
-        /// <summary>
-        /// Builds the same catalogue packs as OnEnable. Each pack data entry then also gets a free
-        /// coins item and a regular item.
+        /// Builds the catalogue packs first. Each pack data entry then also gets a free coins item
+        /// and a regular item.
         /// </summary>
         private async void RefreshPacks()
         {
@@ -274,7 +143,7 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// Its catalogue pass matches OnEnable and RefreshPacks. In the pack data pass below, no
+        /// Its catalogue pass matches RefreshPacks. In the pack data pass below, no
         /// spawned item has Init called.
         /// </summary>
         private async void SpawnPacks()

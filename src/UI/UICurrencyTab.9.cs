@@ -6,7 +6,6 @@ using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.Cloud;
-using SyvaNix.SomethingIO.UI.Components;
 using PlayFab;
 using PlayFab.ClientModels;
 

@@ -84,10 +84,9 @@ namespace SyvaNix.SomethingIO.UI
 
             networkManager.UpdateConnectionStatus.Execute(configService.Core.CheckOnOpenWindowTimeout);
             uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
-            // Waits until the status leaves Disconnected; the value seen after this may be any
-            // state other than Disconnected, so the check below rejects anything that is not
-            // Connected.
-            await networkManager.InternetStatus.Where(val => val != NetworkManager.InternetStatus.Disconnected).First();
+            // Waits until the status leaves None; the value seen after this may be any state
+            // other than None, so the check below rejects anything that is not Connected.
+            await networkManager.InternetStatus.Where(val => val != NetworkManager.InternetStatus.None).First();
             uiManager.ClosePopup.Execute();
             
             

@@ -232,7 +232,7 @@ namespace SyvaNix.SomethingIO.UI
             _neonImageOnButton.enabled = _canCollect;
 
             if(_canCollect)
-                _collectButtonText.text = LocalizationManager.GetTranslation("Лист1/STR_COLLECT");
+                _collectButtonText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_COLLECT");
             else
                 BindTimerToNextReward(nextGrant);
         }

@@ -139,12 +139,12 @@ namespace SyvaNix.SomethingIO.UI
 
             if (_isStoreItem)
             {
-                _titleText.text = LocalizationManager.GetTranslation("Лист1/STR_RECEIVED_REWARD");
+                _titleText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_RECEIVED_REWARD");
                 _titleText.fontSize = _receivedFontSize;
             }
             else
             {
-                _titleText.text = LocalizationManager.GetTranslation("Лист1/STR_YOUR_REWARD");
+                _titleText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_YOUR_REWARD");
                 _titleText.fontSize = _defaultFontSize;
             }
 
@@ -325,7 +325,7 @@ namespace SyvaNix.SomethingIO.UI
             if (_isStarterPack)
             {
                 _rewardText.rectTransform.anchoredPosition = new Vector2(0f, _rewardTextDefaultAnchorPos.y);
-                _rewardText.text = LocalizationManager.GetTranslation("Лист1/STR_STARTER_PACK");
+                _rewardText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_STARTER_PACK");
             }
             else
             {

@@ -199,7 +199,7 @@ namespace SyvaNix.SomethingIO.UI
                return true;
             }
 
-            _statusText.text = LocalizationManager.GetTranslation("Лист1/STR_NO_INTERNET_CONNECTION");
+            _statusText.text = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_NO_INTERNET_CONNECTION");
             return false;
         }
 

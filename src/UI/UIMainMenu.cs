@@ -4,7 +4,6 @@ using SyvaNix.SomethingIO.Managers;
 using Lean.Pool;
 using System;
 using System.Threading.Tasks;
-using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

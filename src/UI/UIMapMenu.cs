@@ -7,7 +7,6 @@ using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
 using Lean.Pool;
 using PlayFab.ClientModels;
-using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

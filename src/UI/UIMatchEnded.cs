@@ -74,7 +74,7 @@ namespace SyvaNix.SomethingIO.UI
             _playedMatchGM = App.Common.Resolve<CUserDataManager>().SelectedMode.Value;
 
            
-            if (_playedMatchGM == GameModes.CLASSIC)
+            if (_playedMatchGM == GameModes.Classic)
             {
                 _titleText.enabled = true;
                 _classicGMPanel.SetActive(true);
@@ -139,7 +139,7 @@ namespace SyvaNix.SomethingIO.UI
             
             UIManager.ShowMenu.Execute(Menus.GetReward);
 
-            if (_playedMatchGM == GameModes.CLASSIC)
+            if (_playedMatchGM == GameModes.Classic)
             {
                 UIManager.GetReward.BindingRewardSum.Execute(App.IngameVisibleOnly.Resolve<CMatchManager>().SelfMatchResults.Value.Reward);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SyvaNix.SomethingIO.Ads;
 using SyvaNix.SomethingIO.Components;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.Serializables;

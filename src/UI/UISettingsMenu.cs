@@ -147,12 +147,12 @@ namespace SyvaNix.SomethingIO.UI
         //privacy policy
         public void OnPrivacyPolicyButtonClick()
         {
-            Application.OpenURL(Common.Resolve<CConfig>().Core.PrivacyPolicyURL);
+            Application.OpenURL(App.Common.Resolve<CConfig>().Core.PrivacyPolicyURL);
         }
 
         public void OnRestorePurchasesButton()
         {
-            Common.Resolve<CPlayFabManager>().Store.RestorePurchases.Execute();
+            App.Common.Resolve<CPlayFabManager>().Store.RestorePurchases.Execute();
         }
 
         private void OnGoToMenuButtonClick()
@@ -176,7 +176,7 @@ namespace SyvaNix.SomethingIO.UI
             {
                 yesButtonAction = OnGoToMenuButtonClick,
                 noButtonAction = OnCancelButtonClick,
-                choiceMessage = LocalizationManager.GetTranslation("Лист1/STR_LEAVE")
+                choiceMessage = I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_LEAVE")
             };
 
             UIManager.ShowChoicePopup.Execute(popupdata);

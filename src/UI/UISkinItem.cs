@@ -1,7 +1,6 @@
 using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Systems;
-using UI.Tools;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,7 +8,6 @@ using UnityEngine.UI.Extensions;
 using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Managers;
 using System;
-using Logger = Logger.Logger;
 
 namespace SyvaNix.SomethingIO.UI
 {

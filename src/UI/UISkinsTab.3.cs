@@ -1,9 +1,5 @@
 using System;
-using SyvaNix.DataStructures;
-using SyvaNix.SomethingIO.Singletons;
-using SyvaNix.SomethingIO.Utilities;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.System;
 using SyvaNix.SomethingIO.Items;
 using Lean.Pool;
 using System.Linq;
@@ -11,7 +7,6 @@ using UniRx;
 using System.Collections.Generic;
 using UnityEngine;
 using SyvaNix.SomethingIO.UI;
-using TMPro;
 using PlayFab.ClientModels;
 using UnityEngine.UI;
 using SyvaNix.SomethingIO.Data;

@@ -1078,9 +1078,7 @@ public partial class UISkinsTab : MonoBehaviour
             purchase.binding = this;
             purchase.starter = new SyvaNix.SomethingIO.Items.CurrencyItem();
             purchase.starter.Init(this.starterPack);
-            // Success here is routed to cmx on the purchase object, which takes the place of
-            // OnPurchaseSuccess.
-            purchase.starter.OnItemPurchaseSuccess += new System.Action(purchase.cmx);
+            purchase.starter.OnItemPurchaseSuccess += new System.Action(purchase.OnPurchaseSuccess);
             purchase.starter.Purchase();
         }
 
@@ -1108,6 +1106,14 @@ public partial class UISkinsTab : MonoBehaviour
         /// selected skin.
         /// </summary>
         public UISkinsTab.SkinItemBinding13 binding;
+
+        internal void OnPurchaseSuccess()
+        {
+            binding.owner.SelectBurger(binding.uiSkin.SkinItem.skinDataElement.skindId);
+            binding.owner._uiManager.HideCurrentMenu.Execute();
+            binding.owner._uiManager.GetReward.BindingItemReward.Execute(this.starter);
+            binding.owner._uiManager.ShowMenu.Execute(Menus.GetReward);
+        }
     }
 }
 }

@@ -2,21 +2,17 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using I2.Loc;
 using Lean.Pool;
-using Newtonsoft.Json.Utilities;
+
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Data;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
-using SyvaNix.SomethingIO.Game;
-using SyvaNix.SomethingIO.Models;
 
 namespace SyvaNix.SomethingIO.UI
 {
@@ -148,7 +144,7 @@ namespace SyvaNix.SomethingIO.UI
 			if (checkInternet)
 			{
 				var network = await App.Common.ResolveAsync<CNetworkManager>();
-				var availableInternetObservable = network.InternetStatusObservable
+				var availableInternetObservable = network.InternetStatus
 					.Select(val => (int) val > 0)
 					.Select(i => i)
 					.Take(1);
@@ -159,8 +155,7 @@ namespace SyvaNix.SomethingIO.UI
 				// Opened below.
 				if (netAvailable)
 				{
-                    var playerData = await _playFab.GetUserInventoryAsync();
-                    UserInventory = playerData.Inventory;
+                    UserInventory = _playFab.UserInventory.Items;
 				}
 			}
            
@@ -168,8 +163,8 @@ namespace SyvaNix.SomethingIO.UI
 			if (this == null)
 				return;
 
-			CSkinsController storedSkins = _playFab.Skins;
-			var localSkins = storedSkins.Value.FindAll(ip => ip.ItemClass == "SkinItem");
+			var storedSkins = App.Common.Resolve<CMain>().ItemsData.Value.skins;
+			var localSkins = storedSkins.ConvertAll(s => new SkinItem(s));
 			var skinPages = new List<Tuple<SkinCategory, List<SkinItem>>>();
 			foreach (SkinItem skin in localSkins.OrderBy(s => s.SortingOrder))
 			{
@@ -197,9 +192,9 @@ namespace SyvaNix.SomethingIO.UI
 				page.Item2.Add(skin);
 			}
 
-			// Pages follow category Order; skins inside a page keep their SortingOrder from the
+			// Pages follow the category order; skins inside a page keep their SortingOrder from the
 			// loop above.
-			skinPages = skinPages.OrderBy(i => i.Item1.Order).ToList();
+			skinPages = skinPages.OrderBy(i => i.Item1).ToList();
 			int columnCount = GetComponent<GridLayoutGroup>().constraintCount;
 			foreach (Tuple<SkinCategory, List<SkinItem>> i in skinPages)
 			{
@@ -231,7 +226,7 @@ namespace SyvaNix.SomethingIO.UI
 						SkinItem skin = i.Item2[j];
 						// With no stored skins every entry is marked Locked and no item view is
 						// spawned.
-						if(storedSkins.Value.Count <= 0)
+						if(storedSkins.Count <= 0)
 						{
 							skin.State = ItemStoreState.Locked;
 							continue;
@@ -246,12 +241,12 @@ namespace SyvaNix.SomethingIO.UI
 							skin.State = ItemStoreState.Opened;
 						}
 
-						UISkinItem skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity, cat.Holder);
+						UISkinItem skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity, cat.RectTrans);
 						if (_skinItems == null)
 							_skinItems = new List<UISkinItem>();
 						_skinItems.Add(skinItem);
-						skinItem.Set(skin);
-						cat.Holder.SetSiblingIndex(c);
+						skinItem.Init(skin, this);
+						cat.RectTrans.SetSiblingIndex(c);
 					}
 				}
 			}
@@ -293,7 +288,7 @@ namespace SyvaNix.SomethingIO.UI
 			_skinImage.sprite = uiSkin.SkinItem.Icon;
 			_skinImage.enabled = !fromStarterPack;
 			_skinNameText.enabled = true;
-			_skinNameText.text = fromStarterPack ? LocalizationManager.GetTranslation("Лист1/STR_STARTER_PACK_HINT") : uiSkin.SkinItem.DisplayName;
+			_skinNameText.text = fromStarterPack ? I2.Loc.LocalizationManager.GetTranslation("Лист1/STR_STARTER_PACK_HINT") : uiSkin.SkinItem.DisplayName;
 
 			_standImage.enabled = !fromStarterPack;
 			_starterPackPanel.SetActive(fromStarterPack);

@@ -125,7 +125,7 @@ namespace SyvaNix.SomethingIO.UI
         public void OnCurrencyToggleClick(bool val)
         {
             //Блочим выключение обоих тогглов
-            if (!_currencyTab.gameObject.activeInHierarchy && val && State == UIWindowSate.None) return;
+            if (!_currencyTab.gameObject.activeInHierarchy && val && State == VisbilityStates.Hidden) return;
 
             //Если до этого были включены окно валюты или линия и мы ставим val == true - выходим
             if (_currencyTab.gameObject.activeInHierarchy && val || val == false) return;
@@ -140,7 +140,7 @@ namespace SyvaNix.SomethingIO.UI
         private void OnSkinsToggleClick(bool val)
         {
             //Блочим выключение обоих тогглов
-            if (!_skinsTab.gameObject.activeInHierarchy && val && State == UIWindowSate.None) return;
+            if (!_skinsTab.gameObject.activeInHierarchy && val && State == VisbilityStates.Hidden) return;
 
             //Если до этого были включены окно валюты или линия и мы ставим val == true - выходим
             if (_skinsTab.gameObject.activeInHierarchy && val || val == false) return;

@@ -43,9 +43,9 @@ namespace SyvaNix.SomethingIO.UI
             }
             
             cUI.ClosePopup.Execute();
-            // Only catalogue items whose class equals the BundleItem type name count as currency
-            // packs. An empty result makes the method fall back to the local configuration.
-            var availableItems = cPlayFab.Store.CatalogItems.Value.FindAll(c => c.ItemClass == nameof(BundleItem));
+            // Only catalogue items whose class is "BundleItem" count as currency packs. An empty
+            // result makes the method fall back to the local configuration.
+            var availableItems = cPlayFab.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
             if (availableItems.Count>0)
             {
                 

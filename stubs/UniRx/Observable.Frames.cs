@@ -141,6 +141,22 @@ namespace UniRx
             });
         }
 
+        /// <summary>The form whose coroutine takes a token; the token is cancelled when the subscription ends.</summary>
+        public static IObservable<Unit> FromCoroutine(Func<System.Threading.CancellationToken, IEnumerator> coroutine)
+        {
+            return RxObservable.Create<Unit>(observer =>
+            {
+                var cancel = new System.Threading.CancellationTokenSource();
+                var stop = new BooleanDisposable();
+                Engine.StartCoroutine(RunCoroutine(coroutine(cancel.Token), observer, stop));
+                return System.Reactive.Disposables.Disposable.Create(() =>
+                {
+                    stop.Dispose();
+                    cancel.Cancel();
+                });
+            });
+        }
+
         /// <summary>
         /// Reports the operation's progress every frame until it is done, then the final progress,
         /// then emits the operation and completes.

@@ -75,7 +75,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfTypeAll(Type type) => Object.FindObjectsOfTypeAll(type);
     }
 
-    /// <summary>Reads data files the way Unity serializes: public and [SerializeField] fields, enums by name.</summary>
+    /// <summary>Reads data files the way Unity serializes: public and [SerializeField] fields, enums by name; object references are null entries that the engine fills with blank assets.</summary>
     internal static class DataFiles
     {
         internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
@@ -94,7 +94,6 @@ namespace UnityEngine
                     return base.CreateProperties(type, memberSerialization);
                 }
                 return Serialized.Fields(type)
-                    .Where(f => !typeof(Object).IsAssignableFrom(Serialized.ListElement(f.FieldType) ?? f.FieldType))
                     .Select(f =>
                     {
                         var p = CreateProperty(f, memberSerialization);

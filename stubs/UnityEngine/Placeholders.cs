@@ -64,12 +64,35 @@ namespace UnityEngine
                     {
                         FillObject(current, owner, depth + 1);
                     }
+                    else if (current is IList list && Serialized.ListElement(field.FieldType) is Type element)
+                    {
+                        FillElements(list, element, field.Name, owner, depth);
+                    }
                     continue;
                 }
                 var value = Create(field.FieldType, field.Name, owner, depth);
                 if (value != null)
                 {
                     field.SetValue(target, value);
+                }
+            }
+        }
+
+        /// <summary>Empty entries of a list get blank objects; serializable entries are filled in turn.</summary>
+        private static void FillElements(IList list, Type element, string fieldName, GameObject owner, int depth)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (list[i] is object item && !(item is Object o && !o))
+                {
+                    if (Serialized.IsSerializableClass(element) && depth < 4)
+                    {
+                        FillObject(item, owner, depth + 1);
+                    }
+                }
+                else if (typeof(Object).IsAssignableFrom(element) && Create(element, fieldName, owner, depth) is object blank)
+                {
+                    list[i] = blank;
                 }
             }
         }

@@ -1,0 +1,12 @@
+namespace SyvaNix.SomethingIO.Components
+{
+    /// <summary>
+    /// Life of a falling floor tile, in order; compared with <.
+    /// </summary>
+    public enum FloorTileState
+    {
+        Calm,
+        Triggered,
+        Fallen
+    }
+}

@@ -1,0 +1,9 @@
+namespace SyvaNix.SomethingIO.Managers
+{
+    public enum BotDifficulty
+    {
+        Easy,
+        Medium,
+        Hard
+    }
+}

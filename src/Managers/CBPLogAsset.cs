@@ -1,0 +1,13 @@
+using Common;
+
+namespace SyvaNix.SomethingIO.Managers
+{
+    /// <summary>
+    /// Store switches of the build. While ads_iap is off, skins priced 10000 to 16666 coins are
+    /// shown as LockBuy instead of Unlocked.
+    /// </summary>
+    public class CBPLogAsset : Contract<CBPLogAsset>
+    {
+        [Output] public bool ads_iap;
+    }
+}

@@ -1,0 +1,8 @@
+namespace SyvaNix.SomethingIO.Managers
+{
+    public enum GameModes
+    {
+        Classic,
+        Single
+    }
+}

@@ -1,0 +1,12 @@
+namespace SyvaNix.SomethingIO.Managers
+{
+    public enum VibrationEvents
+    {
+        Tick,
+        EatFood,
+        EatPlayer,
+        Death,
+        BoostTick,
+        Damage
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.UI;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace SomethingIO.Tests
+{
+    /// <summary>
+    /// Boots the game through the example host's boot code on a fresh engine, server and save
+    /// folder, as a first start of the app would; a second boot on the same folder is a restart.
+    /// </summary>
+    public sealed class TestGame : IDisposable
+    {
+        public readonly string SaveFolder;
+
+        public TestGame(string saveFolder = null)
+        {
+            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "SomethingIO.Tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(SaveFolder);
+            Restart(keepServer: false);
+        }
+
+        /// <summary>Starts the app again on the same save folder; the server keeps its players unless told otherwise.</summary>
+        public void Restart(bool keepServer = true)
+        {
+            Engine.Reset();
+            if (!keepServer)
+            {
+                PlayFab.PlayFabServer.Reset();
+            }
+            // The game's statics (registries, counters) start over as in a new process.
+            foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
+            {
+                type.TypeInitializer.Invoke(null, null);
+            }
+            Host.Boot(SaveFolder);
+        }
+
+        public static T Menu<T>() where T : UIBase => Object.FindObjectsOfType<T>().Single();
+
+        public static T Contract<T>() => App.Common.Resolve<T>();
+
+        /// <summary>Runs frames until the condition holds; fails the test if it never does.</summary>
+        public static void RunUntil(Func<bool> condition, float seconds = 30f, string what = "condition")
+        {
+            if (!Engine.RunUntil(condition, seconds))
+            {
+                throw new TimeoutException($"{what} not reached in {seconds} s of game time");
+            }
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            Directory.Delete(SaveFolder, true);
+        }
+    }
+}
