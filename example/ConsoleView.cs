@@ -14,6 +14,9 @@ namespace Example
     {
         public static string CurrentMenu() => App.Common.Resolve<CUIManager>()?.CurrentMenuType.Value.ToString();
 
+        /// <summary>Past the boot: a menu other than the loading screen, or the intro comic, is up.</summary>
+        public static bool Settled() => CurrentMenu() is string m && m != "Loading" || Object.FindObjectOfType<Comics>();
+
         /// <summary>A control is visible when it is active and no canvas group above it is hidden.</summary>
         private static bool Visible(Component c) =>
             c && c.gameObject.activeInHierarchy && c.GetComponentsInParents<CanvasGroup>().All(g => !g.enabled || g.alpha > 0 && g.interactable);
@@ -28,7 +31,8 @@ namespace Example
         public static string Describe()
         {
             var text = new StringBuilder();
-            var shown = Object.FindObjectsOfType<UIBase>().Where(m => m.State == VisbilityStates.Shown).Select(m => m.MenuType.ToString());
+            var menus = Object.FindObjectOfType<UIRoot>()?.AvialiableMenus ?? new System.Collections.Generic.List<UIBase>();
+            var shown = menus.Where(m => m && m.State == VisbilityStates.Shown).Select(m => m.MenuType.ToString());
             if (Object.FindObjectOfType<Comics>())
             {
                 shown = shown.Append("Comics");

@@ -28,7 +28,7 @@ namespace Example
 
             Console.WriteLine("SomethingIO console host. " + Help);
             Host.Boot(saves);
-            Engine.RunUntil(() => ConsoleView.CurrentMenu() is var m && m != null && m != "Loading", 60f);
+            Engine.RunUntil(() => ConsoleView.Settled(), 60f);
             Console.WriteLine(ConsoleView.Describe());
 
             string line;

@@ -44,11 +44,12 @@ namespace SyvaNix.SomethingIO.Managers {
         private void OnEnable()
         {
             Debug.Log("dev--------------------------------10000000001");
-            InitUIRoot();
             _contract = this.Get<CUIManager>();
+            // Registered before the UI root is instantiated: its menus resolve the contract in
+            // Awake and some read it in OnEnable. The root's references are filled right after.
+            App.Common.Register(_contract);
+            InitUIRoot();
       
-            // The contract values are filled before App.Common.Register at the end, so listeners
-            // that reach the contract through the registry find these references already set.
             _contract.Joystick.Value               = _uiRoot.Joystick;
             _contract.OrbitCamControl.Value        = _uiRoot.OrbitCamControl;
             _contract.UICloseButton.Value          = _uiRoot.UICloseButton;
@@ -98,8 +99,6 @@ namespace SyvaNix.SomethingIO.Managers {
             // Reads the CanvasScaler of the UI root, so the root prefab or scene object must carry
             // one or this line throws.
             _contract.ReferenceResolution.Value=_uiRoot.GetComponent<CanvasScaler>().referenceResolution;
-
-            App.Common.Register(_contract);
             Debug.Log("dev--------------------------------10000000012");
         }
         

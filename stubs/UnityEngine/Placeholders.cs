@@ -29,7 +29,7 @@ namespace UnityEngine
         }
 
         internal static bool IsSerializableClass(Type t) =>
-            t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false)
+            t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
             && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null;
 
         internal static Type ListElement(Type t) =>
@@ -187,6 +187,11 @@ namespace UnityEngine
                 {
                     CopyFields(source, pair.Value, map);
                 }
+            }
+            // A prefab's references are all there once it is loaded, whether its objects are active or not.
+            foreach (var component in map.Values.OfType<Component>().ToArray())
+            {
+                Placeholders.Fill(component);
             }
             if (parent != null)
             {

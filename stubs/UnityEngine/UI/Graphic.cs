@@ -47,5 +47,14 @@ namespace UnityEngine.UI
             get => _fillAmount;
             set => _fillAmount = Mathf.Clamp(value, 0f, 1f);
         }
+
+        /// <summary>An image standing for a prefab's shows blank art, as missing art would.</summary>
+        private void Awake()
+        {
+            if (gameObject.IsPlaceholder && sprite == null)
+            {
+                sprite = new Sprite();
+            }
+        }
     }
 }

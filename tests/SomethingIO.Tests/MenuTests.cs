@@ -1,0 +1,77 @@
+using Example;
+using SyvaNix.SomethingIO;
+using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.UI;
+using UnityEngine;
+using Xunit;
+
+namespace SomethingIO.Tests
+{
+    /// <summary>Jobs 1-4: boot, the intro comic, menu navigation and popups, as a person at the console drives them.</summary>
+    public class MenuTests
+    {
+        private static CUIManager UI => TestGame.Contract<CUIManager>();
+
+        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
+
+        private static void WaitForMenu(Menus menu) =>
+            TestGame.RunUntil(() => UI?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 60, menu.ToString());
+
+        [Fact]
+        public void FirstRunShowsTheComicThenTheMainMenuAndTheNextStartGoesStraightToIt()
+        {
+            using var game = new TestGame();
+            TestGame.RunUntil(() => Object.FindObjectOfType<Comics>(), 60, "comics");
+
+            Click("skipButton");
+            TestGame.RunUntil(() => !Object.FindObjectOfType<Comics>(), 60, "comics closed");
+            WaitForMenu(Menus.MainMenu);
+            Assert.True(TestGame.Contract<CUserDataManager>().ComicsViewed.Value);
+
+            game.Restart();
+            WaitForMenu(Menus.MainMenu);
+            Assert.Null(Object.FindObjectOfType<Comics>());
+        }
+
+        [Fact]
+        public void MenusOpenAndCloseBackAlongTheStack()
+        {
+            using var game = new TestGame();
+            TestGame.RunUntil(() => Object.FindObjectOfType<Comics>(), 60, "comics");
+            Click("skipButton");
+            WaitForMenu(Menus.MainMenu);
+
+            Click("settingsButton");
+            WaitForMenu(Menus.Settings);
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+
+            Click("settingsButton");
+            WaitForMenu(Menus.Settings);
+            Input.PressKey(KeyCode.Escape);
+            WaitForMenu(Menus.MainMenu);
+        }
+
+        [Fact]
+        public void AChoicePopupRunsTheAnswerGivenAndCloses()
+        {
+            using var game = new TestGame();
+            TestGame.RunUntil(() => UI != null && Object.FindObjectOfType<UIPopup>(), 10, "UI");
+            var answers = "";
+            var data = new PopupData { yesButtonAction = () => answers += "yes", noButtonAction = () => answers += "no" };
+            var popup = Object.FindObjectOfType<UIPopup>();
+
+            UI.ShowChoicePopup.Execute(data);
+            TestGame.RunUntil(() => popup.State == VisbilityStates.Shown, 5, "popup");
+            Click("yesButton");
+            TestGame.RunUntil(() => popup.State == VisbilityStates.Hidden, 5, "popup closed");
+
+            UI.ShowChoicePopup.Execute(data);
+            TestGame.RunUntil(() => popup.State == VisbilityStates.Shown, 5, "popup");
+            Click("noButton");
+            TestGame.RunUntil(() => popup.State == VisbilityStates.Hidden, 5, "popup closed");
+
+            Assert.Equal("yesno", answers);
+        }
+    }
+}
