@@ -118,7 +118,7 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                for (var t = owner?.transform; t != null; t = t.parent)
+                for (var t = typeof(Transform).IsAssignableFrom(type) ? null : owner?.transform; t != null; t = t.parent)
                 {
                     var existing = t.gameObject.Components.FirstOrDefault(c => c && type.IsInstanceOfType(c));
                     if (existing != null)

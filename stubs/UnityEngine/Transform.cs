@@ -38,9 +38,17 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
-            if (p == this || _parent == p)
+            if (_parent == p)
             {
                 return;
+            }
+            for (var t = p; t != null; t = t._parent)
+            {
+                if (t == this)
+                {
+                    Debug.LogError($"Can't parent '{name}' to its own child '{p.name}'");
+                    return;
+                }
             }
             var pos = position;
             var rot = rotation;

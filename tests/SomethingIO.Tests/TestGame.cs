@@ -40,6 +40,16 @@ namespace SomethingIO.Tests
             Host.Boot(SaveFolder);
         }
 
+        /// <summary>A first start, past the intro comic, on the main menu.</summary>
+        public static TestGame AtMainMenu()
+        {
+            var game = new TestGame();
+            RunUntil(() => Object.FindObjectOfType<Comics>(), 60, "comics");
+            UnityEngine.UI.Clicks.Click(Object.FindObjectOfType<Comics>().SkipPageButton);
+            RunUntil(() => Contract<CUIManager>().CurrentMenuType.Value == SyvaNix.SomethingIO.Menus.MainMenu && Menu<UIMainMenu>().State == VisbilityStates.Shown, 60, "main menu");
+            return game;
+        }
+
         public static T Menu<T>() where T : UIBase => Object.FindObjectsOfType<T>().Single();
 
         public static T Contract<T>() => App.Common.Resolve<T>();
