@@ -155,7 +155,7 @@ namespace SyvaNix.SomethingIO.Managers
         {
             var blurRT = source;
             var blurMaterial = new Material(_blurMaterial);
-            var temp = RenderTexture.GetTemporary(source.height, source.height);
+            var temp = RenderTexture.GetTemporary(source.width, source.height);
             
             for (var i = 0; i < iterations; ++i)
             {

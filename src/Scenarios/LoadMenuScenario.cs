@@ -68,6 +68,7 @@ namespace SyvaNix.SomethingIO.Scenarios
 			if (referrer == LoadMenuReferrer.BootScreen)
             {
 				Debug.Log("zys2------------------------009");
+				Common.Resolve<CNotificationManager>().ScheduleNew24hNotification.Execute();
 				Debug.Log("zys2------------------------013");
 			}
 			else

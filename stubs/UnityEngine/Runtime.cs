@@ -145,6 +145,12 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Pressed = new HashSet<KeyCode>();
         private static int _pressedFrame = -1;
 
+        static Input()
+        {
+            // A key pressed in an earlier run is not down at the same frame of the next.
+            Engine.Resetting += () => _pressedFrame = -1;
+        }
+
         public static Vector3 mousePosition => Vector3.zero;
 
         public static void PressKey(KeyCode key)
