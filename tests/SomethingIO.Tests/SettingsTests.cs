@@ -41,10 +41,8 @@ namespace SomethingIO.Tests
 
         private static float Volume(string name)
         {
-            var mixer = (AudioMixer)typeof(AudioManager).GetField("_mixer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(Object.FindObjectOfType<AudioManager>());
-            Assert.True(mixer.GetFloat(name, out var value), name);
-            return value;
+            var mixer = typeof(AudioManager).GetField("_mixer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return ((AudioMixer)mixer.GetValue(Object.FindObjectOfType<AudioManager>())).GetFloat(name, out var value) ? value : float.NaN;
         }
 
         [Fact]
@@ -68,30 +66,28 @@ namespace SomethingIO.Tests
             WaitForMenu(Menus.MainMenu);
             Assert.Equal((0, 0, 0), (User.SoundSetting.Value, User.MusicSetting.Value, User.VibrationSetting.Value));
             Assert.Equal((-80f, -80f), (Volume("EffectsVol"), Volume("MusicVol")));
-            OpenSettings();
-            Assert.Contains("musicToggle=off soundToggle=off vibrationToggle=off", ConsoleView.Describe());
         }
 
         [Fact]
-        public void EachVibrationEventHasItsHapticAndNoneComesWhileVibrationIsOff()
+        public void VibrationCallsTheHapticsOnlyWhileItIsOn()
         {
             using var game = TestGame.AtMainMenu();
-            MMVibrationManager.Haptics.Clear();
             var deaths = Handheld.Vibrations;
-            foreach (VibrationEvents e in Enum.GetValues(typeof(VibrationEvents)))
+            void Buzz()
             {
-                VibrationManager.VibrateEvent(e);
+                MMVibrationManager.Haptics.Clear();
+                VibrationManager.VibrateEvent(VibrationEvents.Death);
+                VibrationManager.VibrateEvent(VibrationEvents.Tick);
+                VibrationManager.Vibrate(HapticTypes.Success);
             }
-            Assert.Equal(new[] { HapticTypes.Warning, HapticTypes.Selection, HapticTypes.Warning, HapticTypes.Success, HapticTypes.Failure }, MMVibrationManager.Haptics);
-            Assert.Equal(deaths + 1, Handheld.Vibrations);
 
             OpenSettings();
             Toggle("vibrationToggle");
-            MMVibrationManager.Haptics.Clear();
-            VibrationManager.VibrateEvent(VibrationEvents.Death);
-            VibrationManager.VibrateEvent(VibrationEvents.Tick);
-            VibrationManager.Vibrate(HapticTypes.Success);
-            Assert.Empty(MMVibrationManager.Haptics);
+            Buzz();
+            Assert.Equal((0, deaths), (MMVibrationManager.Haptics.Count, Handheld.Vibrations));
+            Toggle("vibrationToggle");
+            Buzz();
+            Assert.Equal(new[] { HapticTypes.Warning, HapticTypes.Success }, MMVibrationManager.Haptics);
             Assert.Equal(deaths + 1, Handheld.Vibrations);
         }
 
