@@ -13,7 +13,7 @@ namespace SyvaNix.SomethingIO.Items
     /// </summary>
     public abstract class BaseStoreItem
     {
-        public ItemPreview ItemPreview { get; private set; }
+        public ItemPreview ItemPreview { get; protected set; }
         protected CMissionController MissionProvider     => App.Common.Resolve<CPlayFabManager>().Missions;
         protected CUserInventory InventoryProvider       => App.Common.Resolve<CPlayFabManager>().UserInventory;
         protected CStoreController StoreProvider => App.Common.Resolve<CPlayFabManager>().Store;

@@ -16,9 +16,8 @@ namespace SyvaNix.SomethingIO.Items
 
         public override void Init(ItemPreview ip)
         {
+            currencyPackDataElement = ItemsData.currencyPacks.Find((CurrencyPackDataElement c) => c.currencyPackId == ip.ItemId);
             base.Init(ip);
-
-            currencyPackDataElement = ItemsData.currencyPacks.Find((CurrencyPackDataElement c) => c.currencyPackId == Id);
 
             // Packs with no catalogue entry default to Common quality.
             Quality = currencyPackDataElement != null ? currencyPackDataElement.quality : ItemQuality.Common;

@@ -75,6 +75,7 @@ namespace SyvaNix.SomethingIO.Items
         public SkinItem(SkinDataElement skinDataElement)
         {
             this.skinDataElement = skinDataElement;
+            ItemPreview = StoreProvider.CatalogItems.Value.Find(ip => ip.ItemId == skinDataElement.skindId);
             // A skin not in the base pack takes its saved store flag, so an earlier purchase loads
             // as opened.
             if (!skinDataElement.skinFromBasePack)

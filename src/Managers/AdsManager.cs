@@ -129,6 +129,7 @@ namespace SyvaNix.SomethingIO.Managers
         {
             if (banner_switchs[(int)index])
             {
+                objMethName = "";
                 sendAds((int)ADS_TYPE.ADS_OPEN_BANNER, (int)index);
             }
             else
@@ -344,7 +345,7 @@ namespace SyvaNix.SomethingIO.Managers
                     }
                     break;
                 case (int)ADS_TYPE.ADS_PLAQUE:
-                    if (index < (int)PLAQUE_TYPE_INDEX.PLAQUE_INDEX2)
+                    if (index < (int)PLAQUE_TYPE_INDEX.PLAQUE_COUNT)
                     {
                         plaque_switchs[index] = isopen;
                     }
@@ -354,7 +355,7 @@ namespace SyvaNix.SomethingIO.Managers
                     }
                     break;
                 case (int)ADS_TYPE.ADS_VIDEO:
-                    if (index < (int)VIDEO_TYPE_INDEX.VIDEO_INDEX2)
+                    if (index < (int)VIDEO_TYPE_INDEX.VIDEO_COUNT)
                     {
                         video_switchs[index] = isopen;
                         this.Get<CAdsManager>().IsRewardedAvailable.Value = getIsVideoOpen(VIDEO_TYPE_INDEX.VIDEO_INDEX0);
@@ -368,7 +369,7 @@ namespace SyvaNix.SomethingIO.Managers
                     break;
                 case (int)ADS_TYPE.ADS_OPEN_NATIVE:
                 case (int)ADS_TYPE.ADS_CLOSE_NATIVE:
-                    if (index < (int)NATIVE_TYPE_INDEX.NATIVE_INDEX1)
+                    if (index < (int)NATIVE_TYPE_INDEX.NATIVE_COUNT)
                     {
                         native_switchs[index] = isopen;
                     }

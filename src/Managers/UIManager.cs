@@ -297,11 +297,11 @@ namespace SyvaNix.SomethingIO.Managers {
 
             var uiStore = (UIStoreMenu) menu;
 
-            // The skins tab is turned on before the item is selected, so the selection happens in
-            // the active tab.
+            // The skins tab is turned on and shown before the item is selected, so the selection
+            // happens in the active tab.
             uiStore.SkinsToggle.isOn = true;
-            uiStore.UiSkinsTab.SelectItem(showItemId);
             await menu.Show();
+            uiStore.UiSkinsTab.SelectItem(showItemId);
 
             _contract.CurrentMenuType.Value = Menus.Store;
         }

@@ -140,7 +140,14 @@ namespace SyvaNix.SomethingIO.Scenarios
 
 		private List<Items.SkinItem> BuildSkinItems()
 		{
-			return null;
+			var skins = new List<Items.SkinItem>();
+			foreach (var preview in Common.Resolve<CPlayFabManager>().Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem"))
+			{
+				var skin = new Items.SkinItem();
+				skin.Init(preview);
+				skins.Add(skin);
+			}
+			return skins;
 		}
 
 		private bool IsAppVersionPlayable(CPlayFabManager playfab)

@@ -197,7 +197,7 @@ namespace SyvaNix.SomethingIO.UI
             if (skins == null) return;
             //logic to show badge indicating that we can afford a new skin!
             if (skins.Where(s => s.State == ItemStoreState.Unlocked &&
-                                 s.itemPrice <= _userData.SoftCurrency.Value &&
+                                 s.Price <= _userData.SoftCurrency.Value &&
                                  !s.IsOnlyForRealMoney).ToList().Count > 0)
             {
                 ShowBadges(BadgeTargetType.Skin);

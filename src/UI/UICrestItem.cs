@@ -50,6 +50,7 @@ namespace SyvaNix.SomethingIO.UI
         {
             _defaultSizeFrame = _frameImage.rectTransform.offsetMin;
             _sizeFrameWithPrice = new Vector2(_defaultSizeFrame.x, _bottomSizeFrameWithPrice);
+            GetComponentInChildren<Button>().onClick.AddListener(OnCrestInfoButtonClick);
         }
 
         private void OnDisable()

@@ -12,6 +12,15 @@ namespace UnityEngine.UI
 
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
+        /// <summary>Joins its group on waking, as Unity's toggle does; a cloned toggle so joins the cloned group.</summary>
+        private void Awake()
+        {
+            if (_group && !_group.Toggles.Contains(this))
+            {
+                _group.Toggles.Add(this);
+            }
+        }
+
         public ToggleGroup group
         {
             get => _group;

@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using SyvaNix.SomethingIO;
+using SyvaNix.SomethingIO.Cloud;
+using SyvaNix.SomethingIO.Components;
+using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.Systems;
+using SyvaNix.SomethingIO.UI;
+using UniRx;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace SomethingIO.Tests
+{
+    /// <summary>Jobs 12-18: skins, currency packs, crests, maps, game modes, badges and ads, as a person drives them.</summary>
+    public class StoreTests
+    {
+        private static CUIManager UI => TestGame.Contract<CUIManager>();
+        private static CUserDataManager User => TestGame.Contract<CUserDataManager>();
+        private static CPlayFabManager PlayFab => TestGame.Contract<CPlayFabManager>();
+
+        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
+
+        /// <summary>Presses a listed item's own button.</summary>
+        private static void Click(Component item) => Assert.True(Clicks.Click(item.GetComponentsInChildren<Button>().First(b => b.interactable)), item.name);
+
+        private static void WaitForMenu(Menus menu) =>
+            TestGame.RunUntil(() => UI.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 30, menu.ToString());
+
+        /// <summary>What the main menu's navigation buttons do, for the menus whose buttons it keeps hidden.</summary>
+        private static void Open(Menus menu)
+        {
+            UI.HideCurrentMenu.Execute();
+            UI.ShowMenu.Execute(menu);
+            WaitForMenu(menu);
+        }
+
+        private static T[] Shown<T>() where T : Component => Object.FindObjectsOfType<T>();
+
+        private static UISkinItem Skin(string id) => Shown<UISkinItem>().Single(s => s.SkinItem.Id == id);
+
+        private static UICurrencyPackItem Pack(string id) => Shown<UICurrencyPackItem>().Single(p => p.CurrencyPackId == id);
+
+        private static UICrestItem Crest(string id) => Shown<UICrestItem>().Single(c => c.CrestItem.Id == id);
+
+        /// <summary>The server pays a won match's ad-tripled reward (300 coins) and the game reloads its payload.</summary>
+        private static void EarnOnServer()
+        {
+            var expected = PlayFab.UserInventory.SoftCurrency.Value + 300;
+            PlayFab.Account.ExecuteGetMatchReward.Execute(new PF_MatchResult { Place = 1, Rewarded = true, GameMode = "Classic" });
+            PlayFab.UpdatePayload.Execute();
+            TestGame.RunUntil(() => User.SoftCurrency.Value == expected, 5, "coins from the server");
+        }
+
+        private static void OpenSkins()
+        {
+            Click("skinAreaButton");
+            WaitForMenu(Menus.Store);
+            TestGame.RunUntil(() => Shown<UISkinItem>().Length == 17, 10, "skins listed");
+        }
+
+        /// <summary>Picks a skin in the list and presses the detail view's action (buy or select).</summary>
+        private static void Act(string skin)
+        {
+            Click(Skin(skin));
+            Click("actionButton");
+            Engine.Run(1);
+        }
+
+        [Fact]
+        public void SkinsAreListedByCategoryAndABoughtSkinSelectedAgainDressesTheMenuBurger()
+        {
+            using var game = TestGame.AtMainMenu();
+            EarnOnServer();
+            OpenSkins();
+            Assert.All(Shown<UISkinItem>(), s => Assert.Equal(s.SkinItem.Category, s.GetComponentInParent<UISkinCategory>().Category));
+
+            Act("B02");
+            Assert.Equal("B02", User.SkinID.Value);
+            Assert.Equal(100, User.SoftCurrency.Value);
+            Assert.Contains(PlayFab.UserInventory.Items, i => i.ItemId == "B02");
+
+            Act("B01");
+            Assert.Equal("B01", User.SkinID.Value);
+            Act("B02");
+            Assert.Equal("B02", SaveSystem.LoadUserData().skinId);
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+            Assert.StartsWith("SkinCheese", Shown<UIBurger>().Single().GetComponentInChildren<SkinComponent>().name);
+        }
+
+        [Fact]
+        public void AShortBalanceAndAnUnpaidPurchaseChangeNothingAndLeaveTheStoreFree()
+        {
+            using var game = TestGame.AtMainMenu();
+            OpenSkins();
+
+            Act("B02");
+            Act("B07");
+            Assert.Equal(new[] { "B07" }, StandInStore.Purchases);
+            Assert.Equal("B01", User.SkinID.Value);
+            Assert.Equal(100, User.SoftCurrency.Value);
+            Assert.DoesNotContain(PlayFab.UserInventory.Items, i => i.ItemId == "B02" || i.ItemId == "B07");
+            Assert.Equal(VisbilityStates.Hidden, TestGame.Menu<UIPopup>().State);
+
+            EarnOnServer();
+            Assert.Equal("B01", User.SkinID.Value);
+            Act("B02");
+            Assert.Equal("B02", User.SkinID.Value);
+        }
+
+        [Fact]
+        public void BackFromAMatchTheStoreSuggestsASkinThePlayerCanAfford()
+        {
+            using var game = TestGame.AtMainMenu();
+            EarnOnServer();
+            // What the get-reward screen does at the end of a match.
+            TestGame.Contract<CMain>().MenuScenarios.Load.Execute(LoadMenuReferrer.MatchFinish);
+            WaitForMenu(Menus.Store);
+            TestGame.RunUntil(() => Shown<UISkinItem>().Length == 17, 10, "skins listed");
+            Engine.Run(1);
+            Assert.Contains(Shown<Text>().Single(t => t.name == "skinNameText").text, new[] { "Cheeseburger", "Double Burger", "Chicken Burger", "Fish Burger" });
+        }
+
+        [Fact]
+        public void CatalogPacksAreListedAndAPackClaimedByAnAdPaysOnceADay()
+        {
+            using var game = TestGame.AtMainMenu();
+            Click("addCurrencyButton");
+            WaitForMenu(Menus.Store);
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "packs listed");
+            Assert.Equal("1100", Pack("burger_pack_2").GetComponentsInChildren<Text>().Select(t => t.text).Single(t => t == "1100"));
+
+            Click(Pack("burger_pack_1"));
+            TestGame.RunUntil(() => User.SoftCurrency.Value == 500, 5, "pack paid");
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+            Click("addCurrencyButton");
+            WaitForMenu(Menus.Store);
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "packs listed");
+            Assert.False(Pack("burger_pack_1").GetComponentInChildren<Button>().interactable);
+            Assert.Equal(500, User.SoftCurrency.Value);
+        }
+
+        [Fact]
+        public void CrestsAreBoughtAndSelectedInTheGridThroughTheServer()
+        {
+            using var game = TestGame.AtMainMenu();
+            EarnOnServer();
+            Click("playerAreaButton");
+            WaitForMenu(Menus.PlayerEditor);
+            TestGame.RunUntil(() => Shown<UICrestItem>().Length == 11, 10, "crests listed");
+            Assert.DoesNotContain(Shown<UICrestItem>(), c => c.CrestItem.Id == "C09");
+
+            foreach (var crest in new[] { "C02", "C01", "C02" })
+            {
+                Click(Crest(crest));
+                WaitForMenu(Menus.CrestInfo);
+                Click("actionButton");
+                WaitForMenu(Menus.PlayerEditor);
+                TestGame.RunUntil(() => PlayFab.Account.CrestID.Value == crest, 5, "crest on the server");
+                Assert.Equal(crest, User.CrestID.Value);
+            }
+            Assert.Equal(250, User.SoftCurrency.Value);
+        }
+
+        [Fact]
+        public void AMapChosenFromDataAndCatalogIsTheSceneTheNextMatchLoads()
+        {
+            using var game = TestGame.AtMainMenu();
+            Open(Menus.Map);
+            var maps = Shown<UIMapItem>();
+            Assert.Equal(5, maps.Length);
+
+            Click(maps.Last(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
+            WaitForMenu(Menus.MainMenu);
+            Assert.Equal(Scenes.Party, User.SelectedMap.Value);
+            var loaded = new List<Scenes>();
+            TestGame.Contract<CMain>().Scenes.OnBeginLoading.Subscribe(loaded.Add);
+            Click("playButton");
+            TestGame.RunUntil(() => loaded.Count > 0, 10, "match loading");
+            Assert.Equal(Scenes.Party, loaded.Single());
+        }
+
+        [Fact]
+        public void TheChosenGameModeSwapsInItsConfig()
+        {
+            using var game = TestGame.AtMainMenu();
+            Assert.True(TestGame.Contract<CConfig>().Core.Bots.Enabled);
+            Open(Menus.GameMode);
+
+            Click(Shown<UIGameModeItem>().Single(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
+            WaitForMenu(Menus.MainMenu);
+            Assert.Equal(GameModes.Single, User.SelectedMode.Value);
+            Assert.False(TestGame.Contract<CConfig>().Core.Bots.Enabled);
+        }
+
+        [Fact]
+        public void ABadgeShowsForANewSkinUntilItIsViewed()
+        {
+            using var game = TestGame.AtMainMenu();
+            EarnOnServer();
+            OpenSkins();
+            Act("B02");
+            Act("B01");
+            // A fresh install on the same account finds the bought skin new.
+            SaveSystem.SaveItemInstances(new List<SyvaNix.SomethingIO.Items.ItemInstanceData>());
+            game.Restart();
+            WaitForMenu(Menus.MainMenu);
+            TestGame.RunUntil(() => Object.FindObjectOfType<BadgeController>().IsInitialized.Value, 5, "badges");
+            Engine.Run(1);
+            OpenSkins();
+            TestGame.RunUntil(() => ConsoleView.Describe().Contains("new Skin"), 10, "skin badge");
+
+            Act("B02");
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+            Engine.Run(3);
+            Assert.DoesNotContain("new Skin", ConsoleView.Describe());
+        }
+
+        [Fact]
+        public void AdCallsReachTheStandInAndARewardedResultComesBackOnce()
+        {
+            using var game = TestGame.AtMainMenu();
+            var sent = new List<string>();
+            Application.LogCallback log = (message, _, _) => sent.AddRange(message.StartsWith("adstype:") ? new[] { message.Split(';')[0] } : new string[0]);
+            Application.logMessageReceived += log;
+            var ads = TestGame.Contract<CAdsManager>();
+            var finished = 0;
+            ads.OnRewardedVideoFinished.Subscribe(_ => finished++);
+            AdsManager.Instance.setCPSwitchValue("3");
+
+            ads.TryShowRewarded.Execute();
+            Engine.Run(1);
+            // As the main menu and the match screen do when they wake.
+            AdsManager.Instance.playBannerAds(AdsManager.BANNER_TYPE_INDEX.BANNER_INDEX0);
+            OpenSkins();
+            Click(Skin("B03"));
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+            Engine.Run(121);
+            Application.logMessageReceived -= log;
+
+            Assert.Equal(1, finished);
+            Assert.True(ads.RewardedVideoFinished.Value);
+            Assert.Superset(new HashSet<string> { "adstype:0", "adstype:2", "adstype:3", "adstype:5", "adstype:6" }, sent.ToHashSet());
+        }
+
+        [Fact]
+        public void TheFreeCoinsPackShowsOnlyWhileARewardedAdIsAvailableAndEveryAdSwitchCanBeSet()
+        {
+            using var game = TestGame.AtMainMenu();
+            var ads = AdsManager.Instance;
+            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, false);
+            Click("addCurrencyButton");
+            WaitForMenu(Menus.Store);
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 4, 10, "packs listed");
+            Assert.DoesNotContain(Shown<UICurrencyPackItem>(), p => p.CurrencyPackId == "burger_pack_free");
+
+            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, true);
+            Assert.True(ConsoleView.Toggle("skinsTabToggle"));
+            Assert.True(ConsoleView.Toggle("currencyTabToggle"));
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Any(p => p.CurrencyPackId == "burger_pack_free"), 10, "free pack");
+
+            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_PLAQUE, 2, false);
+            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 4, false);
+            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_OPEN_NATIVE, 2, false);
+            Assert.False(ads.getIsPlaqueOpen(AdsManager.PLAQUE_TYPE_INDEX.PLAQUE_INDEX2));
+            Assert.False(ads.getIsVideoOpen(AdsManager.VIDEO_TYPE_INDEX.VIDEO_INDEX4));
+            Assert.False(ads.getIsNativeOpen(AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2));
+        }
+    }
+}
