@@ -29,7 +29,13 @@ namespace Example
             Set(currencyTab, "_currencyPackItemPrefab", Item<UICurrencyPackItem>(prefabs, "currencyPack", "_buyButton", "buyButton"));
             Set(currencyTab, "_freeCoinsPackItemPrefab", Item<UICurrencyPackItem>(prefabs, "freeCoinsPack", "_buyButton", "freeCoinsButton"));
             Set(currencyTab, "_starterPackItemPrefab", Item<UICurrencyPackItem>(prefabs, "starterPack", "_buyButton", "starterPackButton"));
-            Set(skinsTab, "_uiSkinItemPrefab", Item<UISkinItem>(prefabs, "skin", "_selfButton", "skinButton"));
+            // A skin tile's price and mission progress each sit in the block its state shows.
+            var skin = Item<UISkinItem>(prefabs, "skin", "_selfButton", "skinButton");
+            Part<Text>(skin, "priceText", Holder(skin, "priceInfoGo"));
+            var status = Holder(skin, "statusInfoGo");
+            Part<Text>(skin, "missionProgressText", status);
+            Part<Image>(skin, "missionProgressFillImage", status);
+            Set(skinsTab, "_uiSkinItemPrefab", skin);
 
             // The crests go into a grid on the scroll content; the snap pages through that grid
             // and marks the page with one of three dots.
@@ -40,10 +46,20 @@ namespace Example
             var snap = Part<UIGridHorizontalScrollSnap>(editor, "gridSnap", editor.gameObject);
             Set(snap, "_gridLG", grid);
             Set(snap, "_scrollRect", scroll);
-            var dots = Child<Transform>(editor.gameObject, "togglesHolderGo").gameObject;
-            Set(editor, "_togglesHolderGo", dots);
-            Set(snap, "_dotToggles", Enumerable.Range(1, 3).Select(i => Child<Toggle>(dots, "pageDot" + i)).ToArray());
-            Set(editor, "_uiCrestPrefab", Item<UICrestItem>(prefabs, "crest", null, "crestButton"));
+            var dots = Holder(editor, "togglesHolderGo");
+            var dotGroup = dots.AddComponent<ToggleGroup>();
+            Set(snap, "_dotToggles", Enumerable.Range(1, 3).Select(i =>
+            {
+                var dot = Child<Toggle>(dots, "pageDot" + i);
+                dot.group = dotGroup;
+                return dot;
+            }).ToArray());
+            // A crest tile is its button; its price sits in the block shown for a crest on sale.
+            var crest = Item<UICrestItem>(prefabs, "crest", null, "crestButton");
+            var price = Holder(crest, "priceElemsHolder");
+            Part<Text>(crest, "priceText", price);
+            Part<Image>(crest, "priceBackImage", price);
+            Set(editor, "_uiCrestPrefab", crest);
 
             // One badge per kind of item, shown while a new one waits to be viewed.
             var root = menus[0].transform.parent.gameObject;
@@ -66,6 +82,15 @@ namespace Example
             part.gameObject.SetActive(active);
             Set(window, "_" + field, part);
             return part;
+        }
+
+        /// <summary>A block of a window or item held in its GameObject field.</summary>
+        private static GameObject Holder(Component owner, string field)
+        {
+            var go = new GameObject(field);
+            go.transform.SetParent(owner.transform, false);
+            Set(owner, "_" + field, go);
+            return go;
         }
 
         private static T Child<T>(GameObject parent, string name) where T : Component
