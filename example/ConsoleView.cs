@@ -25,8 +25,10 @@ namespace Example
 
         private static string Name(Component c) => c.gameObject.name.TrimStart('_');
 
+        /// <summary>The control of that name; "name#3" is the third of several listed items' controls.</summary>
         private static T Find<T>(string name) where T : Component =>
-            VisibleOf<T>().FirstOrDefault(c => string.Equals(Name(c), name.TrimStart('_'), StringComparison.OrdinalIgnoreCase));
+            VisibleOf<T>().Where(c => string.Equals(Name(c), name.Split('#')[0].TrimStart('_'), StringComparison.OrdinalIgnoreCase))
+                .ElementAtOrDefault(name.Contains('#') && int.TryParse(name.Split('#')[1], out var n) ? n - 1 : 0);
 
         public static string Describe()
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.UI;
+using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +37,11 @@ namespace Example
             Part<Text>(skin, "missionProgressText", status);
             Part<Image>(skin, "missionProgressFillImage", status);
             Set(skinsTab, "_uiSkinItemPrefab", skin);
+            // The detail view's action button carries its label and the price it sells for.
+            var action = Part<Button>(skinsTab, "actionButton", skinsTab.gameObject).gameObject;
+            Label(skinsTab, action, "actionButtonText", "actionButtonLocalize");
+            Part<Text>(skinsTab, "priceText", action);
+            Part<Image>(skinsTab, "coinImage", action);
 
             // The crests go into a grid on the scroll content; the snap pages through that grid
             // and marks the page with one of three dots.
@@ -60,6 +66,21 @@ namespace Example
             Part<Text>(crest, "priceText", price);
             Part<Image>(crest, "priceBackImage", price);
             Set(editor, "_uiCrestPrefab", crest);
+            var info = menus.OfType<UICrestInfo>().Single();
+            var infoAction = Part<Button>(info, "actionButton", info.gameObject).gameObject;
+            Label(info, infoAction, "actionButtonText", "actionButtonTextLocalize");
+            Part<Text>(info, "crestPriceText", infoAction);
+            Part<Image>(info, "coinIcon", infoAction);
+            Label(info, info.gameObject, "statusText", "statusTextLocalize");
+
+            // Map and game mode cards: the action button with its label (and a map's price).
+            var map = Item<UIMapItem>(prefabs, "map", "_actionButton", "mapButton");
+            Label(map, map.transform.GetChild(0).gameObject, "buttonText", "buttonTextLocalize");
+            Part<Text>(map, "priceText", map.transform.GetChild(0).gameObject);
+            Set(menus.OfType<UIMapMenu>().Single(), "_mapItemPrefab", map);
+            var mode = Item<UIGameModeItem>(prefabs, "gameMode", "_actionButton", "modeButton");
+            Set(mode, "_buttonTextLocalize", Child<Text>(mode.transform.GetChild(0).gameObject, "buttonText").gameObject.AddComponent<Localize>());
+            Set(menus.OfType<UIGameModeMenu>().Single(), "_gameModeItemPrefab", mode);
 
             // One badge per kind of item, shown while a new one waits to be viewed.
             var root = menus[0].transform.parent.gameObject;
@@ -82,6 +103,12 @@ namespace Example
             part.gameObject.SetActive(active);
             Set(window, "_" + field, part);
             return part;
+        }
+
+        /// <summary>A text and the Localize that writes its term into it, on one object.</summary>
+        private static void Label(Component owner, GameObject parent, string textField, string localizeField)
+        {
+            Set(owner, "_" + localizeField, Part<Text>(owner, textField, parent).gameObject.AddComponent<Localize>());
         }
 
         /// <summary>A block of a window or item held in its GameObject field.</summary>

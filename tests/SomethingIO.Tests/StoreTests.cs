@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Example;
@@ -128,20 +127,23 @@ namespace SomethingIO.Tests
         }
 
         [Fact]
-        public void CatalogPacksAreListedAndAPackClaimedByAnAdPaysOnceADay()
+        public void CatalogPacksAreListedTheFreeOneWhileARewardedAdIsAvailableAndAPackClaimedByAnAdPaysOnceADay()
         {
             using var game = TestGame.AtMainMenu();
+            AdsManager.Instance.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, false);
             Click("addCurrencyButton");
             WaitForMenu(Menus.Store);
-            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "packs listed");
-            Assert.Equal("1100", Pack("burger_pack_2").GetComponentsInChildren<Text>().Select(t => t.text).Single(t => t == "1100"));
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 4, 10, "packs but the free one");
+            AdsManager.Instance.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, true);
+            Assert.True(ConsoleView.Toggle("skinsTabToggle") && ConsoleView.Toggle("currencyTabToggle"));
+            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "all packs");
+            Assert.Contains(Pack("burger_pack_2").GetComponentsInChildren<Text>(), t => t.text == "1100");
 
             Click(Pack("burger_pack_1"));
             TestGame.RunUntil(() => User.SoftCurrency.Value == 500, 5, "pack paid");
             Click("uiCloseButton");
             WaitForMenu(Menus.MainMenu);
             Click("addCurrencyButton");
-            WaitForMenu(Menus.Store);
             TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "packs listed");
             Assert.False(Pack("burger_pack_1").GetComponentInChildren<Button>().interactable);
             Assert.Equal(500, User.SoftCurrency.Value);
@@ -228,18 +230,19 @@ namespace SomethingIO.Tests
         public void AdCallsReachTheStandInAndARewardedResultComesBackOnce()
         {
             using var game = TestGame.AtMainMenu();
-            var sent = new List<string>();
-            Application.LogCallback log = (message, _, _) => sent.AddRange(message.StartsWith("adstype:") ? new[] { message.Split(';')[0] } : new string[0]);
+            var sent = new HashSet<string>();
+            Application.LogCallback log = (message, _, _) => sent.Add(message.Split(';')[0]);
             Application.logMessageReceived += log;
-            var ads = TestGame.Contract<CAdsManager>();
+            var contract = TestGame.Contract<CAdsManager>();
+            var ads = AdsManager.Instance;
             var finished = 0;
-            ads.OnRewardedVideoFinished.Subscribe(_ => finished++);
-            AdsManager.Instance.setCPSwitchValue("3");
+            contract.OnRewardedVideoFinished.Subscribe(_ => finished++);
+            ads.setCPSwitchValue("3");
 
-            ads.TryShowRewarded.Execute();
+            contract.TryShowRewarded.Execute();
             Engine.Run(1);
             // As the main menu and the match screen do when they wake.
-            AdsManager.Instance.playBannerAds(AdsManager.BANNER_TYPE_INDEX.BANNER_INDEX0);
+            ads.playBannerAds(AdsManager.BANNER_TYPE_INDEX.BANNER_INDEX0);
             OpenSkins();
             Click(Skin("B03"));
             Click("uiCloseButton");
@@ -248,32 +251,15 @@ namespace SomethingIO.Tests
             Application.logMessageReceived -= log;
 
             Assert.Equal(1, finished);
-            Assert.True(ads.RewardedVideoFinished.Value);
-            Assert.Superset(new HashSet<string> { "adstype:0", "adstype:2", "adstype:3", "adstype:5", "adstype:6" }, sent.ToHashSet());
-        }
+            Assert.True(contract.RewardedVideoFinished.Value);
+            Assert.Subset(sent, new HashSet<string> { "adstype:0", "adstype:2", "adstype:3", "adstype:5", "adstype:6" });
 
-        [Fact]
-        public void TheFreeCoinsPackShowsOnlyWhileARewardedAdIsAvailableAndEveryAdSwitchCanBeSet()
-        {
-            using var game = TestGame.AtMainMenu();
-            var ads = AdsManager.Instance;
-            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, false);
-            Click("addCurrencyButton");
-            WaitForMenu(Menus.Store);
-            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 4, 10, "packs listed");
-            Assert.DoesNotContain(Shown<UICurrencyPackItem>(), p => p.CurrencyPackId == "burger_pack_free");
-
-            ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 0, true);
-            Assert.True(ConsoleView.Toggle("skinsTabToggle"));
-            Assert.True(ConsoleView.Toggle("currencyTabToggle"));
-            TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Any(p => p.CurrencyPackId == "burger_pack_free"), 10, "free pack");
-
+            // The switches the ad service sends reach every index of each kind.
             ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_PLAQUE, 2, false);
             ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_VIDEO, 4, false);
             ads.setAdsSwitch((int)AdsManager.ADS_TYPE.ADS_OPEN_NATIVE, 2, false);
-            Assert.False(ads.getIsPlaqueOpen(AdsManager.PLAQUE_TYPE_INDEX.PLAQUE_INDEX2));
-            Assert.False(ads.getIsVideoOpen(AdsManager.VIDEO_TYPE_INDEX.VIDEO_INDEX4));
-            Assert.False(ads.getIsNativeOpen(AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2));
+            Assert.False(ads.getIsPlaqueOpen(AdsManager.PLAQUE_TYPE_INDEX.PLAQUE_INDEX2) || ads.getIsVideoOpen(AdsManager.VIDEO_TYPE_INDEX.VIDEO_INDEX4)
+                         || ads.getIsNativeOpen(AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2));
         }
     }
 }
