@@ -91,6 +91,15 @@ namespace SyvaNix.SomethingIO.Managers
                 })
                 .AddTo(_lifetimeDisposables);
 
+            // Coins the device holds beyond the server's balance are added on the server.
+            _contract.UserInventory.SyncSoftCurrency
+                .Subscribe(diff => PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest
+                {
+                    VirtualCurrency = "CO",
+                    Amount = diff
+                }, result => UpdatePayload(), error => Debug.LogError(error.GenerateErrorReport())))
+                .AddTo(_lifetimeDisposables);
+
             // The contract is registered only after its command handlers are subscribed, so
             // commands sent right after resolving are not lost.
             App.Common.Register(_contract);

@@ -45,6 +45,19 @@ namespace PlayFab.ClientModels
         public string DisplayName;
     }
 
+    public class AddUserVirtualCurrencyRequest
+    {
+        public string VirtualCurrency;
+        public int Amount;
+    }
+
+    public class ModifyUserVirtualCurrencyResult
+    {
+        public string VirtualCurrency;
+        public int BalanceChange;
+        public int Balance;
+    }
+
     // Player data
 
     /// <summary>

@@ -53,6 +53,23 @@ namespace PlayFab
             }, resultCallback, errorCallback);
         }
 
+        public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request,
+            Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback)
+        {
+            Call(() =>
+            {
+                PlayFabServer.Player player = Session();
+                PlayFabServer.AddCurrency(player, request.VirtualCurrency, request.Amount);
+
+                return new ModifyUserVirtualCurrencyResult
+                {
+                    VirtualCurrency = request.VirtualCurrency,
+                    BalanceChange = request.Amount,
+                    Balance = player.Currencies[request.VirtualCurrency]
+                };
+            }, resultCallback, errorCallback);
+        }
+
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request,
             Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {

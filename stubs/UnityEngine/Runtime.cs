@@ -145,6 +145,9 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Pressed = new HashSet<KeyCode>();
         private static int _pressedFrame = -1;
 
+        // A key pressed in one run is not down again when a later run's frame count reaches that frame.
+        static Input() => Engine.Resetting += () => _pressedFrame = -1;
+
         public static Vector3 mousePosition => Vector3.zero;
 
         public static void PressKey(KeyCode key)

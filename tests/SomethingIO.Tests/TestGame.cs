@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Example;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.UI;
@@ -36,6 +38,14 @@ namespace SomethingIO.Tests
             foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
             {
                 type.TypeInitializer.Invoke(null, null);
+            }
+            // The runtime may give a static readonly field the same object again, so the registries are emptied too.
+            foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)))
+            {
+                foreach (var field in registry.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+                {
+                    ((IDictionary)field.GetValue(registry)).Clear();
+                }
             }
             Host.Boot(SaveFolder);
         }

@@ -12,6 +12,9 @@ namespace UnityEngine.UI
 
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
+        // A toggle cloned from a prefab joins its group, as the original had.
+        private void Awake() => group = _group;
+
         public ToggleGroup group
         {
             get => _group;

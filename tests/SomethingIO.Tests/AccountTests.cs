@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using PlayFab;
+using PlayFab.ClientModels;
+using SyvaNix.SomethingIO;
+using SyvaNix.SomethingIO.Cloud;
+using SyvaNix.SomethingIO.Items;
+using SyvaNix.SomethingIO.Managers;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace SomethingIO.Tests
+{
+    /// <summary>Jobs 5-11: sign-in and profile, name edit, leaderboards, daily reward, missions, statistics, saved data.</summary>
+    public class AccountTests
+    {
+        private static CPlayFabManager PlayFab => TestGame.Contract<CPlayFabManager>();
+
+        private static CUserDataManager UserData => TestGame.Contract<CUserDataManager>();
+
+        private static CUIManager UI => TestGame.Contract<CUIManager>();
+
+        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
+
+        private static void WaitForMenu(Menus menu) =>
+            TestGame.RunUntil(() => UI?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 60, menu.ToString());
+
+        private static int Stat(string name) => PlayFab.Payload.Value.PlayerProfile.Statistics.SingleOrDefault(s => s.Name == name)?.Value ?? -1;
+
+        private static void Rename(string typed)
+        {
+            Click("playerAreaButton");
+            WaitForMenu(Menus.PlayerEditor);
+            Assert.True(ConsoleView.Type("playerNameInputField", typed));
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+        }
+
+        /// <summary>Main menu shown again with its buttons on, as after the first match: it checks in.</summary>
+        private static void ReturnToMainMenuAfterAMatch()
+        {
+            UserData.ShowButtonsInMainMenu.Value = true;
+            Click("settingsButton");
+            WaitForMenu(Menus.Settings);
+            Click("uiCloseButton");
+        }
+
+        [Fact]
+        public void FirstStartSignsInWithANewProfileAndTheNextStartLoadsIt()
+        {
+            using var game = TestGame.AtMainMenu();
+            TestGame.RunUntil(() => PlayFab.Payload.Value.PlayerProfile.Statistics.Count == 18, 10, "statistics set up");
+            Assert.True(PlayFab.IsLogged);
+            Assert.Equal("title.5F3A.C01", PlayFab.Payload.Value.PlayerProfile.Tags.Single().TagValue);
+            Assert.Equal(("Player", "C01"), (UserData.PlayerName.Value, UserData.CrestID.Value));
+            Assert.True(PlayFab.Account.CheckInResult.Value.Eligible);
+            var id = PlayFab.PlayFabID.Value;
+            PlayFab.Account.UpdateCrestID.Execute("C05");
+            TestGame.RunUntil(() => PlayFab.Account.CrestID.Value == "C05", 5, "crest sent");
+
+            game.Restart();
+            WaitForMenu(Menus.MainMenu);
+            TestGame.RunUntil(() => PlayFab.IsLogged, 5, "signed in");
+            Assert.Equal(id, PlayFab.PlayFabID.Value);
+            Assert.Equal(("Player", "C05"), (UserData.PlayerName.Value, UserData.CrestID.Value));
+            Assert.Null(PlayFab.Account.CheckInResult.Value);
+        }
+
+        [Fact]
+        public void ANameTypedInThePlayerEditorIsCorrectedSentAndShownBack()
+        {
+            using var game = TestGame.AtMainMenu();
+            Rename("Al");
+
+            TestGame.RunUntil(() => PlayFab.Account.DisplayName.Value == "Al_", 5, "name from the server");
+            Assert.Equal("Al_", UserData.PlayerName.Value);
+            Assert.Contains("| Al_ |", ConsoleView.Describe());
+        }
+
+        [Fact]
+        public void AnEmptyNameRevertsAndANameOutsideThreeToTwelveCharactersIsNotSent()
+        {
+            using var game = TestGame.AtMainMenu();
+            Rename("");
+            PlayFab.Account.UpdatePlayerName.Execute("ab");
+            PlayFab.Account.UpdatePlayerName.Execute("ThirteenChars");
+            PlayFab.UpdatePayload.Execute();
+            Engine.Run(1);
+
+            Assert.Null(PlayFab.Payload.Value.PlayerProfile.DisplayName);
+            Assert.Equal("Player", UserData.PlayerName.Value);
+        }
+
+        [Fact]
+        public void LeaderboardTabsFillFromTheServerWithTheRowsAroundAPlayerBelowTheTop()
+        {
+            using var game = TestGame.AtMainMenu();
+            PlayFab.Statistics.UpdateStatistics.Execute(50);
+            TestGame.RunUntil(() => Stat("Daily_Points") == 50, 5, "points sent");
+            for (var i = 1; i <= 11; i++)
+            {
+                PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "rival" + i, CreateAccount = true }, null, null);
+                PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = "Rival" + i }, null, null);
+                PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
+                {
+                    Statistics = new List<StatisticUpdate> { new StatisticUpdate { StatisticName = "Daily_Points", Value = 100 * i } }
+                }, null, null);
+            }
+            game.Restart();
+            WaitForMenu(Menus.MainMenu);
+
+            UI.HideCurrentMenu.Execute();
+            UI.ShowMenu.Execute(Menus.Leaderboard);
+            WaitForMenu(Menus.Leaderboard);
+            TestGame.RunUntil(() => ConsoleView.Describe().Contains("12 | YOU | 50"), 5, "daily board");
+            var daily = ConsoleView.Describe();
+            Assert.Contains("1 | Rival11 | 1100", daily);
+            Assert.Contains("11 | Rival1 | 100", daily);
+            Assert.DoesNotContain("Rival1 | 100 | 10 |", daily);
+
+            Assert.True(ConsoleView.Toggle("weeklyToggle"));
+            TestGame.RunUntil(() => ConsoleView.Describe().Contains("1 | YOU | 50"), 5, "weekly board");
+            Assert.DoesNotContain("Rival", ConsoleView.Describe());
+            Assert.Contains("dailyToggle=off weeklyToggle=on", ConsoleView.Describe());
+        }
+
+        [Fact]
+        public void TheDailyRewardIsClaimedThroughTheRewardScreenOnceADayAndTheServerCreditsIt()
+        {
+            using var game = TestGame.AtMainMenu();
+            ReturnToMainMenuAfterAMatch();
+            WaitForMenu(Menus.DailyReward);
+            Click("infoOKButton");
+            Click("collectButton");
+            WaitForMenu(Menus.GetReward);
+            Engine.Run(0.5f);
+            Assert.Contains("| 50 |", ConsoleView.Describe());
+            Click("collectButton");
+            WaitForMenu(Menus.MainMenu);
+
+            TestGame.RunUntil(() => UserData.SoftCurrency.Value == 150, 5, "coins credited");
+            Assert.StartsWith("texts: 150 |", ConsoleView.Describe().Split('\n')[1]);
+            Assert.True(UserData.InformedAboutDailyReward.Value);
+            TestGame.RunUntil(() => PlayFab.Account.CheckInResult.Value?.Eligible == false, 5, "checked in again");
+            UserData.GetDailyReward.Execute();
+            Engine.Run(1);
+            Assert.Equal(150, PlayFab.UserInventory.SoftCurrency.Value);
+        }
+
+        [Fact]
+        public void ADayAfterAClaimTheNextDayIsDueAndUntilThenTheWindowCountsDown()
+        {
+            using var game = TestGame.AtMainMenu();
+            ReturnToMainMenuAfterAMatch();
+            WaitForMenu(Menus.DailyReward);
+            Click("infoOKButton");
+            Click("collectButton");
+            WaitForMenu(Menus.GetReward);
+            Engine.Run(0.5f);
+            Click("collectButton");
+            TestGame.RunUntil(() => PlayFab.Account.CheckInResult.Value?.Eligible == false, 5, "checked in again");
+
+            UI.HideCurrentMenu.Execute();
+            UI.DailyReward.ShowDailyReward.Execute(PlayFab.Account.CheckInResult.Value);
+            WaitForMenu(Menus.DailyReward);
+            Engine.Run(1.5f);
+            Assert.Matches(@"texts: 23:59:5\d", ConsoleView.Describe());
+            Click("uiCloseButton");
+
+            PlayFabServer.Clock = () => DateTime.UtcNow.AddHours(25);
+            PlayFab.Account.CheckIn.Execute();
+            TestGame.RunUntil(() => PlayFab.Account.CheckInResult.Value?.Eligible == true, 5, "next day");
+            Assert.Equal((2, 100), (PlayFab.Account.CheckInResult.Value.Streak, PlayFab.Account.CheckInResult.Value.Reward));
+        }
+
+        [Fact]
+        public void AMissionCompletedByAStatisticOpensItsCrest()
+        {
+            using var game = TestGame.AtMainMenu();
+            TestGame.RunUntil(() => PlayFab.Store.CatalogIsInitialized.Value && PlayFab.Missions.MissionsProgress.Value != null, 10, "catalog and missions");
+            ItemStoreState State()
+            {
+                var crest = new CrestItem();
+                crest.Init(PlayFab.Store.CatalogItems.Value.Single(i => i.ItemId == "C10"));
+                return crest.State;
+            }
+            Assert.Equal(ItemStoreState.Locked, State());
+
+            PlayFab.Statistics.UpdateStatValue(StatisticNameEnum.Total_EatenFood, 500);
+            PlayFab.Statistics.UpdateStatistics.Execute(0);
+            TestGame.RunUntil(() => PlayFab.Missions.MissionsProgress.Value.Single(m => m.Id == "EatFood").IsCompleted, 5, "mission completed");
+            Assert.Equal(ItemStoreState.Opened, State());
+        }
+
+        [Fact]
+        public void StatisticsQueuedDuringAMatchAreSentWithThePointsAfterIt()
+        {
+            using var game = TestGame.AtMainMenu();
+            TestGame.RunUntil(() => Stat("Total_EatenFood") == 0, 10, "statistics set up");
+            var statistics = PlayFab.Statistics;
+            statistics.UpdateStatValue(StatisticNameEnum.Total_EatenFood, 3);
+            statistics.UpdateStatValue(StatisticNameEnum.Total_EatenFood, 4);
+            statistics.UpdateStatValue(StatisticNameEnum.PerMatch_Mass, 30);
+            statistics.UpdateStatValue(StatisticNameEnum.PerMatch_Mass, 20);
+            Assert.Equal(0, Stat("Total_EatenFood"));
+
+            statistics.UpdateStatistics.Execute(40);
+            TestGame.RunUntil(() => Stat("Highscore") == 40, 5, "statistics sent");
+            Assert.Equal((7, 20, 40), (Stat("Total_EatenFood"), Stat("PerMatch_Mass"), Stat("Daily_Points")));
+            Assert.Empty(statistics.StatisticsForUpdate);
+            Assert.Equal(40, UserData.Highscore.Value);
+        }
+
+        [Fact]
+        public void SavedDataIsLoadedByAnOfflineStartAndItsCoinsReachTheServerOnTheNextSignIn()
+        {
+            using var game = TestGame.AtMainMenu();
+            Rename("Saver");
+            UserData.SoundSetting.Value = 0;
+            UserData.SaveSettings.Execute();
+            TestGame.RunUntil(() => PlayFab.Account.DisplayName.Value == "Saver", 5, "name sent");
+
+            game.Restart();
+            Reachability.Offline = true;
+            WaitForMenu(Menus.MainMenu);
+            Assert.False(PlayFab.IsLogged);
+            Assert.Equal(("Saver", 0, 100), (UserData.PlayerName.Value, UserData.SoundSetting.Value, UserData.SoftCurrency.Value));
+            Assert.Contains("texts: 100 | Saver |", ConsoleView.Describe());
+
+            UserData._userSoftCurrency.Value += 30;
+            Reachability.Offline = false;
+            TestGame.Contract<CNetworkManager>().UpdateConnectionStatus.Execute(5);
+            TestGame.RunUntil(() => PlayFab.IsLogged && PlayFab.UserInventory.SoftCurrency.Value == 130, 10, "coins synced");
+            Assert.Equal(130, UserData.SoftCurrency.Value);
+        }
+    }
+}
+
