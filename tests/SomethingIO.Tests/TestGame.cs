@@ -34,12 +34,7 @@ namespace SomethingIO.Tests
             {
                 PlayFab.PlayFabServer.Reset();
             }
-            // The game's statics (registries, counters) start over as in a new process.
-            foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
-            {
-                type.TypeInitializer.Invoke(null, null);
-            }
-            // The runtime doesn't run a type initializer twice, so the contract registries are emptied here.
+            // The contract registries start empty, as in a new process.
             foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", Flags).GetValue(null)))
             {
                 registry.GetType().GetFields(Flags).ToList().ForEach(f => ((System.Collections.IDictionary)f.GetValue(registry)).Clear());
