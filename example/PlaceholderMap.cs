@@ -60,10 +60,12 @@ namespace Example
             var go = Empty(parent, "Food" + level, position);
             go.AddComponent<Rigidbody>();
             go.AddComponent<SphereCollider>().radius = 0.3f + 0.2f * level;
+            Empty(go, "mesh", position).AddComponent<Renderer>();
             go.AddComponent<FoodViewComponent>();
             var food = go.AddComponent<FoodInfoComponent>();
             food.Level = level;
             food.Points = 1 + level * 2;
+            food.DoesMakeSound = true;
             food.Colliders = go.GetComponents<Collider>();
         }
     }

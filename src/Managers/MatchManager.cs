@@ -37,6 +37,7 @@ namespace SyvaNix.SomethingIO.Managers
 
 			_contract.State.Value = MatchState.None;
 			_contract.MatchResults.Clear();
+			_contract.SelfMatchResults.Value = null;
 
 			_lifetimeDisposables.Add(App.IngameVisibleOnly.Register(_contract));
 		}
@@ -145,10 +146,13 @@ namespace SyvaNix.SomethingIO.Managers
 
 		void PlayerLevelUpdated (PlayerInfoComponent p, int level)
 		{
-			// Only the bucket for level - 1 is cleared. This assumes a player's level grows one
-			// step at a time.
-			if (level > 1 &&  _contract.PlayersStorage.ContainsKey(level - 1)) {
+			// Only the buckets for level - 1 and level + 1 are cleared. This assumes a player's
+			// level changes one step at a time.
+			if (level > 0 &&  _contract.PlayersStorage.ContainsKey(level - 1)) {
                 _contract.PlayersStorage[level - 1].Remove(p);
+			}
+			if (_contract.PlayersStorage.ContainsKey(level + 1)) {
+                _contract.PlayersStorage[level + 1].Remove(p);
 			}
 
             if (!_contract.PlayersStorage.ContainsKey(level)) {

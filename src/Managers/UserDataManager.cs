@@ -326,10 +326,10 @@ namespace SyvaNix.SomethingIO.Managers
             if (_contract.SelectedMode.Value == GameModes.Classic)
             {
                 int adPlace = place > 2
-                    ? _config.Core.Rewards[_config.Core.PlaceForFixedAdsVideoReward]
+                    ? _config.Core.Rewards[_config.Core.PlaceForFixedAdsVideoReward - 1]
                     : (int) (lastMatchResults.Reward * _config.Core.AdRewardMultiplier);
 
-                income = adsWatched ? lastMatchResults.Reward : adPlace;
+                income = adsWatched ? adPlace : lastMatchResults.Reward;
 
                 if (_playFab.IsLogged)
                 {

@@ -28,9 +28,9 @@ namespace SyvaNix.SomethingIO.Scenarios
             uiManager.CloseCurrentMenu.Execute(false);
 
             Debug.Log($"zys4-----------------------------:002");
-            // Only first place counts as a victory. Every other place, including second, is
-            // recorded as a defeat.
-            if (matchManager.SelfMatchResults.Value.Place == 1)
+            // Only first place counts as a victory. Every other place, including second, and a
+            // match left before its end (no result yet) are recorded as a defeat.
+            if (matchManager.SelfMatchResults.Value?.Place == 1)
             {
                 Debug.Log($"zys4-----------------------------:003");
                 userDataManager.AddVictory.Execute();

@@ -165,7 +165,7 @@ namespace SyvaNix.SomethingIO.Systems
                                      food.transform.position = Vector3.Lerp(
                                          food.transform.position,
                                          player.transform.position,
-                                         _config.Core.FoodMagneticSpeed / Vector2.Distance(food.transform.position, player.transform.position) * Time.deltaTime);
+                                         _config.Core.FoodMagneticSpeed / Vector2.Distance(food.transform.position.GetXZ(), player.transform.position.GetXZ()) * Time.deltaTime);
                                  })
                       .AddTo(_foodDisappearAnim);
         }

@@ -123,7 +123,7 @@ namespace SyvaNix.SomethingIO.Systems
                 _uiManager.Respawn.Show.Execute(by);
                 _matchManager.MatchStats.EatenByEnemy++;
             }
-            else
+            else if (by.IsSelf.Value)
             {
                 _matchManager.MatchStats.EatenEnemies++;
             }

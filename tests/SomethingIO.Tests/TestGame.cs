@@ -15,6 +15,8 @@ namespace SomethingIO.Tests
     /// </summary>
     public sealed class TestGame : IDisposable
     {
+        private const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
         public readonly string SaveFolder;
 
         public TestGame(string saveFolder = null)
@@ -36,6 +38,11 @@ namespace SomethingIO.Tests
             foreach (var type in typeof(MainManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
             {
                 type.TypeInitializer.Invoke(null, null);
+            }
+            // The runtime doesn't run a type initializer twice, so the contract registries are emptied here.
+            foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", Flags).GetValue(null)))
+            {
+                registry.GetType().GetFields(Flags).ToList().ForEach(f => ((System.Collections.IDictionary)f.GetValue(registry)).Clear());
             }
             Host.Boot(SaveFolder);
         }
