@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using SyvaNix.SomethingIO.Components;
-using SyvaNix.SomethingIO.UI;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -34,10 +32,6 @@ namespace Example
                 Set(point.AddComponent<SkinShapePoint>(), "_isCenter", i == 0);
             }
             Set(root.GetComponentInChildren<ObjectManager>(true), "_prefabs", new PrefabsSet { PlayerPrefab = player });
-        }
-
-        static partial void BuildMatchWindows(GameObject prefabs, List<UIBase> menus)
-        {
         }
     }
 }

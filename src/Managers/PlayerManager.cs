@@ -43,17 +43,11 @@ namespace SyvaNix.SomethingIO.Managers
                 .Subscribe(a => StopAllBots())
                 .AddTo(_lifetimeDisposables);
 
-            // Copies are taken because the pools are consumed by GetRandomAndRemove; they are
-            // rebuilt only when the component is enabled again.
-            _availablesColors = new List<Color>(_config.View.OutlineColors);
-            Debug.Log("this._availableBotFirstNames = new List<string>(this._config.View.BotNames.First)");
-            _availableBotFirstNames = new List<string>(new System.String[]
-            {
-                "随梦而飞","袂客天涯","转战千里","雪朔风凛","轩辕魔帝","屌丝炸天","乱世巨星","离群 的狼","点一根烟","爱能施舍",
-                "一丝温柔","不再重提","猎杀温柔","亡命绝情","万魂之 主","人中吕布","微光迷失","君笙拂兮","倾城如梦","后会无期",
-                "云天之巅","孤傲一世","含笑拥刀","缘尽山河"
-            });
-            _availableBotSecondNames = new List<string>(_config.View.BotNames.Second);
+            // The bots of every match use the pools up, so they are filled again when it ends.
+            FillPools();
+            _contract.OnMatchEnded
+                .Subscribe(a => FillPools())
+                .AddTo(_lifetimeDisposables);
 
             // Other code only gets a read-only view; the result changes only through
             // SetLastMatchResult.
@@ -76,6 +70,21 @@ namespace SyvaNix.SomethingIO.Managers
             // Clear disposes every subscription and the registration but keeps the
             // CompositeDisposable usable, so a later OnEnable can add to it again.
             _lifetimeDisposables.Clear();
+        }
+
+        private void FillPools()
+        {
+            // Copies are taken because the pools are consumed by GetRandomAndRemove; they are
+            // rebuilt when the component is enabled and after every match.
+            _availablesColors = new List<Color>(_config.View.OutlineColors);
+            Debug.Log("this._availableBotFirstNames = new List<string>(this._config.View.BotNames.First)");
+            _availableBotFirstNames = new List<string>(new System.String[]
+            {
+                "随梦而飞","袂客天涯","转战千里","雪朔风凛","轩辕魔帝","屌丝炸天","乱世巨星","离群 的狼","点一根烟","爱能施舍",
+                "一丝温柔","不再重提","猎杀温柔","亡命绝情","万魂之 主","人中吕布","微光迷失","君笙拂兮","倾城如梦","后会无期",
+                "云天之巅","孤傲一世","含笑拥刀","缘尽山河"
+            });
+            _availableBotSecondNames = new List<string>(_config.View.BotNames.Second);
         }
 
         private void InitPlayer(GameObject player, BotTypeData botData = null)
@@ -129,8 +138,8 @@ namespace SyvaNix.SomethingIO.Managers
             {
                 playerInfo.IsSelf.Value = false;
                 
-                // Both halves are drawn and removed, so no two bots in one enabled lifetime share
-                // a name part, and the pools shrink with each bot.
+                // Both halves are drawn and removed, so no two bots in one match share a name
+                // part, and the pools shrink with each bot until the match ends.
                 playerName = _availableBotFirstNames.GetRandomAndRemove() + _availableBotSecondNames.GetRandomAndRemove();
                 
                 //判断长度

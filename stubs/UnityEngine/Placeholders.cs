@@ -273,6 +273,13 @@ namespace UnityEngine
         {
             foreach (var f in Serialized.Fields(source.GetType()))
             {
+                // Unity serializes no plain class or interface without [Serializable]: the clone keeps its own.
+                var t = f.FieldType;
+                if ((t.IsClass || t.IsInterface) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+                    && Serialized.ListElement(t) == null && !t.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    continue;
+                }
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
             }
             if (source is Component)

@@ -54,6 +54,12 @@ namespace SomethingIO.Tests
             }
         }
 
+        private static void ToRewardScreen()
+        {
+            TestGame.RunUntil(() => ConsoleView.Click("getRewardButton"), 10, "get reward");
+            TestGame.RunUntil(() => ConsoleView.Describe().Contains("collectButton"), 5, "collect");
+        }
+
         private static TestGame StartMatch(bool run = true)
         {
             var game = TestGame.AtMainMenu();
@@ -83,6 +89,7 @@ namespace SomethingIO.Tests
         public void PlaySpawnsThePlayerAndBotsThenTheHelpStartsTheCountdownTimerAndMusic()
         {
             using var game = StartMatch(run: false);
+            Assert.True(Shown(Menus.FAQ));
             Assert.Equal(VisbilityStates.Hidden, TestGame.Menu<UILoading>().State);
             Assert.Equal(Core.Bots.TotalCount, TestGame.Contract<CPlayerManager>().AllBots.Count);
             Assert.Equal(Core.Bots.TotalCount + 1, Match.AllPlayers.Count);
@@ -228,8 +235,7 @@ namespace SomethingIO.Tests
             Engine.Run(2);
             Assert.Equal(standing, bots.Select(b => b.transform.position));
 
-            TestGame.RunUntil(() => ConsoleView.Click("getRewardButton"), 10, "get reward");
-            TestGame.RunUntil(() => ConsoleView.Describe().Contains("collectButton"), 5, "collect");
+            ToRewardScreen();
             Click("collectButton");
             BackToMenu();
             Assert.Equal(coins + Core.Rewards[0], User.SoftCurrency.Value);
@@ -254,8 +260,7 @@ namespace SomethingIO.Tests
             Wait(Menus.MatchEnded, Core.RoundTime + 5);
             var last = Core.Rewards[Core.Bots.TotalCount];
             Assert.Equal(last, Match.SelfMatchResults.Value.Reward);
-            TestGame.RunUntil(() => ConsoleView.Click("getRewardButton"), 10, "get reward");
-            TestGame.RunUntil(() => ConsoleView.Describe().Contains("collectButton"), 5, "collect");
+            ToRewardScreen();
             var adReward = Core.Rewards[Core.PlaceForFixedAdsVideoReward - 1];
             Assert.Contains($"| {last} | {adReward} |", ConsoleView.Describe());
 
@@ -266,15 +271,41 @@ namespace SomethingIO.Tests
         }
 
         [Fact]
-        public void LeavingTheFirstMatchFromThePauseMenuRecordsADefeatAndLoadsTheMenu()
+        public void ASingleMatchScoresTheShareOfAllFoodEatenAndPaysTheTargetReached()
         {
-            using var game = StartMatch();
-            Click("settingsButton");
-            Wait(Menus.Settings, 5);
-            Click("exitGameButton");
-            Click("yesButton");
-            BackToMenu();
-            Assert.Equal(-1, User.DifficultyLevel.Value);
+            using var game = TestGame.AtMainMenu();
+            User.SelectMode.Execute(GameModes.Single);
+            Play();
+            var foods = Match.FoodStorage[0].Where(f => f.IsAlive.Value).Take(Match.AllFoods.Count / 3).ToList();
+            foods.ForEach(f => f.transform.position = Self.transform.position);
+            TestGame.RunUntil(() => foods.All(f => !f.gameObject.activeSelf), 5, "food eaten");
+            Assert.Contains($"texts: {Self.FoodEaten.Value * 100f / Match.AllFoods.Count:F1}%", ConsoleView.Describe());
+
+            Wait(Menus.MatchEnded, Core.RoundTime + 5);
+            var percent = Match.SelfMatchResults.Value.FoodEatenPercentage;
+            Assert.Equal(Self.FoodEaten.Value * 100f / Match.AllFoods.Count, percent, 3);
+            Assert.Contains($"texts: {(int)percent}%", ConsoleView.Describe());
+            var coins = User.SoftCurrency.Value;
+            ToRewardScreen();
+            Click("collectButton");
+            Assert.Equal(coins + Core.SingleRewards.Last(r => r.targetInPercent <= percent).count, User.SoftCurrency.Value);
+        }
+
+        [Fact]
+        public void LeavingMatchesFromThePauseMenuRecordsDefeatsAndLoadsTheMenuEachTime()
+        {
+            using var game = TestGame.AtMainMenu();
+            for (var i = 1; i <= 3; i++)
+            {
+                Play();
+                Assert.Equal(Core.Bots.TotalCount, TestGame.Contract<CPlayerManager>().AllBots.Count);
+                Click("settingsButton");
+                Wait(Menus.Settings, 5);
+                Click("exitGameButton");
+                Click("yesButton");
+                BackToMenu();
+                Assert.Equal(System.Math.Max(-i, -2), User.DifficultyLevel.Value);
+            }
         }
     }
 }
