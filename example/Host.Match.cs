@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+using System.Linq;
+using SyvaNix.SomethingIO;
 using SyvaNix.SomethingIO.Components;
+using SyvaNix.SomethingIO.UI;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -32,6 +37,21 @@ namespace Example
                 Set(point.AddComponent<SkinShapePoint>(), "_isCenter", i == 0);
             }
             Set(root.GetComponentInChildren<ObjectManager>(true), "_prefabs", new PrefabsSet { PlayerPrefab = player });
+        }
+
+        /// <summary>The match screen's timer sits in its top panel, the start countdown in its prepare panel.</summary>
+        static partial void BuildMatchWindows(GameObject prefabs, List<UIBase> menus)
+        {
+            var gameMain = menus.OfType<UIGameMain>().Single();
+            foreach (var (panel, text) in new[] { ("topPanel", "timeText"), ("preparePanel", "startCountdownText") })
+            {
+                var panelGo = new GameObject(panel);
+                panelGo.transform.SetParent(gameMain.transform, false);
+                var textGo = new GameObject(text);
+                textGo.transform.SetParent(panelGo.transform, false);
+                Set(gameMain, "_" + panel, panelGo);
+                Set(gameMain, "_" + text, textGo.AddComponent<Text>());
+            }
         }
     }
 }

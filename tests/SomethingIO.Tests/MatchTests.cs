@@ -29,6 +29,8 @@ namespace SomethingIO.Tests
         private static bool Shown(Menus menu) =>
             TestGame.Contract<CUIManager>()?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu);
 
+        private static string Text(string name) => Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == name).text;
+
         private static void Wait(Menus menu, float seconds = 30) => TestGame.RunUntil(() => Shown(menu), seconds, menu.ToString());
 
         /// <summary>Play from the main menu; a first match shows the gameplay help, whose skip starts the match.</summary>
@@ -98,12 +100,12 @@ namespace SomethingIO.Tests
             Click("skipButton");
             Wait(Menus.GameMain, 5);
             Assert.Equal(MatchState.StartCountdown, Match.State.Value);
-            Assert.Contains("| " + Core.PrepareTime + " |", ConsoleView.Describe());
+            Assert.Equal(Core.PrepareTime.ToString(), Text("startCountdownText"));
             TestGame.RunUntil(() => Match.State.Value == MatchState.Game, Core.PrepareTime + 1, "game");
             Engine.Run(2);
             var t = Match.RemainingTicks.Value;
             Assert.Equal(Core.RoundTime - 2, t);
-            Assert.Contains($"{t / 60:D2} : {t % 60:D2}", ConsoleView.Describe());
+            Assert.Equal($"{t / 60:D2} : {t % 60:D2}", Text("timeText"));
             Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip == TestGame.Contract<CConfig>().View.Sounds.GameTheme);
             var camera = TestGame.Contract<CCameraManager>().GameCamera.Value.transform.position;
             Assert.Equal(Self.transform.position.x, camera.x, 1);
@@ -164,7 +166,7 @@ namespace SomethingIO.Tests
             Assert.Equal(points + foods.Sum(f => f.Points), Self.Points.Value);
             Assert.Equal(eaten + foods.Count, Self.FoodEaten.Value);
             Assert.Equal(Core.PlayersConfig.Levels[1].SizeCoeff, Self.SizeCoeff.Value);
-            Assert.Contains("texts: " + Self.Points.Value + " |", ConsoleView.Describe());
+            Assert.Equal(Self.Points.Value.ToString(), Text("pointsText"));
             Assert.Contains(Object.FindObjectsOfType<AudioSource>().SelectMany(s => s.Played), eatFood.Contains);
             Assert.True(MMVibrationManager.Haptics.Count > haptics);
             Assert.DoesNotContain(Self, Match.PlayersStorage[0]);
@@ -262,7 +264,7 @@ namespace SomethingIO.Tests
             Assert.Equal(last, Match.SelfMatchResults.Value.Reward);
             ToRewardScreen();
             var adReward = Core.Rewards[Core.PlaceForFixedAdsVideoReward - 1];
-            Assert.Contains($"| {last} | {adReward} |", ConsoleView.Describe());
+            Assert.Equal((last.ToString(), adReward.ToString()), (Text("rewardText"), Text("fixedRewardText")));
 
             Click("collectButton");
             Assert.Equal(coins + last, User.SoftCurrency.Value);
@@ -279,12 +281,12 @@ namespace SomethingIO.Tests
             var foods = Match.FoodStorage[0].Where(f => f.IsAlive.Value).Take(Match.AllFoods.Count / 3).ToList();
             foods.ForEach(f => f.transform.position = Self.transform.position);
             TestGame.RunUntil(() => foods.All(f => !f.gameObject.activeSelf), 5, "food eaten");
-            Assert.Contains($"texts: {Self.FoodEaten.Value * 100f / Match.AllFoods.Count:F1}%", ConsoleView.Describe());
+            Assert.Equal($"{Self.FoodEaten.Value * 100f / Match.AllFoods.Count:F1}%", Text("pointsText"));
 
             Wait(Menus.MatchEnded, Core.RoundTime + 5);
             var percent = Match.SelfMatchResults.Value.FoodEatenPercentage;
             Assert.Equal(Self.FoodEaten.Value * 100f / Match.AllFoods.Count, percent, 3);
-            Assert.Contains($"texts: {(int)percent}%", ConsoleView.Describe());
+            Assert.Equal($"{(int)percent}%", Text("singleResultText"));
             var coins = User.SoftCurrency.Value;
             ToRewardScreen();
             Click("collectButton");
