@@ -39,6 +39,11 @@ namespace SomethingIO.Tests
             {
                 registry.GetType().GetFields(Flags).ToList().ForEach(f => ((System.Collections.IDictionary)f.GetValue(registry)).Clear());
             }
+            // The runtime doesn't run a type initializer twice, so the contract registries are emptied here.
+            foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", Flags).GetValue(null)))
+            {
+                registry.GetType().GetFields(Flags).ToList().ForEach(f => ((System.Collections.IDictionary)f.GetValue(registry)).Clear());
+            }
             Host.Boot(SaveFolder);
         }
 
