@@ -17,7 +17,7 @@ namespace PlayFab
 
         // Classic mode: coins by place (1st, 2nd, ...; the last value for any place after). An
         // ad-watched claim gets AdRewardMultiplier times as much on places 1 and 2, and the
-        // reward of index PlaceForFixedReward on the others.
+        // reward of place PlaceForFixedReward (1-based, as the game shows it) on the others.
         private static readonly int[] MatchRewards = { 100, 70, 50, 30, 20, 10 };
         private const int AdRewardMultiplier = 3;
 
@@ -146,7 +146,7 @@ namespace PlayFab
                 {
                     int fixedIndex = (int)argument["PlaceForFixedReward"];
                     reward = place > 2
-                        ? MatchRewards[Math.Clamp(fixedIndex, 0, MatchRewards.Length - 1)]
+                        ? MatchRewards[Math.Clamp(fixedIndex - 1, 0, MatchRewards.Length - 1)]
                         : reward * AdRewardMultiplier;
                 }
             }
