@@ -18,17 +18,14 @@ namespace Example
         {
             var daily = menus.OfType<UIDailyReward>().Single();
             // The first-time info panel holds its OK button; the reward panel the days and the collect button.
-            var info = AccountPart(daily.gameObject, "infoPanel");
-            Set(daily, "_infoPanel", info);
-            Set(daily, "_infoOKButton", AccountPart(info, "infoOKButton").AddComponent<Button>());
-            var reward = AccountPart(daily.gameObject, "rewardPanel");
-            Set(daily, "_rewardPanel", reward);
-            var collect = AccountPart(reward, "collectButton");
-            Set(daily, "_collectButton", collect.AddComponent<Button>());
-            Set(daily, "_collectButtonText", AccountPart(collect, "collectButtonText").AddComponent<Text>());
+            var info = Block(daily, daily.gameObject, "_infoPanel");
+            Part<Button>(daily, info, "_infoOKButton");
+            var reward = Block(daily, daily.gameObject, "_rewardPanel");
+            var collect = Part<Button>(daily, reward, "_collectButton");
+            Part<Text>(daily, collect.gameObject, "_collectButtonText");
             Set(daily, "_dailyRewards", Enumerable.Range(1, 5).Select(i =>
             {
-                var day = AccountPart(reward, "day" + i).AddComponent<UIDailyRewardElement>();
+                var day = Child<UIDailyRewardElement>(reward, "day" + i);
                 Set(day, "_isDay5", i == 5);
                 return day;
             }).ToList());
@@ -37,21 +34,13 @@ namespace Example
 
             // The leaderboard's three tabs form one group; the daily tab starts on.
             var board = menus.OfType<UILeaderboardMenu>().Single();
-            var group = AccountPart(board.gameObject, "tabs").AddComponent<ToggleGroup>();
+            var group = Child<ToggleGroup>(board.gameObject, "tabs");
             foreach (var tab in new[] { "daily", "weekly", "monthly" })
             {
-                var toggle = AccountPart(group.gameObject, tab + "Toggle").AddComponent<Toggle>();
+                var toggle = Part<Toggle>(board, group.gameObject, "_" + tab + "Toggle");
                 toggle.isOn = tab == "daily";
                 toggle.group = group;
-                Set(board, "_" + tab + "Toggle", toggle);
             }
-        }
-
-        private static GameObject AccountPart(GameObject parent, string name)
-        {
-            var part = new GameObject(name);
-            part.transform.SetParent(parent.transform, false);
-            return part;
         }
 
         private static List<Sprite> DailyBoxes(string name) =>

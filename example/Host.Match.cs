@@ -14,8 +14,7 @@ namespace Example
         /// <summary>The player prefab the object manager clones for the player and every bot.</summary>
         static partial void BuildMatchPrefabs(GameObject prefabs, GameObject root)
         {
-            var player = new GameObject("PlayerPrefab");
-            player.transform.SetParent(prefabs.transform, false);
+            var player = Child(prefabs, "PlayerPrefab");
             var body = player.AddComponent<Rigidbody>();
             // The fall is CustomGravityComponent's; the body stays level on the floor.
             body.useGravity = false;
@@ -31,8 +30,7 @@ namespace Example
             var points = new[] { Vector3.zero, Vector3.forward, Vector3.forward * -1f, Vector3.right * -1f, Vector3.right };
             for (var i = 0; i < points.Length; i++)
             {
-                var point = new GameObject("shapePoint" + i);
-                point.transform.SetParent(player.transform, false);
+                var point = Child(player, "shapePoint" + i);
                 point.transform.localPosition = points[i] * 0.5f + Vector3.up * 0.1f;
                 Set(point.AddComponent<SkinShapePoint>(), "_isCenter", i == 0);
             }
@@ -45,12 +43,7 @@ namespace Example
             var gameMain = menus.OfType<UIGameMain>().Single();
             foreach (var (panel, text) in new[] { ("topPanel", "timeText"), ("preparePanel", "startCountdownText") })
             {
-                var panelGo = new GameObject(panel);
-                panelGo.transform.SetParent(gameMain.transform, false);
-                var textGo = new GameObject(text);
-                textGo.transform.SetParent(panelGo.transform, false);
-                Set(gameMain, "_" + panel, panelGo);
-                Set(gameMain, "_" + text, textGo.AddComponent<Text>());
+                Part<Text>(gameMain, Block(gameMain, gameMain.gameObject, "_" + panel), "_" + text);
             }
         }
     }

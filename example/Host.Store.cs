@@ -19,10 +19,10 @@ namespace Example
             // The tabs wait switched off until one toggle of the group shows its tab.
             var store = menus.OfType<UIStoreMenu>().Single();
             var group = store.gameObject.AddComponent<ToggleGroup>();
-            var currencyTab = Part<UICurrencyTab>(store, "currencyTab", store.gameObject, false);
-            var skinsTab = Part<UISkinsTab>(store, "skinsTab", store.gameObject, false);
-            Part<Toggle>(store, "currencyTabToggle", store.gameObject).group = group;
-            var skinsToggle = Part<Toggle>(store, "skinsTabToggle", store.gameObject);
+            var currencyTab = Part<UICurrencyTab>(store, store.gameObject, "_currencyTab", false);
+            var skinsTab = Part<UISkinsTab>(store, store.gameObject, "_skinsTab", false);
+            Part<Toggle>(store, store.gameObject, "_currencyTabToggle").group = group;
+            var skinsToggle = Part<Toggle>(store, store.gameObject, "_skinsTabToggle");
             skinsToggle.group = group;
             skinsToggle.isOn = true;
             // A skins page holds up to six skins, one page per category.
@@ -32,27 +32,27 @@ namespace Example
             Set(currencyTab, "_starterPackItemPrefab", Item<UICurrencyPackItem>(prefabs, "starterPack", "_buyButton", "starterPackButton"));
             // A skin tile's price and mission progress each sit in the block its state shows.
             var skin = Item<UISkinItem>(prefabs, "skin", "_selfButton", "skinButton");
-            Part<Text>(skin, "priceText", Holder(skin, "priceInfoGo"));
-            var status = Holder(skin, "statusInfoGo");
-            Part<Text>(skin, "missionProgressText", status);
-            Part<Image>(skin, "missionProgressFillImage", status);
+            Part<Text>(skin, Block(skin, skin.gameObject, "_priceInfoGo"), "_priceText");
+            var status = Block(skin, skin.gameObject, "_statusInfoGo");
+            Part<Text>(skin, status, "_missionProgressText");
+            Part<Image>(skin, status, "_missionProgressFillImage");
             Set(skinsTab, "_uiSkinItemPrefab", skin);
             // The detail view's action button carries its label and the price it sells for.
-            var action = Part<Button>(skinsTab, "actionButton", skinsTab.gameObject).gameObject;
-            Label(skinsTab, action, "actionButtonText", "actionButtonLocalize");
-            Part<Text>(skinsTab, "priceText", action);
-            Part<Image>(skinsTab, "coinImage", action);
+            var action = Part<Button>(skinsTab, skinsTab.gameObject, "_actionButton").gameObject;
+            Label(skinsTab, action, "_actionButtonText", "_actionButtonLocalize");
+            Part<Text>(skinsTab, action, "_priceText");
+            Part<Image>(skinsTab, action, "_coinImage");
 
             // The crests go into a grid on the scroll content; the snap pages through that grid
             // and marks the page with one of three dots.
             var editor = menus.OfType<UIPlayerEditorMenu>().Single();
-            var scroll = Part<ScrollRect>(editor, "scrollRect", editor.gameObject);
+            var scroll = Part<ScrollRect>(editor, editor.gameObject, "_scrollRect");
             var grid = scroll.content.gameObject.AddComponent<GridLayoutGroup>();
             Set(editor, "_gridLayoutGroup", grid);
-            var snap = Part<UIGridHorizontalScrollSnap>(editor, "gridSnap", editor.gameObject);
+            var snap = Part<UIGridHorizontalScrollSnap>(editor, editor.gameObject, "_gridSnap");
             Set(snap, "_gridLG", grid);
             Set(snap, "_scrollRect", scroll);
-            var dots = Holder(editor, "togglesHolderGo");
+            var dots = Block(editor, editor.gameObject, "_togglesHolderGo");
             var dotGroup = dots.AddComponent<ToggleGroup>();
             Set(snap, "_dotToggles", Enumerable.Range(1, 3).Select(i =>
             {
@@ -62,21 +62,21 @@ namespace Example
             }).ToArray());
             // A crest tile is its button; its price sits in the block shown for a crest on sale.
             var crest = Item<UICrestItem>(prefabs, "crest", null, "crestButton");
-            var price = Holder(crest, "priceElemsHolder");
-            Part<Text>(crest, "priceText", price);
-            Part<Image>(crest, "priceBackImage", price);
+            var price = Block(crest, crest.gameObject, "_priceElemsHolder");
+            Part<Text>(crest, price, "_priceText");
+            Part<Image>(crest, price, "_priceBackImage");
             Set(editor, "_uiCrestPrefab", crest);
             var info = menus.OfType<UICrestInfo>().Single();
-            var infoAction = Part<Button>(info, "actionButton", info.gameObject).gameObject;
-            Label(info, infoAction, "actionButtonText", "actionButtonTextLocalize");
-            Part<Text>(info, "crestPriceText", infoAction);
-            Part<Image>(info, "coinIcon", infoAction);
-            Label(info, info.gameObject, "statusText", "statusTextLocalize");
+            var infoAction = Part<Button>(info, info.gameObject, "_actionButton").gameObject;
+            Label(info, infoAction, "_actionButtonText", "_actionButtonTextLocalize");
+            Part<Text>(info, infoAction, "_crestPriceText");
+            Part<Image>(info, infoAction, "_coinIcon");
+            Label(info, info.gameObject, "_statusText", "_statusTextLocalize");
 
             // Map and game mode cards: the action button with its label (and a map's price).
             var map = Item<UIMapItem>(prefabs, "map", "_actionButton", "mapButton");
-            Label(map, map.transform.GetChild(0).gameObject, "buttonText", "buttonTextLocalize");
-            Part<Text>(map, "priceText", map.transform.GetChild(0).gameObject);
+            Label(map, map.transform.GetChild(0).gameObject, "_buttonText", "_buttonTextLocalize");
+            Part<Text>(map, map.transform.GetChild(0).gameObject, "_priceText");
             Set(menus.OfType<UIMapMenu>().Single(), "_mapItemPrefab", map);
             var mode = Item<UIGameModeItem>(prefabs, "gameMode", "_actionButton", "modeButton");
             Set(mode, "_buttonTextLocalize", Child<Text>(mode.transform.GetChild(0).gameObject, "buttonText").gameObject.AddComponent<Localize>());
@@ -84,8 +84,7 @@ namespace Example
 
             // One badge per kind of item, shown while a new one waits to be viewed.
             var root = menus[0].transform.parent.gameObject;
-            var badges = Child<BadgeController>(root, "badgeController");
-            Set(root.GetComponent<UIRoot>(), "_badgeController", badges);
+            var badges = Part<BadgeController>(root.GetComponent<UIRoot>(), root, "_badgeController");
             Set(badges, "_badges", new[] { BadgeTargetType.Skin, BadgeTargetType.Crest, BadgeTargetType.Map, BadgeTargetType.GameMode }.Select(type =>
             {
                 var badge = Child<UIBadge>(root, type + "Badge");
@@ -96,35 +95,10 @@ namespace Example
             }).ToList());
         }
 
-        /// <summary>A part of a window held in its field, named after it; some wait switched off.</summary>
-        private static T Part<T>(Component window, string field, GameObject parent, bool active = true) where T : Component
-        {
-            var part = Child<T>(parent, field);
-            part.gameObject.SetActive(active);
-            Set(window, "_" + field, part);
-            return part;
-        }
-
         /// <summary>A text and the Localize that writes its term into it, on one object.</summary>
         private static void Label(Component owner, GameObject parent, string textField, string localizeField)
         {
-            Set(owner, "_" + localizeField, Part<Text>(owner, textField, parent).gameObject.AddComponent<Localize>());
-        }
-
-        /// <summary>A block of a window or item held in its GameObject field.</summary>
-        private static GameObject Holder(Component owner, string field)
-        {
-            var go = new GameObject(field);
-            go.transform.SetParent(owner.transform, false);
-            Set(owner, "_" + field, go);
-            return go;
-        }
-
-        private static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
+            Set(owner, localizeField, Part<Text>(owner, parent, textField).gameObject.AddComponent<Localize>());
         }
 
         /// <summary>A store item's prefab, its button named so a person can tell the items' buttons apart.</summary>
