@@ -8,7 +8,7 @@ namespace Example
     /// A blank placeholder for a game scene: a MapSetup with one spawn region and food of a few
     /// levels, placed from a seed.
     /// </summary>
-    public static class PlaceholderMap
+    public static partial class PlaceholderMap
     {
         private const float Size = 40f;
 
@@ -41,6 +41,7 @@ namespace Example
                     Food(map, level, Point(random));
                 }
             }
+            PlaceMapObjects(map, data, random);
             map.SetActive(true);
         }
 

@@ -51,7 +51,7 @@ namespace SyvaNix.SomethingIO.Components
 		{
 			_controlUpdate?.Dispose();
 			_orbitLateUpdate?.Dispose();
-			_lifeTimeDisposables.Dispose();
+			_lifeTimeDisposables.Clear();
 		}
 
 		void ControlUpdate()

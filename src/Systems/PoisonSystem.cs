@@ -48,7 +48,7 @@ namespace SyvaNix.SomethingIO.Systems
             {
                 // Dead players lose poison at once, and this runs before the timestamp check, so
                 // they cannot be poisoned again while dead.
-                if (!player.IsAlive.Value && player.IsPoisoned.Value)
+                if (!player.IsAlive.Value)
                 {
                     player.IsPoisoned.Value = false;
                     return;

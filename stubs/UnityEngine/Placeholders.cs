@@ -32,6 +32,10 @@ namespace UnityEngine
             t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
             && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null;
 
+        /// <summary>Whether Unity keeps a value of the type: plain values, strings, objects, lists and [Serializable] classes.</summary>
+        internal static bool IsStored(Type t) =>
+            t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || ListElement(t) != null || t.IsDefined(typeof(SerializableAttribute), false);
+
         internal static Type ListElement(Type t) =>
             t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
     }
@@ -271,17 +275,18 @@ namespace UnityEngine
 
         private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
-            foreach (var f in Serialized.Fields(source.GetType()))
+            // A field of a type Unity doesn't serialize (a command, an interface) keeps the clone's own initial value.
+            foreach (var f in Serialized.Fields(source.GetType()).Where(f => Serialized.IsStored(f.FieldType)))
             {
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
             }
-            if (source is Component)
+            if (source is Component || source.GetType().Assembly == typeof(Component).Assembly)
             {
                 CopyStandInState(source, target, map);
             }
         }
 
-        /// <summary>A stand-in component's own state: its values and object references, not its events.</summary>
+        /// <summary>A stand-in component's or value's (a reactive property's, a curve's) own state: its values and object references, not its events.</summary>
         private static void CopyStandInState(object source, object target, Dictionary<Object, Object> map)
         {
             for (var t = source.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
