@@ -13,8 +13,9 @@ namespace Example
     public static partial class PlaceholderMap
     {
         /// <summary>
-        /// A few of each map object, placed from the seed in the ring around the spawn region, each
-        /// clear of the food and of the others (a trigger of a cart or tile must meet players only).
+        /// A few of each map object, placed from the seed in the ring around the spawn region (the
+        /// falling floor on the rim, where bots seldom go), each clear of the food and of the others:
+        /// a cart's or a tile's trigger is there for players.
         /// </summary>
         private static void PlaceMapObjects(GameObject map, MapSetupData data, System.Random random)
         {
