@@ -47,14 +47,15 @@ namespace SomethingIO.Tests
             using var game = Loaded();
             var home = Self.transform.position;
             SetPoints(40);
+            var points = Self.Points.Value;
             Self.transform.position = Object.FindObjectOfType<FireTrap>().transform.position;
             TestGame.RunUntil(() => Self.IsOnFire.Value, 5, "on fire");
             Self.transform.position = home;
             Engine.Run(1.1f);
-            Assert.InRange(Self.Points.Value, 36, 38);
+            Assert.InRange(Self.Points.Value, points - 3, points - 2);
             Assert.Equal(1, Match.MatchStats.HitFire);
             TestGame.RunUntil(() => !Self.IsOnFire.Value, Core.FireBurning.EffectTime, "burnt out");
-            var points = Self.Points.Value;
+            points = Self.Points.Value;
             Engine.Run(1);
             Assert.Equal(points, Self.Points.Value);
         }
@@ -81,8 +82,9 @@ namespace SomethingIO.Tests
             poisons[0].transform.position = Match.AllFoods.First(f => f.IsSpeedBoost).transform.position = Self.transform.position;
             TestGame.RunUntil(() => Self.IsPoisoned.Value && Self.IsSpeedBoosted.Value, 2, "poisoned and boosted");
             Assert.Equal(Core.SpeedBoost.BoostRatio, Self.SpeedMultiplier.Value);
+            var points = Self.Points.Value;
             Engine.Run(1.1f);
-            Assert.InRange(Self.Points.Value, 38, 40);
+            Assert.InRange(Self.Points.Value, points - 3, points - 2);
             TestGame.RunUntil(() => !Self.IsPoisoned.Value && !Self.IsSpeedBoosted.Value, Core.Poisoning.EffectTime, "worn off");
             Assert.Equal(1f, Self.SpeedMultiplier.Value);
 
