@@ -278,13 +278,6 @@ namespace UnityEngine
             // A field of a type Unity doesn't serialize (a command, an interface) keeps the clone's own initial value.
             foreach (var f in Serialized.Fields(source.GetType()).Where(f => Serialized.IsStored(f.FieldType)))
             {
-                // Unity serializes no plain class or interface without [Serializable]: the clone keeps its own.
-                var t = f.FieldType;
-                if ((t.IsClass || t.IsInterface) && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
-                    && Serialized.ListElement(t) == null && !t.IsDefined(typeof(SerializableAttribute), false))
-                {
-                    continue;
-                }
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
             }
             if (source is Component || source.GetType().Assembly == typeof(Component).Assembly)
