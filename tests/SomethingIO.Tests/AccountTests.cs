@@ -11,6 +11,7 @@ using SyvaNix.SomethingIO.Managers;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 
 namespace SomethingIO.Tests
 {
@@ -22,11 +23,6 @@ namespace SomethingIO.Tests
         private static CUserDataManager UserData => TestGame.Contract<CUserDataManager>();
 
         private static CUIManager UI => TestGame.Contract<CUIManager>();
-
-        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
-
-        private static void WaitForMenu(Menus menu) =>
-            TestGame.RunUntil(() => UI?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 60, menu.ToString());
 
         private static int Stat(string name) => PlayFab.Payload.Value.PlayerProfile.Statistics.SingleOrDefault(s => s.Name == name)?.Value ?? -1;
 

@@ -7,6 +7,7 @@ using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.UI;
 using UnityEngine;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace SomethingIO.Tests
@@ -24,14 +25,7 @@ namespace SomethingIO.Tests
 
         private static CUserDataManager User => TestGame.Contract<CUserDataManager>();
 
-        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
-
-        private static bool Shown(Menus menu) =>
-            TestGame.Contract<CUIManager>()?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu);
-
         private static string Text(string name) => Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == name).text;
-
-        private static void Wait(Menus menu, float seconds = 30) => TestGame.RunUntil(() => Shown(menu), seconds, menu.ToString());
 
         /// <summary>Play from the main menu; a first match shows the gameplay help, whose skip starts the match.</summary>
         private static void Play(bool run = true)
@@ -52,7 +46,7 @@ namespace SomethingIO.Tests
             if (Shown(Menus.DailyReward))
             {
                 Input.PressKey(KeyCode.Escape);
-                Wait(Menus.MainMenu, 5);
+                WaitForMenu(Menus.MainMenu, 5);
             }
         }
 
@@ -98,7 +92,7 @@ namespace SomethingIO.Tests
             Assert.Equal(MatchState.None, Match.State.Value);
 
             Click("skipButton");
-            Wait(Menus.GameMain, 5);
+            WaitForMenu(Menus.GameMain, 5);
             Assert.Equal(MatchState.StartCountdown, Match.State.Value);
             Assert.Equal(Core.PrepareTime.ToString(), Text("startCountdownText"));
             TestGame.RunUntil(() => Match.State.Value == MatchState.Game, Core.PrepareTime + 1, "game");
@@ -227,7 +221,7 @@ namespace SomethingIO.Tests
             using var game = StartMatch();
             var coins = User.SoftCurrency.Value;
             Self.Points.Value = 200;
-            Wait(Menus.MatchEnded, Core.RoundTime + 5);
+            WaitForMenu(Menus.MatchEnded, Core.RoundTime + 5);
             Assert.Equal(Enumerable.Range(1, Core.Bots.TotalCount + 1), Match.MatchResults.Select(r => r.Place));
             Assert.True(Match.MatchResults.Zip(Match.MatchResults.Skip(1), (a, b) => a.Points >= b.Points).All(x => x));
             Assert.Equal((1, Core.Rewards[0]), (Match.SelfMatchResults.Value.Place, Match.SelfMatchResults.Value.Reward));
@@ -259,7 +253,7 @@ namespace SomethingIO.Tests
             {
                 Bot(i).Points.Value = 20 + i;
             }
-            Wait(Menus.MatchEnded, Core.RoundTime + 5);
+            WaitForMenu(Menus.MatchEnded, Core.RoundTime + 5);
             var last = Core.Rewards[Core.Bots.TotalCount];
             Assert.Equal(last, Match.SelfMatchResults.Value.Reward);
             ToRewardScreen();
@@ -283,7 +277,7 @@ namespace SomethingIO.Tests
             TestGame.RunUntil(() => foods.All(f => !f.gameObject.activeSelf), 5, "food eaten");
             Assert.Equal($"{Self.FoodEaten.Value * 100f / Match.AllFoods.Count:F1}%", Text("pointsText"));
 
-            Wait(Menus.MatchEnded, Core.RoundTime + 5);
+            WaitForMenu(Menus.MatchEnded, Core.RoundTime + 5);
             var percent = Match.SelfMatchResults.Value.FoodEatenPercentage;
             Assert.Equal(Self.FoodEaten.Value * 100f / Match.AllFoods.Count, percent, 3);
             Assert.Equal($"{(int)percent}%", Text("singleResultText"));
@@ -302,7 +296,7 @@ namespace SomethingIO.Tests
                 Play();
                 Assert.Equal(Core.Bots.TotalCount, TestGame.Contract<CPlayerManager>().AllBots.Count);
                 Click("settingsButton");
-                Wait(Menus.Settings, 5);
+                WaitForMenu(Menus.Settings, 5);
                 Click("exitGameButton");
                 Click("yesButton");
                 BackToMenu();

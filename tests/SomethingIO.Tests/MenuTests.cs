@@ -4,6 +4,7 @@ using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.UI;
 using UnityEngine;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 
 namespace SomethingIO.Tests
 {
@@ -11,11 +12,6 @@ namespace SomethingIO.Tests
     public class MenuTests
     {
         private static CUIManager UI => TestGame.Contract<CUIManager>();
-
-        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
-
-        private static void WaitForMenu(Menus menu) =>
-            TestGame.RunUntil(() => UI?.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 60, menu.ToString());
 
         [Fact]
         public void FirstRunShowsTheComicThenTheMainMenuAndTheNextStartGoesStraightToIt()

@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace SomethingIO.Tests
@@ -25,12 +26,7 @@ namespace SomethingIO.Tests
 
         private static CUserDataManager User => TestGame.Contract<CUserDataManager>();
 
-        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
-
         private static void Toggle(string toggle) => Assert.True(ConsoleView.Toggle(toggle), $"{toggle} not visible\n{ConsoleView.Describe()}");
-
-        private static void WaitForMenu(Menus menu) =>
-            TestGame.RunUntil(() => UI?.CurrentMenuType.Value == menu && Object.FindObjectOfType<UIRoot>().AvialiableMenus.Single(m => m.MenuType == menu).State == VisbilityStates.Shown, 60, menu.ToString());
 
         private static void OpenSettings()
         {

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace SomethingIO.Tests
@@ -27,9 +28,6 @@ namespace SomethingIO.Tests
 
         /// <summary>Presses a listed item's own button.</summary>
         private static void Click(Component item) => Assert.True(Clicks.Click(item.GetComponentsInChildren<Button>().First(b => b.interactable)), item.name);
-
-        private static void WaitForMenu(Menus menu) =>
-            TestGame.RunUntil(() => UI.CurrentMenuType.Value == menu && ConsoleView.Describe().Contains("shown: " + menu), 30, menu.ToString());
 
         /// <summary>What the main menu's navigation buttons do, for the menus whose buttons it keeps hidden.</summary>
         private static void Open(Menus menu)

@@ -57,6 +57,16 @@ namespace SomethingIO.Tests
             return game;
         }
 
+        /// <summary>Presses a visible button as a person would; fails the test if there is none.</summary>
+        public static void Click(string button) => Xunit.Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
+
+        public static bool Shown(SyvaNix.SomethingIO.Menus menu) =>
+            Contract<CUIManager>()?.CurrentMenuType.Value == menu
+            && Object.FindObjectOfType<UIRoot>().AvialiableMenus.Single(m => m.MenuType == menu).State == VisbilityStates.Shown;
+
+        /// <summary>Runs until the menu is the current one and shown.</summary>
+        public static void WaitForMenu(SyvaNix.SomethingIO.Menus menu, float seconds = 60) => RunUntil(() => Shown(menu), seconds, menu.ToString());
+
         public static T Menu<T>() where T : UIBase => Object.FindObjectsOfType<T>().Single();
 
         public static T Contract<T>() => App.Common.Resolve<T>();
