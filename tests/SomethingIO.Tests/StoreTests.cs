@@ -24,10 +24,8 @@ namespace SomethingIO.Tests
         private static CUserDataManager User => TestGame.Contract<CUserDataManager>();
         private static CPlayFabManager PlayFab => TestGame.Contract<CPlayFabManager>();
 
-        private static void Click(string button) => Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
-
         /// <summary>Presses a listed item's own button.</summary>
-        private static void Click(Component item) => Assert.True(Clicks.Click(item.GetComponentsInChildren<Button>().First(b => b.interactable)), item.name);
+        private static void ClickItem(Component item) => Assert.True(Clicks.Click(item.GetComponentsInChildren<Button>().First(b => b.interactable)), item.name);
 
         /// <summary>What the main menu's navigation buttons do, for the menus whose buttons it keeps hidden.</summary>
         private static void Open(Menus menu)
@@ -64,7 +62,7 @@ namespace SomethingIO.Tests
         /// <summary>Picks a skin in the list and presses the detail view's action (buy or select).</summary>
         private static void Act(string skin)
         {
-            Click(Skin(skin));
+            ClickItem(Skin(skin));
             Click("actionButton");
             Engine.Run(1);
         }
@@ -137,7 +135,7 @@ namespace SomethingIO.Tests
             TestGame.RunUntil(() => Shown<UICurrencyPackItem>().Length == 5, 10, "all packs");
             Assert.Contains(Pack("burger_pack_2").GetComponentsInChildren<Text>(), t => t.text == "1100");
 
-            Click(Pack("burger_pack_1"));
+            ClickItem(Pack("burger_pack_1"));
             TestGame.RunUntil(() => User.SoftCurrency.Value == 500, 5, "pack paid");
             Click("uiCloseButton");
             WaitForMenu(Menus.MainMenu);
@@ -159,7 +157,7 @@ namespace SomethingIO.Tests
 
             foreach (var crest in new[] { "C02", "C01", "C02" })
             {
-                Click(Crest(crest));
+                ClickItem(Crest(crest));
                 WaitForMenu(Menus.CrestInfo);
                 Click("actionButton");
                 WaitForMenu(Menus.PlayerEditor);
@@ -177,7 +175,7 @@ namespace SomethingIO.Tests
             var maps = Shown<UIMapItem>();
             Assert.Equal(5, maps.Length);
 
-            Click(maps.Last(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
+            ClickItem(maps.Last(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
             WaitForMenu(Menus.MainMenu);
             Assert.Equal(Scenes.Party, User.SelectedMap.Value);
             var loaded = new List<Scenes>();
@@ -194,7 +192,7 @@ namespace SomethingIO.Tests
             Assert.True(TestGame.Contract<CConfig>().Core.Bots.Enabled);
             Open(Menus.GameMode);
 
-            Click(Shown<UIGameModeItem>().Single(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
+            ClickItem(Shown<UIGameModeItem>().Single(m => m.GetComponentsInChildren<Button>().Any(b => b.interactable)));
             WaitForMenu(Menus.MainMenu);
             Assert.Equal(GameModes.Single, User.SelectedMode.Value);
             Assert.False(TestGame.Contract<CConfig>().Core.Bots.Enabled);
@@ -242,7 +240,7 @@ namespace SomethingIO.Tests
             // As the main menu and the match screen do when they wake.
             ads.playBannerAds(AdsManager.BANNER_TYPE_INDEX.BANNER_INDEX0);
             OpenSkins();
-            Click(Skin("B03"));
+            ClickItem(Skin("B03"));
             Click("uiCloseButton");
             WaitForMenu(Menus.MainMenu);
             Engine.Run(121);
