@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using SyvaNix.SomethingIO.Components;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.UI;
 using UnityEngine;
@@ -12,6 +13,8 @@ namespace Example
     /// <summary>What a person would see and touch: the shown menus with their texts and controls.</summary>
     public static class ConsoleView
     {
+        private const int DragFrames = 10;
+
         public static string CurrentMenu() => App.Common.Resolve<CUIManager>()?.CurrentMenuType.Value.ToString();
 
         /// <summary>Past the boot: a menu other than the loading screen, or the intro comic, is up.</summary>
@@ -65,6 +68,11 @@ namespace Example
             joystick?.SetInput(new Vector2(x, z));
             return joystick;
         }
+
+        /// <summary>A finger across the menu's drag area: DX pixels over a few frames, then let go.</summary>
+        public static bool Drag(float dx) =>
+            App.Common.Resolve<CUIManager>()?.OrbitCamControl.Value is OrbitCamControl area && Visible(area)
+            && Clicks.Drag(area.gameObject, new Vector2(dx, 0), DragFrames);
 
         private static T[] GetComponentsInParents<T>(this Component c) where T : Component
         {

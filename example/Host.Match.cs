@@ -37,7 +37,10 @@ namespace Example
             Set(root.GetComponentInChildren<ObjectManager>(true), "_prefabs", new PrefabsSet { PlayerPrefab = player });
         }
 
-        /// <summary>The match screen's timer sits in its top panel, the start countdown in its prepare panel.</summary>
+        /// <summary>
+        /// The match screen's timer sits in its top panel, the start countdown in its prepare panel;
+        /// its debuff icons are spawned into their panel from a prefab holding the icon's images and energy colours.
+        /// </summary>
         static partial void BuildMatchWindows(GameObject prefabs, List<UIBase> menus)
         {
             var gameMain = menus.OfType<UIGameMain>().Single();
@@ -45,6 +48,14 @@ namespace Example
             {
                 Part<Text>(gameMain, Block(gameMain, gameMain.gameObject, "_" + panel), "_" + text);
             }
+            Part<Transform>(gameMain, gameMain.gameObject, "_debuffPanel");
+            var debuff = Child<UIDebuff>(prefabs, "DebuffPrefab");
+            Set(gameMain, "_debuffPrefab", debuff.gameObject);
+            var glow = Part<Image>(debuff, debuff.gameObject, "_glowEffectImage");
+            Set(debuff, "_glowEffect", glow.gameObject.AddComponent<UIGlowFromAlpha>());
+            Part<Image>(debuff, debuff.gameObject, "_debuffImage");
+            Part<Image>(debuff, debuff.gameObject, "_frameImage");
+            Set(debuff, "_energyColors", new[] { Color.yellow, Color.cyan, Color.white });
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Example
     public static class Program
     {
         private const string Help =
-            "commands: click NAME | type NAME TEXT | toggle NAME | move X Z | escape | wait SECONDS | offline | online | quit";
+            "commands: click NAME | type NAME TEXT | toggle NAME | move X Z | drag DX | key NAME | escape | wait SECONDS | offline | online | quit";
 
         public static void Main(string[] args)
         {
@@ -64,6 +64,12 @@ namespace Example
                     break;
                 case "move" when words.Length > 2:
                     result = ConsoleView.Move(float.Parse(words[1]), float.Parse(words[2])) ? "" : "no joystick\n";
+                    break;
+                case "drag" when words.Length > 1:
+                    result = ConsoleView.Drag(float.Parse(words[1])) ? "" : "no drag area\n";
+                    break;
+                case "key" when words.Length > 1 && Enum.TryParse(words[1], true, out KeyCode key):
+                    Input.PressKey(key);
                     break;
                 case "escape":
                     Input.PressKey(KeyCode.Escape);

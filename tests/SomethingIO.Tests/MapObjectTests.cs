@@ -199,13 +199,11 @@ namespace SomethingIO.Tests
         {
             using var game = TestGame.AtMainMenu();
             var camera = TestGame.Contract<CCameraManager>().MenuCamera.Value.transform;
-            var orbit = TestGame.Contract<CUIManager>().OrbitCamControl.Value;
             Engine.Run(2);
             var still = camera.rotation;
-            orbit.OnDrag(new PointerEventData { delta = new Vector2(100, 0) });
-            Engine.Run(1);
+            Assert.True(ConsoleView.Drag(300));
+            Engine.Run(0.5f);
             Assert.NotEqual(still.eulerAngles.y, camera.rotation.eulerAngles.y, 1);
-            orbit.OnEndDrag(new PointerEventData());
             Engine.Run(2);
             var stopped = camera.rotation;
             Engine.Run(1);

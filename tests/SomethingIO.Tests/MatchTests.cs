@@ -130,6 +130,19 @@ namespace SomethingIO.Tests
         }
 
         [Fact]
+        public void ABoostFoodEatenInTheMatchSpeedsThePlayerUpForTheBoostTimeAndTheMatchGoesOn()
+        {
+            using var game = StartMatch();
+            Match.AllFoods.First(f => f.IsSpeedBoost).transform.position = Self.transform.position;
+            TestGame.RunUntil(() => Self.IsSpeedBoosted.Value, 2, "boosted");
+            Assert.Equal(Core.SpeedBoost.BoostRatio, Self.SpeedMultiplier.Value);
+            var ticks = Match.RemainingTicks.Value;
+            TestGame.RunUntil(() => !Self.IsSpeedBoosted.Value, Core.SpeedBoost.EffectTime + 1, "boost over");
+            Assert.Equal(1f, Self.SpeedMultiplier.Value);
+            Assert.True(Match.RemainingTicks.Value < ticks);
+        }
+
+        [Fact]
         public void BotsGoForFoodChaseSmallerPlayersAndFleeBiggerOnes()
         {
             using var game = StartMatch();

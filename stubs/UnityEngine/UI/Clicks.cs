@@ -46,25 +46,21 @@ namespace UnityEngine.UI
             return true;
         }
 
-        /// <summary>One drag step now (OnDrag); the drag ends (OnEndDrag) after the next frame, so per-frame readers see it.</summary>
-        public static void Drag(GameObject target, Vector2 delta)
+        /// <summary>A finger's drag: one OnDrag a frame, the delta split over the frames, then OnEndDrag.</summary>
+        public static bool Drag(GameObject target, Vector2 delta, int frames)
         {
             if (!target || !target.activeInHierarchy)
             {
-                return;
+                return false;
             }
-            var data = new PointerEventData { delta = delta };
-            Send<IDragHandler>(target, h => h.OnDrag(data));
-            Action end = null;
-            end = () =>
+            var data = new PointerEventData { delta = delta / frames };
+            for (var i = 0; i < frames; i++)
             {
-                Engine.LateUpdating -= end;
-                if (target)
-                {
-                    Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
-                }
-            };
-            Engine.LateUpdating += end;
+                Send<IDragHandler>(target, h => h.OnDrag(data));
+                Engine.Step();
+            }
+            Send<IEndDragHandler>(target, h => h.OnEndDrag(data));
+            return true;
         }
 
         /// <summary>Active, enabled, interactable, and no enabled CanvasGroup above it blocks input.</summary>
