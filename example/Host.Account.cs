@@ -17,8 +17,9 @@ namespace Example
         static partial void BuildAccountWindows(GameObject prefabs, List<UIBase> menus)
         {
             var daily = menus.OfType<UIDailyReward>().Single();
-            // The first-time info panel holds its OK button; the reward panel the days and the collect button.
-            var info = Block(daily, daily.gameObject, "_infoPanel");
+            // The first-time info panel, switched on by the game for the first showing only, holds
+            // its OK button; the reward panel the days and the collect button.
+            var info = Block(daily, daily.gameObject, "_infoPanel", active: false);
             Part<Button>(daily, info, "_infoOKButton");
             var reward = Block(daily, daily.gameObject, "_rewardPanel");
             var collect = Part<Button>(daily, reward, "_collectButton");

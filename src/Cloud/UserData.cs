@@ -24,7 +24,7 @@ namespace SyvaNix.SomethingIO.Cloud
         public int selectedMode;
         public int softCurrency;
         public string crestId;
-        public string playerName;
+        public string playerName = string.Empty;
         public string skinId;
         public string timestamp;
         public bool firstMatchPlayed;

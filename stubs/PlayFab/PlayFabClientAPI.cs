@@ -1,9 +1,10 @@
-// Stand-in for PlayFab's client API (PlayFabClientAPI): every call is answered by the in-memory PlayFabServer, and its callback runs a frame later, as from a server.
+// Stand-in for PlayFab's client API (PlayFabClientAPI): every call is answered by the stand-in PlayFabServer, or by a connection error while the network is down, and its callback runs a frame later, as from a server.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using Newtonsoft.Json;
 using PlayFab.ClientModels;
+using UnityEngine.Networking;
 
 namespace PlayFab
 {
@@ -201,9 +202,9 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// The server handles the request at once; the answer goes to the context current at call
-        /// time (the engine's frame loop, so it runs on a later frame), or straight back if there
-        /// is none.
+        /// The server handles the request at once, unless the network is down; the answer goes to
+        /// the context current at call time (the engine's frame loop, so it runs on a later frame),
+        /// or straight back if there is none.
         /// </summary>
         private static void Call<TResult>(Func<TResult> handle,
             Action<TResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -213,7 +214,12 @@ namespace PlayFab
 
             try
             {
+                if (Reachability.Offline)
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.ConnectionError, "Cannot resolve destination host");
+
+                PlayFabServer.Open();
                 TResult result = handle();
+                PlayFabServer.Store();
                 answer = () => resultCallback?.Invoke(result);
             }
             catch (PlayFabServer.Refusal refusal)

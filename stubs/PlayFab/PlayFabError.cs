@@ -3,6 +3,7 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
+        ConnectionError,
         InvalidParams,
         NotAuthenticated,
         AccountNotFound,

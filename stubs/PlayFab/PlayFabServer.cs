@@ -1,15 +1,17 @@
-// Stand-in for the PlayFab title's server side: players, profiles, statistics, inventory, virtual currency and the catalog, kept in memory.
+// Stand-in for the PlayFab title's server side: players, profiles, statistics, inventory, virtual currency and the catalog, kept in one JSON file under the save folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using PlayFab.ClientModels;
+using UnityEngine;
 
 namespace PlayFab
 {
     /// <summary>
-    /// The one title the client API talks to. Players live until Reset.
+    /// The one title the client API talks to. Its players are read from the save folder at the
+    /// first call and written back after each call that changes them; they live until Reset.
     /// </summary>
     public static partial class PlayFabServer
     {
@@ -20,6 +22,7 @@ namespace PlayFab
         internal const int StartingCoins = 100;
 
         private const string CatalogResource = "PlayFab/Catalog.json";
+        private const string StateFile = "PlayFabServer.json";
 
         /// <summary>
         /// The server's clock (UTC), read by the daily check-in.
@@ -31,6 +34,22 @@ namespace PlayFab
         private static long _lastId;
         private static string _catalogJson;
         private static List<CatalogItem> _catalog;
+        // The file the players were read from (null until the first call) and its last written text.
+        private static string _statePath;
+        private static string _savedJson;
+
+        static PlayFabServer()
+        {
+            // A new start of the app reads the players from the file again.
+            Engine.Resetting += Forget;
+        }
+
+        private class State
+        {
+            public long LastId;
+            public List<Player> Players = new List<Player>();
+            public Dictionary<string, string> Logins = new Dictionary<string, string>();
+        }
 
         internal class Player
         {
@@ -58,15 +77,66 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Forgets every player, signs the client out and restores the clock.
+        /// Deletes the players' file, forgets every player, signs the client out and restores the clock.
         /// </summary>
         public static void Reset()
+        {
+            if (_statePath != null)
+                File.Delete(_statePath);
+
+            Forget();
+            Clock = () => DateTime.UtcNow;
+        }
+
+        private static void Forget()
         {
             PlayersByLogin.Clear();
             Players.Clear();
             _lastId = 0;
-            Clock = () => DateTime.UtcNow;
+            _statePath = null;
+            _savedJson = null;
             PlayFabClientAPI.SignOut();
+        }
+
+        /// <summary>
+        /// At the first call, reads the players kept in the save folder, if there are any.
+        /// </summary>
+        internal static void Open()
+        {
+            if (_statePath != null)
+                return;
+
+            _statePath = Path.Combine(Application.persistentDataPath, StateFile);
+
+            if (!File.Exists(_statePath))
+                return;
+
+            _savedJson = File.ReadAllText(_statePath);
+            State state = JsonConvert.DeserializeObject<State>(_savedJson);
+            _lastId = state.LastId;
+            Players.AddRange(state.Players);
+
+            foreach (KeyValuePair<string, string> login in state.Logins)
+                PlayersByLogin[login.Key] = Players.Find(p => p.PlayFabId == login.Value);
+        }
+
+        /// <summary>
+        /// After a call, writes the players back if the call changed them.
+        /// </summary>
+        internal static void Store()
+        {
+            string json = JsonConvert.SerializeObject(new State
+            {
+                LastId = _lastId,
+                Players = Players,
+                Logins = PlayersByLogin.ToDictionary(l => l.Key, l => l.Value.PlayFabId)
+            }, Formatting.Indented);
+
+            if (json == _savedJson)
+                return;
+
+            File.WriteAllText(_statePath, json);
+            _savedJson = json;
         }
 
         internal static Player Login(string loginKey, bool createAccount)

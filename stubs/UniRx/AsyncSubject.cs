@@ -2,13 +2,15 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
+using System.Threading;
 
 namespace UniRx
 {
     /// <summary>
     /// Observes a source and resumes the awaiting code when the source ends. It is its own awaiter,
-    /// so both `await source` and `await source.GetAwaiter()` compile. The continuation runs on the
-    /// call that ends the source.
+    /// so both `await source` and `await source.GetAwaiter()` compile. The continuation is posted to
+    /// the SynchronizationContext current when the await began, and runs on the call that ends the
+    /// source only when there was none.
     /// </summary>
     public class AsyncSubject<T> : IObserver<T>, INotifyCompletion
     {
@@ -46,6 +48,13 @@ namespace UniRx
 
         public void OnCompleted(Action continuation)
         {
+            var context = SynchronizationContext.Current;
+            if (context != null)
+            {
+                var resume = continuation;
+                continuation = () => context.Post(_ => resume(), null);
+            }
+
             if (IsCompleted)
             {
                 continuation();

@@ -8,6 +8,8 @@ using SyvaNix.SomethingIO;
 using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
+using SyvaNix.SomethingIO.Systems;
+using SyvaNix.SomethingIO.UI;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -70,7 +72,26 @@ namespace SomethingIO.Tests
             TestGame.RunUntil(() => PlayFab.IsLogged, 5, "signed in");
             Assert.Equal(id, PlayFab.PlayFabID.Value);
             Assert.Equal(("Player", "C05"), (UserData.PlayerName.Value, UserData.CrestID.Value));
+            var saved = SaveSystem.LoadUserData();
+            Assert.Equal(("Player", "C05"), (saved.playerName, saved.crestId));
             Assert.Null(PlayFab.Account.CheckInResult.Value);
+        }
+
+        [Fact]
+        public void WhileTheNetworkIsDownTheServerTakesNoCallsAndAnOfflineFirstStartShowsTheDefaultName()
+        {
+            using (var game = TestGame.AtMainMenu())
+            {
+                Reachability.Offline = true;
+                Rename("Nomad");
+                Engine.Run(1);
+                Assert.True(PlayFab.IsLogged);
+                Assert.Equal("Player", PlayFab.Account.DisplayName.Value);
+            }
+
+            using var offline = TestGame.AtMainMenu(offline: true);
+            Assert.False(PlayFab.IsLogged);
+            Assert.Contains("texts: 0 | Player |", ConsoleView.Describe());
         }
 
         [Fact]
@@ -149,11 +170,17 @@ namespace SomethingIO.Tests
         {
             using var game = TestGame.AtMainMenu();
             ClaimTheDailyReward();
+            game.Restart();
+            WaitForMenu(Menus.MainMenu);
+            TestGame.RunUntil(() => PlayFab.IsLogged, 5, "signed in");
+            PlayFab.Account.CheckIn.Execute();
+            TestGame.RunUntil(() => PlayFab.Account.CheckInResult.Value?.Eligible == false, 5, "claimed before the restart");
             UI.HideCurrentMenu.Execute();
             UI.DailyReward.ShowDailyReward.Execute(PlayFab.Account.CheckInResult.Value);
             WaitForMenu(Menus.DailyReward);
             Engine.Run(1.5f);
             Assert.Matches(@"texts: 23:59:5\d", ConsoleView.Describe());
+            Assert.DoesNotContain("infoOKButton", ConsoleView.Describe());
             Click("uiCloseButton");
 
             PlayFabServer.Clock = () => DateTime.UtcNow.AddHours(25);
@@ -179,6 +206,17 @@ namespace SomethingIO.Tests
             PlayFab.Statistics.UpdateStatistics.Execute(0);
             TestGame.RunUntil(() => PlayFab.Missions.MissionsProgress.Value.Single(m => m.Id == "EatFood").IsCompleted, 5, "mission completed");
             Assert.Equal(ItemStoreState.Opened, State());
+
+            // Selected in the player editor, the opened crest is granted without coins.
+            Click("playerAreaButton");
+            WaitForMenu(Menus.PlayerEditor);
+            TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UICrestItem>().Length == 11, 10, "crests listed");
+            var tile = UnityEngine.Object.FindObjectsOfType<UICrestItem>().Single(c => c.CrestItem.Id == "C10");
+            Assert.True(UnityEngine.UI.Clicks.Click(tile.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.interactable)));
+            WaitForMenu(Menus.CrestInfo);
+            Click("actionButton");
+            TestGame.RunUntil(() => PlayFab.UserInventory.Items.Exists(i => i.ItemId == "C10"), 5, "crest granted");
+            Assert.Equal(100, UserData.SoftCurrency.Value);
         }
 
         [Fact]

@@ -26,19 +26,14 @@ namespace SomethingIO.Tests
             Restart(keepServer: false);
         }
 
-        /// <summary>Starts the app again on the same save folder; the server keeps its players unless told otherwise.</summary>
+        /// <summary>Starts the app again on the same save folder; the server keeps its players' file unless told otherwise.</summary>
         public void Restart(bool keepServer = true)
         {
-            Engine.Reset();
             if (!keepServer)
             {
                 PlayFab.PlayFabServer.Reset();
             }
-            // The contract registries start empty, as in a new process.
-            foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", Flags).GetValue(null)))
-            {
-                registry.GetType().GetFields(Flags).ToList().ForEach(f => ((System.Collections.IDictionary)f.GetValue(registry)).Clear());
-            }
+            Engine.Reset();
             // The runtime doesn't run a type initializer twice, so the contract registries are emptied here.
             foreach (var registry in new[] { typeof(App.Common), typeof(App.IngameVisibleOnly) }.Select(t => t.GetField("Contracts", Flags).GetValue(null)))
             {
@@ -47,10 +42,11 @@ namespace SomethingIO.Tests
             Host.Boot(SaveFolder);
         }
 
-        /// <summary>A first start, past the intro comic, on the main menu.</summary>
-        public static TestGame AtMainMenu()
+        /// <summary>A first start, past the intro comic, on the main menu; an offline one starts with the network down.</summary>
+        public static TestGame AtMainMenu(bool offline = false)
         {
             var game = new TestGame();
+            UnityEngine.Networking.Reachability.Offline = offline;
             RunUntil(() => Object.FindObjectOfType<Comics>(), 60, "comics");
             UnityEngine.UI.Clicks.Click(Object.FindObjectOfType<Comics>().SkipPageButton);
             RunUntil(() => Contract<CUIManager>().CurrentMenuType.Value == SyvaNix.SomethingIO.Menus.MainMenu && Menu<UIMainMenu>().State == VisbilityStates.Shown, 60, "main menu");
