@@ -211,8 +211,7 @@ namespace SomethingIO.Tests
             Click("playerAreaButton");
             WaitForMenu(Menus.PlayerEditor);
             TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<UICrestItem>().Length == 11, 10, "crests listed");
-            var tile = UnityEngine.Object.FindObjectsOfType<UICrestItem>().Single(c => c.CrestItem.Id == "C10");
-            Assert.True(UnityEngine.UI.Clicks.Click(tile.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.interactable)));
+            ClickItem(UnityEngine.Object.FindObjectsOfType<UICrestItem>().Single(c => c.CrestItem.Id == "C10"));
             WaitForMenu(Menus.CrestInfo);
             Click("actionButton");
             TestGame.RunUntil(() => PlayFab.UserInventory.Items.Exists(i => i.ItemId == "C10"), 5, "crest granted");

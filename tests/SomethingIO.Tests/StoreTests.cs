@@ -24,9 +24,6 @@ namespace SomethingIO.Tests
         private static CUserDataManager User => TestGame.Contract<CUserDataManager>();
         private static CPlayFabManager PlayFab => TestGame.Contract<CPlayFabManager>();
 
-        /// <summary>Presses a listed item's own button.</summary>
-        private static void ClickItem(Component item) => Assert.True(Clicks.Click(item.GetComponentsInChildren<Button>().First(b => b.interactable)), item.name);
-
         /// <summary>What the main menu's navigation buttons do, for the menus whose buttons it keeps hidden.</summary>
         private static void Open(Menus menu)
         {

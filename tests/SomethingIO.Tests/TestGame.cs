@@ -56,6 +56,9 @@ namespace SomethingIO.Tests
         /// <summary>Presses a visible button as a person would; fails the test if there is none.</summary>
         public static void Click(string button) => Xunit.Assert.True(ConsoleView.Click(button), $"{button} not clickable\n{ConsoleView.Describe()}");
 
+        /// <summary>Presses a listed item's own button.</summary>
+        public static void ClickItem(Component item) => Xunit.Assert.True(UnityEngine.UI.Clicks.Click(item.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.interactable)), item.name);
+
         public static bool Shown(SyvaNix.SomethingIO.Menus menu) =>
             Contract<CUIManager>()?.CurrentMenuType.Value == menu
             && Object.FindObjectOfType<UIRoot>().AvialiableMenus.Single(m => m.MenuType == menu).State == VisbilityStates.Shown;
