@@ -24,7 +24,9 @@ namespace Example
         private static bool Visible(Component c) =>
             c && c.gameObject.activeInHierarchy && c.GetComponentsInParents<CanvasGroup>().All(g => !g.enabled || g.alpha > 0 && g.interactable);
 
-        private static T[] VisibleOf<T>() where T : Component => Object.FindObjectsOfType<T>().Where(Visible).ToArray();
+        /// <summary>The visible controls in hierarchy order: each root's tree top to bottom, as the screen lists them.</summary>
+        private static T[] VisibleOf<T>() where T : Component =>
+            Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(t => t.GetComponentsInChildren<T>()).Where(Visible).ToArray();
 
         private static string Name(Component c) => c.gameObject.name.TrimStart('_');
 

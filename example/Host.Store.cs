@@ -25,6 +25,10 @@ namespace Example
             var skinsToggle = Part<Toggle>(store, store.gameObject, "_skinsTabToggle");
             skinsToggle.group = group;
             skinsToggle.isOn = true;
+            // The no-internet status waits switched off until the currency tab finds no connection.
+            var offline = Part<Text>(store, store.gameObject, "_internetStatusText");
+            offline.gameObject.AddComponent<Localize>().SetTerm("Лист1/STR_NO_INTERNET_CONNECTION");
+            offline.enabled = false;
             // A skins page holds up to six skins, one page per category.
             skinsTab.gameObject.AddComponent<GridLayoutGroup>().constraintCount = 6;
             Set(currencyTab, "_currencyPackItemPrefab", Item<UICurrencyPackItem>(prefabs, "currencyPack", "_buyButton", "buyButton"));

@@ -92,6 +92,8 @@ namespace SomethingIO.Tests
             using var offline = TestGame.AtMainMenu(offline: true);
             Assert.False(PlayFab.IsLogged);
             Assert.Contains("texts: 0 | Player |", ConsoleView.Describe());
+            Click("addCurrencyButton");
+            TestGame.RunUntil(() => ConsoleView.Describe().Contains("No internet connection"), 10, "the store's offline status");
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using Example;
 using SyvaNix.SomethingIO;
 using SyvaNix.SomethingIO.Cloud;
 using SyvaNix.SomethingIO.Components;
+using SyvaNix.SomethingIO.Items;
 using SyvaNix.SomethingIO.Managers;
 using SyvaNix.SomethingIO.Systems;
 using SyvaNix.SomethingIO.UI;
@@ -40,11 +41,14 @@ namespace SomethingIO.Tests
 
         private static UICrestItem Crest(string id) => Shown<UICrestItem>().Single(c => c.CrestItem.Id == id);
 
-        /// <summary>The server pays a won match's ad-tripled reward (300 coins) and the game reloads its payload.</summary>
-        private static void EarnOnServer()
+        /// <summary>The server pays won matches' ad-tripled rewards (300 coins each) and the game reloads its payload.</summary>
+        private static void EarnOnServer(int matches = 1)
         {
-            var expected = PlayFab.UserInventory.SoftCurrency.Value + 300;
-            PlayFab.Account.ExecuteGetMatchReward.Execute(new PF_MatchResult { Place = 1, Rewarded = true, GameMode = "Classic" });
+            var expected = PlayFab.UserInventory.SoftCurrency.Value + 300 * matches;
+            for (var i = 0; i < matches; i++)
+            {
+                PlayFab.Account.ExecuteGetMatchReward.Execute(new PF_MatchResult { Place = 1, Rewarded = true, GameMode = "Classic" });
+            }
             PlayFab.UpdatePayload.Execute();
             TestGame.RunUntil(() => User.SoftCurrency.Value == expected, 5, "coins from the server");
         }
@@ -68,16 +72,19 @@ namespace SomethingIO.Tests
         public void SkinsAreListedByCategoryAndABoughtSkinSelectedAgainDressesTheMenuBurger()
         {
             using var game = TestGame.AtMainMenu();
-            EarnOnServer();
+            EarnOnServer(2);
             OpenSkins();
             Assert.All(Shown<UISkinItem>(), s => Assert.Equal(s.SkinItem.Category, s.GetComponentInParent<UISkinCategory>().Category));
+            var price = int.Parse(Skin("B02").GetComponentsInChildren<Text>().Single(t => t.name == "priceText").text);
 
             Act("B02");
             Assert.Equal("B02", User.SkinID.Value);
-            Assert.Equal(100, User.SoftCurrency.Value);
+            Assert.Equal(700 - price, User.SoftCurrency.Value);
             Assert.Contains(PlayFab.UserInventory.Items, i => i.ItemId == "B02");
 
-            Act("B01");
+            // The purchase rebuilt the list from the pool; the console numbers the tiles as the screen lists them.
+            Assert.True(ConsoleView.Click("skinButton#1"));
+            Click("actionButton");
             Assert.Equal("B01", User.SkinID.Value);
             Act("B02");
             Assert.Equal("B02", SaveSystem.LoadUserData().skinId);
@@ -94,13 +101,18 @@ namespace SomethingIO.Tests
 
             Act("B02");
             Act("B07");
-            Assert.Equal(new[] { "B07" }, StandInStore.Purchases);
+            // What the skins tab's starter-pack button does: the pack is sold for real money.
+            var starter = new CurrencyItem();
+            starter.Init(PlayFab.Store.CatalogItems.Value.Single(i => i.ItemId == "coin_pack_starterpack"));
+            starter.Purchase();
+            Engine.Run(2);
+            Assert.Equal(new[] { "coin_pack_starterpack" }, StandInStore.Purchases);
             Assert.Equal("B01", User.SkinID.Value);
             Assert.Equal(100, User.SoftCurrency.Value);
-            Assert.DoesNotContain(PlayFab.UserInventory.Items, i => i.ItemId == "B02" || i.ItemId == "B07");
+            Assert.DoesNotContain(PlayFab.UserInventory.Items, i => i.ItemId == "B02" || i.ItemId == "B07" || i.ItemId == "coin_pack_starterpack");
             Assert.Equal(VisbilityStates.Hidden, TestGame.Menu<UIPopup>().State);
 
-            EarnOnServer();
+            EarnOnServer(2);
             Assert.Equal("B01", User.SkinID.Value);
             Act("B02");
             Assert.Equal("B02", User.SkinID.Value);
@@ -110,13 +122,13 @@ namespace SomethingIO.Tests
         public void BackFromAMatchTheStoreSuggestsASkinThePlayerCanAfford()
         {
             using var game = TestGame.AtMainMenu();
-            EarnOnServer();
+            EarnOnServer(2);
             // What the get-reward screen does at the end of a match.
             TestGame.Contract<CMain>().MenuScenarios.Load.Execute(LoadMenuReferrer.MatchFinish);
             WaitForMenu(Menus.Store);
             TestGame.RunUntil(() => Shown<UISkinItem>().Length == 17, 10, "skins listed");
             Engine.Run(1);
-            Assert.Contains(Shown<Text>().Single(t => t.name == "skinNameText").text, new[] { "Cheeseburger", "Double Burger", "Chicken Burger", "Fish Burger" });
+            Assert.Contains(Shown<Text>().Single(t => t.name == "skinNameText").text, new[] { "Cheeseburger", "Double Burger", "Chicken Burger", "Fish Burger", "Veggie Burger" });
         }
 
         [Fact]
@@ -162,6 +174,11 @@ namespace SomethingIO.Tests
                 Assert.Equal(crest, User.CrestID.Value);
             }
             Assert.Equal(250, User.SoftCurrency.Value);
+
+            // A mission's crest tells the mission in words.
+            ClickItem(Crest("C10"));
+            WaitForMenu(Menus.CrestInfo);
+            Assert.Contains("| Eat food |", ConsoleView.Describe());
         }
 
         [Fact]
@@ -199,7 +216,7 @@ namespace SomethingIO.Tests
         public void ABadgeShowsForANewSkinUntilItIsViewed()
         {
             using var game = TestGame.AtMainMenu();
-            EarnOnServer();
+            EarnOnServer(2);
             OpenSkins();
             Act("B02");
             Act("B01");
