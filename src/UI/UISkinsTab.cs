@@ -5,7 +5,6 @@ using System.Linq;
 using DG.Tweening;
 using I2.Loc;
 using Lean.Pool;
-
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,27 +1,18 @@
-// Stand-in for the Adjust SDK event (com.adjust.sdk.AdjustEvent): holds the token, revenue and transaction id.
+// Stand-in for the Adjust SDK event (com.adjust.sdk.AdjustEvent): nothing reads it, so it keeps nothing.
 namespace com.adjust.sdk
 {
     public class AdjustEvent
     {
         public AdjustEvent(string eventToken)
         {
-            EventToken = eventToken;
         }
-
-        public string EventToken { get; }
-        public double Revenue { get; private set; }
-        public string Currency { get; private set; }
-        public string TransactionId { get; private set; }
 
         public void setRevenue(double amount, string currency)
         {
-            Revenue = amount;
-            Currency = currency;
         }
 
         public void setTransactionId(string transactionId)
         {
-            TransactionId = transactionId;
         }
     }
 }

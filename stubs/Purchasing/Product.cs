@@ -55,8 +55,8 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
         public bool availableToPurchase { get; }
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
+        public string receipt { get; }
+        public string transactionID { get; }
     }
 
     public class ProductCollection

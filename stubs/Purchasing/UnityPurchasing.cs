@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP's entry point (UnityPurchasing) and the store behind it: lists the added products a frame later and answers every purchase unpaid, unless a test approves payments (StandInStore).
+// Stand-in for Unity IAP's entry point (UnityPurchasing) and the store behind it: lists the added products a frame later at one price and answers every purchase unpaid.
 using System;
 using System.Linq;
 using System.Threading;
@@ -7,10 +7,12 @@ namespace UnityEngine.Purchasing
 {
     public static class UnityPurchasing
     {
+        private const decimal Price = 1.99m;
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = builder.Products
-                .Select(d => new Product(d, new ProductMetadata(d.id, StandInStore.PriceOf(d.id))))
+                .Select(d => new Product(d, new ProductMetadata(d.id, Price)))
                 .ToArray();
             var store = new Store(listener, new ProductCollection(products));
             var context = SynchronizationContext.Current;
@@ -39,22 +41,11 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 StandInStore.Purchases.Add(product.definition.id);
-                Later(() =>
-                {
-                    if (!StandInStore.PaymentsApproved)
-                    {
-                        _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                        return;
-                    }
-                    product.transactionID = "standin-" + StandInStore.Purchases.Count;
-                    product.receipt = "{\"Payload\":\"{\\\"json\\\":\\\"{}\\\",\\\"signature\\\":\\\"\\\"}\"}";
-                    _listener.ProcessPurchase(new PurchaseEventArgs(product));
-                });
+                Later(() => _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
 
             public void ConfirmPendingPurchase(Product product)
             {
-                StandInStore.Confirmed.Add(product.definition.id);
             }
 
             /// <summary>Never at once: on the caller's loop context, else on the engine's next frame.</summary>

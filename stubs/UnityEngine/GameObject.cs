@@ -61,8 +61,6 @@ namespace UnityEngine
         public bool activeInHierarchy =>
             !IsDestroyed && !Building && !TemplateRoot() && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        public bool isStatic { get; set; }
-
         private bool TemplateRoot() => transform.root.gameObject.IsTemplate;
 
         public void SetActive(bool value)

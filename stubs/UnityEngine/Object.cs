@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public int GetInstanceID() => base.GetHashCode();
-
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 
         public static void Destroy(Object obj, float t)
@@ -48,14 +46,6 @@ namespace UnityEngine
             if (obj)
             {
                 Engine.ScheduleDestroy(obj, t);
-            }
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                Engine.DestroyNow(obj);
             }
         }
 

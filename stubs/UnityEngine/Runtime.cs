@@ -11,20 +11,14 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad => time - _levelLoadTime;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
-            deltaTime = dt * timeScale;
+            deltaTime = dt;
             time += deltaTime;
         }
 
@@ -32,9 +26,8 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = unscaledTime = _levelLoadTime = 0;
+            time = deltaTime = _levelLoadTime = 0;
             frameCount = 0;
-            timeScale = 1f;
             fixedDeltaTime = 0.02f;
         }
     }
@@ -93,11 +86,12 @@ namespace UnityEngine
         /// <summary>What OpenURL was asked to open, in order.</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
 
-        public static bool QuitRequested { get; private set; }
-
         public static void OpenURL(string url) => OpenedURLs.Add(url);
 
-        public static void Quit() => QuitRequested = true;
+        /// <summary>The host keeps running; a person leaves it with its own quit command.</summary>
+        public static void Quit()
+        {
+        }
 
         internal static void Report(string message, string stackTrace, LogType type) =>
             logMessageReceived?.Invoke(message, stackTrace, type);

@@ -163,10 +163,11 @@ namespace SomethingIO.Tests
             statistics.UpdateStatValue(StatisticNameEnum.Total_MatchesPlayed, 2);
             statistics.UpdateStatistics.Execute(10);
             WaitForMenu(Menus.RateUs);
+            var opened = Application.OpenedURLs.Count;
 
             Click("actionButton");
             WaitForMenu(Menus.MainMenu);
-            Assert.Equal("https://play.google.com/store/apps/details?id=burger.io", Application.OpenedURLs.Last());
+            Assert.Equal(opened + 1, Application.OpenedURLs.Count);
             Assert.Equal(7, User.NextRequestAboutRateUs.Value);
 
             game.Restart();

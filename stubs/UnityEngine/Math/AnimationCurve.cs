@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve and Keyframe: keys evaluated as a cubic Hermite spline, clamped outside the keys.
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: straight lines between the keys, clamped outside them.
 using System;
 
 namespace UnityEngine
@@ -8,15 +8,11 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
         public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            inTangent = 0f;
-            outTangent = 0f;
         }
     }
 
@@ -45,7 +41,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Value at time: 0 with no keys, the end key's value outside the key range, else the Hermite segment.</summary>
+        /// <summary>Value at time: 0 with no keys, the end key's value outside the key range, else the line between the keys around it.</summary>
         public float Evaluate(float time)
         {
             if (_keys.Length == 0)
@@ -74,14 +70,7 @@ namespace UnityEngine
             {
                 return k1.value;
             }
-            float s = (time - k0.time) / dt;
-            float s2 = s * s;
-            float s3 = s2 * s;
-            float h00 = 2f * s3 - 3f * s2 + 1f;
-            float h10 = s3 - 2f * s2 + s;
-            float h01 = -2f * s3 + 3f * s2;
-            float h11 = s3 - s2;
-            return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+            return k0.value + (k1.value - k0.value) * (time - k0.time) / dt;
         }
     }
 }
