@@ -35,8 +35,10 @@ namespace SomethingIO.Tests
             return game;
         }
 
+        /// <summary>The player's points, with the plain food taken off the map so only what the test brings changes them.</summary>
         private static void SetPoints(int points)
         {
+            Match.AllFoods.Where(f => !f.IsPoisoned && !f.IsSpeedBoost).ToList().ForEach(f => f.gameObject.SetActive(false));
             Self.Points.Value = points;
             Engine.Run(0.2f);
         }

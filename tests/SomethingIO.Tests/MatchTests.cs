@@ -240,9 +240,10 @@ namespace SomethingIO.Tests
             Assert.Equal((1, Core.Rewards[0]), (Match.SelfMatchResults.Value.Place, Match.SelfMatchResults.Value.Reward));
             Assert.Equal(1, User.DifficultyLevel.Value);
             var bots = Match.AllPlayers.Where(p => !p.IsSelf.Value).ToList();
-            var standing = bots.Select(b => b.transform.position).ToList();
+            // Where each bot stands on the ground: one falling through the floor goes on falling.
+            var standing = bots.Select(b => new Vector2(b.transform.position.x, b.transform.position.z)).ToList();
             Engine.Run(2);
-            Assert.Equal(standing, bots.Select(b => b.transform.position));
+            Assert.Equal(standing, bots.Select(b => new Vector2(b.transform.position.x, b.transform.position.z)));
 
             ToRewardScreen();
             Click("collectButton");

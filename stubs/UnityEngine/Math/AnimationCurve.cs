@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve and Keyframe: straight lines between the keys, clamped outside them.
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: keys with flat tangents, as the game's data has them, so each segment eases in and out; clamped outside the keys.
 using System;
 
 namespace UnityEngine
@@ -41,7 +41,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Value at time: 0 with no keys, the end key's value outside the key range, else the line between the keys around it.</summary>
+        /// <summary>Value at time: 0 with no keys, the end key's value outside the key range, else the eased segment between the keys around it.</summary>
         public float Evaluate(float time)
         {
             if (_keys.Length == 0)
@@ -70,7 +70,8 @@ namespace UnityEngine
             {
                 return k1.value;
             }
-            return k0.value + (k1.value - k0.value) * (time - k0.time) / dt;
+            float s = (time - k0.time) / dt;
+            return k0.value + (k1.value - k0.value) * s * s * (3f - 2f * s);
         }
     }
 }
