@@ -31,8 +31,7 @@ namespace UnityEngine.Purchasing
             localizedTitle = title;
             localizedDescription = "";
             localizedPriceString = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
-            // Parsed back from the two-decimal text, so the value keeps two decimals (1.99, 2.00).
-            localizedPrice = decimal.Parse(localizedPriceString.Substring(1), System.Globalization.CultureInfo.InvariantCulture);
+            localizedPrice = price;
             isoCurrencyCode = "USD";
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using MoreMountains.NiceVibrations;
@@ -241,9 +242,10 @@ namespace SomethingIO.Tests
             Assert.Equal(1, User.DifficultyLevel.Value);
             var bots = Match.AllPlayers.Where(p => !p.IsSelf.Value).ToList();
             // Where each bot stands on the ground: one falling through the floor goes on falling.
-            var standing = bots.Select(b => new Vector2(b.transform.position.x, b.transform.position.z)).ToList();
+            List<Vector2> Standing() => bots.Select(b => new Vector2(b.transform.position.x, b.transform.position.z)).ToList();
+            var standing = Standing();
             Engine.Run(2);
-            Assert.Equal(standing, bots.Select(b => new Vector2(b.transform.position.x, b.transform.position.z)));
+            Assert.Equal(standing, Standing());
 
             ToRewardScreen();
             Click("collectButton");

@@ -83,7 +83,7 @@ namespace SomethingIO.Tests
             Assert.Contains(PlayFab.UserInventory.Items, i => i.ItemId == "B02");
 
             // The purchase rebuilt the list from the pool; the console numbers the tiles as the screen lists them.
-            Assert.True(ConsoleView.Click("skinButton#1"));
+            Click("skinButton#1");
             Click("actionButton");
             Assert.Equal("B01", User.SkinID.Value);
             Act("B02");
