@@ -4,14 +4,13 @@ namespace SyvaNix.SomethingIO.Managers
 {
     /// <summary>
     /// Sits in the first scene beside the managers and starts the game: it registers the build's
-    /// store switches (this build sells no coins for money, so ads_iap stays off), and once CMain
-    /// is registered it loads the menu from the boot screen.
+    /// store switches, and once CMain is registered it loads the menu from the boot screen.
     /// </summary>
     public class GameStarter : MonoBehaviour
     {
         private async void Start()
         {
-            App.Common.Register(new CBPLogAsset());
+            App.Common.Register(new CBPLogAsset { ads_iap = true });
             var main = await App.Common.ResolveAsync<CMain>();
             main.MenuScenarios.Load.Execute(LoadMenuReferrer.BootScreen);
         }

@@ -75,7 +75,8 @@ namespace SomethingIO.Tests
             EarnOnServer(2);
             OpenSkins();
             Assert.All(Shown<UISkinItem>(), s => Assert.Equal(s.SkinItem.Category, s.GetComponentInParent<UISkinCategory>().Category));
-            var price = int.Parse(Skin("B02").GetComponentsInChildren<Text>().Single(t => t.name == "priceText").text);
+            int Price(string skin) => int.Parse(Skin(skin).GetComponentsInChildren<Text>().Single(t => t.name == "priceText").text);
+            var price = Price("B02");
 
             Act("B02");
             Assert.Equal("B02", User.SkinID.Value);
@@ -83,6 +84,7 @@ namespace SomethingIO.Tests
             Assert.Contains(PlayFab.UserInventory.Items, i => i.ItemId == "B02");
 
             // The purchase rebuilt the list from the pool; the console numbers the tiles as the screen lists them.
+            Assert.Equal(10000, Price("B08"));
             Click("skinButton#1");
             Click("actionButton");
             Assert.Equal("B01", User.SkinID.Value);
