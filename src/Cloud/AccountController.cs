@@ -76,9 +76,9 @@ namespace SyvaNix.SomethingIO.Cloud
 
         private void OnDisable()
         {
-            // After Dispose the CompositeDisposable drops any later Add, so subscriptions made by
-            // a second OnEnable on this same object do not stay live.
-            _lifeTimeDisposables.Dispose();
+            // Clear, not Dispose, so the group stays usable and a second OnEnable on this same
+            // object subscribes again.
+            _lifeTimeDisposables.Clear();
         }
 
         private void OnLoginHandler()

@@ -39,9 +39,9 @@ namespace SyvaNix.SomethingIO.Cloud
 
         private void OnDisable()
         {
-            // Dispose, not Clear: once disposed, the same composite disposes anything added later,
-            // so re-enabling this component leaves the new subscriptions inactive at once.
-            _lifeTimeDisposables.Dispose();
+            // Clear, not Dispose: the composite stays usable, so re-enabling this component
+            // subscribes again.
+            _lifeTimeDisposables.Clear();
         }
 
         #region Plafab API calls

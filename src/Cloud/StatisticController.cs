@@ -40,12 +40,12 @@ namespace SyvaNix.SomethingIO.Cloud
 
         private void OnDisable()
         {
-            _lifeTimeDisposables.Dispose();
+            _lifeTimeDisposables.Clear();
         }
 
         /// <summary>
-        /// A missing profile, or a stat count different from the enum's, resets every stat to zero,
-        /// including values the player already had.
+        /// A missing profile, or a stat count different from the enum's, uploads zero for each stat
+        /// the player lacks; values the player already has are not sent.
         /// </summary>
         private void OnPlayFabLoginHandler()
         {
@@ -61,7 +61,7 @@ namespace SyvaNix.SomethingIO.Cloud
 
             if (singledStatsList == null || singledStatsList.Count != StatsCount)
             {
-                UploadAllStatisticsValues();
+                UploadAllStatisticsValues(singledStatsList);
                 return;
             }
         }
@@ -69,9 +69,9 @@ namespace SyvaNix.SomethingIO.Cloud
         #region Statistic Update
 
         /// <summary>
-        /// Initialize empty values for statistics on first login.
+        /// Initialize empty values for the statistics the player lacks on login.
         /// </summary>
-        private void UploadAllStatisticsValues()
+        private void UploadAllStatisticsValues(List<StatisticModel> existingStats = null)
         {
             var statsUploadList = new List<StatisticUpdate>();
 
@@ -79,6 +79,8 @@ namespace SyvaNix.SomethingIO.Cloud
 
             foreach (var value in values)
             {
+                if (existingStats != null && existingStats.Exists(s => s.Name == value.ToString())) continue;
+
                 statsUploadList.Add(new StatisticUpdate
                 {
                     StatisticName = value.ToString(),
@@ -92,7 +94,7 @@ namespace SyvaNix.SomethingIO.Cloud
             }, 
             result =>
             {
-                Debug.Log("Successfully uploaded all statistics with default values!");
+                Debug.Log("Successfully uploaded missing statistics with default values!");
 
                 _playFab.UpdatePayload.Execute();
             },
@@ -131,28 +133,28 @@ namespace SyvaNix.SomethingIO.Cloud
                 }
             };
 
-            // Points are sent together with anything queued through UpdateStatValue. The queue is
-            // cleared only on success, so after a failure the same four point entries are added
-            // again on the next call.
+            // Points are sent together with anything queued through UpdateStatValue. The batch is
+            // taken out of the queue, so changes queued while it is in flight stay for the next
+            // call; after a failure it goes back to the front of the queue, and the same four point
+            // entries are added again on the next call.
             _contract.StatisticsForUpdate.AddRange(stats);
+            var sentStatistics = new List<StatisticUpdate>(_contract.StatisticsForUpdate);
+            _contract.StatisticsForUpdate.Clear();
 
             PlayFabClientAPI.UpdatePlayerStatistics(new UpdatePlayerStatisticsRequest
             {
-                Statistics = _contract.StatisticsForUpdate
+                Statistics = sentStatistics
             }, 
             result => 
             {
                 Debug.Log("Successfully updated player points statistics!");
-
-                // Cleared only after the server accepts the batch, so queued changes survive a
-                // failed request.
-                _contract.StatisticsForUpdate.Clear();
 
                 _playFab.UpdatePayload.Execute();
             }, 
             error =>
             {
                 Debug.LogError(error.ErrorMessage);
+                _contract.StatisticsForUpdate.InsertRange(0, sentStatistics);
             }, null, null);
         }
 

@@ -14,8 +14,12 @@ namespace SyvaNix.SomethingIO.DebugHelpers
         private void OnEnable()
         {
             _signalImage.gameObject.SetActive(false);
-            // Each enable adds one more subscription and nothing removes it.
             Application.logMessageReceived += HandleLog;
+        }
+
+        private void OnDisable()
+        {
+            Application.logMessageReceived -= HandleLog;
         }
 
         void HandleLog(string condition, string trace, LogType type)

@@ -28,6 +28,14 @@ namespace SomethingIO.Tests
 
         private static int Stat(string name) => PlayFab.Payload.Value.PlayerProfile.Statistics.SingleOrDefault(s => s.Name == name)?.Value ?? -1;
 
+        /// <summary>Turns the object of a controller off and on again, as a scene change may.</summary>
+        private static void Reenable<T>() where T : Component
+        {
+            var go = UnityEngine.Object.FindObjectOfType<T>().gameObject;
+            go.SetActive(false);
+            go.SetActive(true);
+        }
+
         private static void Rename(string typed)
         {
             Click("playerAreaButton");
@@ -98,6 +106,7 @@ namespace SomethingIO.Tests
         public void ANameTypedInThePlayerEditorIsCorrectedSentAndShownBack()
         {
             using var game = TestGame.AtMainMenu();
+            Reenable<AccountController>();
             Rename("Al");
 
             TestGame.RunUntil(() => PlayFab.Account.DisplayName.Value == "Al_", 5, "name from the server");
@@ -137,6 +146,7 @@ namespace SomethingIO.Tests
             game.Restart();
             WaitForMenu(Menus.MainMenu);
 
+            Reenable<LeaderboardController>();
             UI.HideCurrentMenu.Execute();
             UI.ShowMenu.Execute(Menus.Leaderboard);
             WaitForMenu(Menus.Leaderboard);
@@ -225,9 +235,13 @@ namespace SomethingIO.Tests
             statistics.UpdateStatValue(StatisticNameEnum.PerMatch_Mass, 20);
             Assert.Equal(0, Stat("Total_EatenFood"));
 
+            Reenable<StatisticController>();
             statistics.UpdateStatistics.Execute(40);
+            statistics.UpdateStatValue(StatisticNameEnum.Total_EatenFood, 5); // queued while the upload is in flight
             TestGame.RunUntil(() => Stat("Highscore") == 40, 5, "statistics sent");
             Assert.Equal((7, 20, 40), (Stat("Total_EatenFood"), Stat("PerMatch_Mass"), Stat("Daily_Points")));
+            statistics.UpdateStatistics.Execute(0);
+            TestGame.RunUntil(() => Stat("Total_EatenFood") == 12, 5, "the change queued in flight sent next");
             Assert.Empty(statistics.StatisticsForUpdate);
             Assert.Equal(40, UserData.Highscore.Value);
         }

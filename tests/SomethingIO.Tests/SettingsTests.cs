@@ -230,6 +230,14 @@ namespace SomethingIO.Tests
             Debug.LogError("not an exception");
             Assert.False(marker.activeSelf);
 
+            // Turned off, the catcher no longer marks; turned on again, it marks once more.
+            var catcher = Object.FindObjectOfType<CrashCatcher>().gameObject;
+            catcher.SetActive(false);
+            SynchronizationContext.Current.Post(_ => throw new InvalidOperationException("crash"), null);
+            Engine.Run(0.1f);
+            Assert.False(marker.activeSelf);
+            catcher.SetActive(true);
+
             SynchronizationContext.Current.Post(_ => throw new InvalidOperationException("crash"), null);
             Engine.Run(0.1f);
             Assert.True(marker.activeSelf);
