@@ -46,6 +46,7 @@ namespace SyvaNix.SomethingIO
 
 		readonly CompositeDisposable _lifetimeDisposables = new CompositeDisposable();
 		readonly CompositeDisposable _showtimeDisposables = new CompositeDisposable();
+		readonly CompositeDisposable _debuffDisposables = new CompositeDisposable();
 
 		async void OnEnable()
 		{
@@ -106,8 +107,6 @@ Debug.Log("zys8------------------------:021");
 			else if(_userData.SelectedMode.Value == GameModes.Single)
 			{
 Debug.Log("zys8------------------------:022");
-				// Tied to the lifetime set, so it survives hiding; every later show adds another
-				// subscription.
 				player.FoodEaten.Subscribe(val =>
 				{
 					Debug.Log("zys8------------------------:023");
@@ -116,17 +115,17 @@ Debug.Log("zys8------------------------:022");
 					// foods yields NaN or Infinity text.
 					_pointsText.text = $"{val / (float) _match.AllFoods.Count * 100:F1}%";
 					Debug.Log("zys8------------------------:024");
-				}).AddTo(_lifetimeDisposables);
+				}).AddTo(_showtimeDisposables);
 			}
 Debug.Log("zys8------------------------:025");
                     
 
-			// These subscriptions live until OnDisable, not until hide, so repeated StartCountdown
-			// states add another set of status-effect subscriptions each time.
+			// A show during the start countdown binds again; the bot markers are built once and the
+			// status-effect subscriptions replace the previous set.
 			_match.State.Where(s => s == MatchState.StartCountdown).Subscribe(a => {
 				BindingBotInfos(player);
 				PlayerDebuffsSubscribe(player);
-			}).AddTo(_lifetimeDisposables);
+			}).AddTo(_showtimeDisposables);
 Debug.Log("zys8------------------------:026");
                     
 			// Hides the top panel and respawn block while the start countdown runs; the Game state
@@ -250,6 +249,7 @@ Debug.Log("zys8------------------------:035");
 		{
 			AdsManager.Instance.shutDownBannerAds(AdsManager.BANNER_TYPE_INDEX.BANNER_INDEX0);
 			_lifetimeDisposables.Clear();
+			_debuffDisposables.Clear();
 		}
 		public bool isShowGamePlaque;
 		/// <summary>
@@ -352,14 +352,15 @@ Debug.Log("zys8------------------------:035");
 
 		void PlayerDebuffsSubscribe(PlayerInfoComponent player)
 		{
+			_debuffDisposables.Clear();
 			player.IsPoisoned.Subscribe(val => { Debuff(val, DebuffEnum.Poison); })
-				.AddTo(_lifetimeDisposables);
+				.AddTo(_debuffDisposables);
 			player.IsSpeedBoosted.Subscribe(val => { Debuff(val, DebuffEnum.Energy); })
-				.AddTo(_lifetimeDisposables);
+				.AddTo(_debuffDisposables);
 			player.IsOnFire.Subscribe(val => { Debuff(val, DebuffEnum.Fire); })
-				.AddTo(_lifetimeDisposables);
+				.AddTo(_debuffDisposables);
 			player.IsSlowedByFog.Subscribe(val => { Debuff(val, DebuffEnum.Snow); })
-				.AddTo(_lifetimeDisposables);
+				.AddTo(_debuffDisposables);
 		}
 
 		/// <summary>

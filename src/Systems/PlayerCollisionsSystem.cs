@@ -20,6 +20,11 @@ namespace SyvaNix.SomethingIO.Systems
                .AddTo(_lifetimeDisposables);
         }
 
+        private void OnDisable()
+        {
+            _lifetimeDisposables.Clear();
+        }
+
         /// <summary>
         /// Pairs on different levels ignore each other's skin colliders, so only players on the
         /// same level collide. This runs on both level-up and level-down events.

@@ -46,11 +46,12 @@ namespace SyvaNix.SomethingIO.Systems
         {
             _matchManager.AllPlayers.ForEach(player =>
             {
-                // Dead players lose poison at once, and this runs before the timestamp check, so
-                // they cannot be poisoned again while dead.
+                // Dead players lose poison at once, timestamp included, so they cannot be poisoned
+                // again while dead or after their respawn.
                 if (!player.IsAlive.Value)
                 {
                     player.IsPoisoned.Value = false;
+                    player.PoisonedTimestamp.Value = float.MinValue;
                     return;
                 }
                 

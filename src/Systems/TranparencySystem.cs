@@ -46,7 +46,8 @@ namespace SyvaNix.SomethingIO.Systems
         private void UpdateRaycast()
         {
             var hitsCount = Physics.RaycastNonAlloc(_gameCamera.transform.position,
-                (_player.transform.position - _gameCamera.transform.position).normalized, _raycastHits, 100f,
+                (_player.transform.position - _gameCamera.transform.position).normalized, _raycastHits,
+                (_player.transform.position - _gameCamera.transform.position).magnitude,
                 _layermask);
             for (var i = 0; i < hitsCount; i++)
             {

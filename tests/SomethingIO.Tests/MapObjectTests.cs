@@ -100,6 +100,26 @@ namespace SomethingIO.Tests
             }
             Assert.False(Self.IsPoisoned.Value);
             Assert.Equal(2, changes);
+            // Back to life while the poison's time is not yet over, it stays unpoisoned.
+            TestGame.RunUntil(() => Self.IsAlive.Value, Core.RespawnTime + 1, "respawned");
+            Engine.Run(0.2f);
+            Assert.False(Self.IsPoisoned.Value);
+        }
+
+        [Fact]
+        public void SceneryBetweenTheCameraAndThePlayerTurnsSeeThroughAndSceneryBeyondItStaysSolid()
+        {
+            using var game = Loaded();
+            var camera = TestGame.Contract<CCameraManager>().GameCamera.Value.transform.position;
+            var ray = Self.transform.position - camera;
+            var scenery = Object.FindObjectsOfType<TransparentableObject>();
+            // Each one's collider sits a unit above it.
+            scenery[0].transform.position = camera + ray * 0.5f - Vector3.up;
+            scenery[1].transform.position = Self.transform.position + ray.normalized * 3 - Vector3.up;
+            Engine.Run(0.3f);
+            var seeThrough = TestGame.Contract<CConfig>().View.TransparentMaterial;
+            Assert.Equal(seeThrough, scenery[0].GetComponent<Renderer>().sharedMaterial);
+            Assert.NotEqual(seeThrough, scenery[1].GetComponent<Renderer>().sharedMaterial);
         }
 
         [Fact]
