@@ -36,6 +36,8 @@ namespace SyvaNix.SomethingIO.Components {
     /// </summary>
     private void OnEnable() {
       _viewAnchror.SetActive(true);
+      _animator1.enabled = true;
+      _animator2.enabled = true;
 
       _info = GetComponent<BombInfoComponent>();
       _triggeredEffect.Stop();

@@ -731,13 +731,13 @@ namespace SyvaNix.SomethingIO.Components
         }
 
         /// <summary>
-        /// Every call starts another periodic check, and the earlier check subscription is
-        /// overwritten without being disposed.
+        /// Each call ends the earlier periodic check; only switching attraction on starts a new one.
         /// </summary>
         public void SetAttractedByPlayer(bool val)
         {
             _isAttractedByPlayer = val;
-            InitAttraction();
+            _attractionRadiusCheckDisposable?.Dispose();
+            if (val) { InitAttraction(); }
         }
 
         

@@ -53,6 +53,8 @@ namespace SyvaNix.SomethingIO.Components {
     }
 
     private void OnDisable() {
+      StopCoroutine(_alternationRoutine);
+      SetFiring(false);
     }
 
     private IEnumerator AlternationRoutine() {

@@ -48,6 +48,9 @@ namespace SyvaNix.SomethingIO.Components
         protected virtual void OnEnable()
         {
             _state = CrashState.Solid;
+            _solidAnchor.SetActive(true);
+            _breakableAnchor.GetComponentsInChildren<Collider>(true).ForEach(c => c.enabled = true);
+            _breakableAnchor.SetActive(false);
             CacheColliders();
             _crashTrigger.enabled = true;
             _crashCollisionDetection = _crashTrigger.OnTriggerEnterAsObservable()

@@ -132,9 +132,9 @@ namespace SyvaNix.SomethingIO.Components
         
         private void OnTriggerExit(Collider other)
         {
-            // Looks up the component on the collider itself, while entry uses the attached
-            // rigidbody.
-            var food = other.GetComponent<FoodInfoComponent>();
+            // Looks the food up through the attached rigidbody, as entry does.
+            if (other.attachedRigidbody == null) return;
+            var food = other.attachedRigidbody.GetComponent<FoodInfoComponent>();
             if (food == null) return;
             food.ConveyorInfo.ExitsCount++;
             // Removed only when every entered collider has left; counters reset so the next entry
@@ -158,11 +158,11 @@ namespace SyvaNix.SomethingIO.Components
                 f.transform.position = Vector3.MoveTowards(f.transform.position, nextWP.transform.position, this.Speed * Time.deltaTime);
                 var a = f.transform.position - prevWP.transform.position;
                 var b = nextWP.transform.position - prevWP.transform.position;
-                // Projection of progress on the XZ plane; when b.sqrMagnitude minus the dot falls
-                // to ReachDistanceCoeff or below, the waypoint counts as reached. Example: b of
-                // length 4 gives 16, so a dot of 15.5 passes with a coefficient of 0.5.
+                // Projection of progress on the XZ plane; when b's XZ squared length minus the dot
+                // falls to ReachDistanceCoeff or below, the waypoint counts as reached. Example: b
+                // of length 4 gives 16, so a dot of 15.5 passes with a coefficient of 0.5.
                 var dot = Vector2.Dot(a.GetXZ(), b.GetXZ());
-                if (b.sqrMagnitude - dot <= nextWP.ReachDistanceCoeff)
+                if (b.GetXZ().sqrMagnitude - dot <= nextWP.ReachDistanceCoeff)
                 {
                     if (nextWP.Index >= _waypoints.Count - 1)
                     {

@@ -50,10 +50,11 @@ namespace SyvaNix.SomethingIO.Components
             Colliders.ForEach(c => { });
             NavMeshObstacles.ForEach(o => { });
             
-            if (Rigidbody != null)
+            if (Rigidbody != null && _physicsStateDisposable == null)
             {
                 // Bodies that start kinematic are never switched; only their colliders follow
-                // visibility.
+                // visibility. Read on the first enable only, since DisablePhysics makes the body
+                // kinematic later.
                 _hasKinamaticRB = Rigidbody.isKinematic;
             }
 

@@ -56,14 +56,15 @@ namespace SyvaNix.SomethingIO.Components
 
 		void ControlUpdate()
 		{
-			// Rotation input counts only while a drag is active; DeltaX keeps its last value after
-			// the drag ends.
+			// Rotation input counts only while a drag is active; each delta is used once, so a finger
+			// held still turns nothing.
 			if (!_camControl.IsDrag)
 				return;
 			
 			// Drag pixels are scaled by the configured speed and 0.002; for example, 100 px at
 			// speed 10 adds 2 degrees of yaw.
 			_x += _camControl.DeltaX * _config.Core.OrbitCamRotSpeedX * 0.002f;
+			_camControl.DeltaX = 0f;
 		}
 
 		void OrbitLateUpdate()

@@ -10,14 +10,15 @@ namespace SyvaNix.SomethingIO.Components
 	/// </summary>
 	public class OrbitCamControl : MonoBehaviour, IDragHandler, IEndDragHandler
 	{
-		public float DeltaX { get; private set; }
+		public float DeltaX { get; set; }
 
 		public bool IsDrag { get; private set; }
 
 		public void OnDrag(PointerEventData eventData)
 		{
 			IsDrag = true;
-			// Holds only the latest frame's delta, not a running total.
+			// Holds only the latest drag event's delta, not a running total; the reader zeroes it once
+			// used, as a finger held still sends no drag event.
 			DeltaX = eventData.delta.x;
 		}
 

@@ -41,6 +41,7 @@ namespace SyvaNix.SomethingIO.Components
         private async void OnEnable()
         {
             _agent = GetComponent<NavMeshAgent>();
+            _agent.enabled = true;
             _agent.updateRotation = true;
             _animator = GetComponent<Animator>();
             _match = await App.IngameVisibleOnly.ResolveAsync<CMatchManager>();

@@ -62,9 +62,8 @@ namespace SyvaNix.SomethingIO.Components
         {
             _lastDir = dir;
             var newDegrees = Vector2.SignedAngle(Vector2.up, dir);
-            // This compares against the stored, already negated target, so only a straight-ahead
-            // stick (angle 0) or exactly 180 ever matches and returns early.
-            if (Mathf.Approximately(_desiredRotation, newDegrees)) return;
+            // The stored target is negated, so the new angle is negated before comparing.
+            if (Mathf.Approximately(_desiredRotation, -newDegrees)) return;
 
             _moveStarted = true;
             // Stored negated: SignedAngle is counter-clockwise positive, while Unity's yaw turns

@@ -94,6 +94,9 @@ namespace SyvaNix.SomethingIO.Components
             // object is enabled again.
             _skinBindings.Clear();
             _lifetimeDisposables.Clear();
+            // The effects go back to their base scales, which OnEnable captures again.
+            _onFireEffect.transform.localScale = _fireEffectBaseScale;
+            _bubblesEffect.transform.localScale = _bubblesEffectBaseScale;
             
             Destroy(_skin);
         }
@@ -237,7 +240,7 @@ namespace SyvaNix.SomethingIO.Components
             // A scale tween that is still running is killed, so it cannot fight the new target.
             if (_scaleTweener != null && _scaleTweener.active)
             {
-                DOTween.Kill(_scaleTweener.id);
+                _scaleTweener.Kill();
             }
             
             if (tweening)

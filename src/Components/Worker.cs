@@ -45,6 +45,7 @@ namespace SyvaNix.SomethingIO.Components
             _animator.SetFloat("WalkSpeedMultiplier", _moveSpeed / _walkAnimationSpeedDivider);
             _reversedDirection = false;
             _agent.speed = _moveSpeed;
+            _agent.enabled = true;
 
             StartMoving();
         }

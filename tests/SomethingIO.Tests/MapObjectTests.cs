@@ -60,6 +60,17 @@ namespace SomethingIO.Tests
             points = Self.Points.Value;
             Engine.Run(1);
             Assert.Equal(points, Self.Points.Value);
+
+            // Switched off while firing, the trap goes out; switched on again, it runs one fresh cycle (3 s fire, 1 s idle).
+            var trap = Object.FindObjectOfType<FireTrap>();
+            TestGame.RunUntil(() => !trap.IsFiring, 4, "idle");
+            TestGame.RunUntil(() => trap.IsFiring, 2, "firing");
+            trap.enabled = false;
+            Engine.Run(0.5f);
+            Assert.False(trap.IsFiring);
+            trap.enabled = true;
+            Engine.Run(3.25f);
+            Assert.False(trap.IsFiring);
         }
 
         [Fact]
@@ -115,6 +126,12 @@ namespace SomethingIO.Tests
             Assert.Equal(1, Match.MatchStats.HitBomb);
             var shakeAnchor = Get<Transform>(TestGame.Contract<CCameraManager>().GameCamera.Value, "_shakeAnchor");
             TestGame.RunUntil(() => shakeAnchor.localPosition.sqrMagnitude > 0f, 0.5f, "camera shake");
+
+            // The exploded bomb taken again, as from a pool, animates again.
+            var view = bomb.GetComponent<BombViewComponent>();
+            bomb.gameObject.SetActive(false);
+            bomb.gameObject.SetActive(true);
+            Assert.True(Get<Animator>(view, "_animator1").enabled && Get<Animator>(view, "_animator2").enabled);
         }
 
         [Fact]
@@ -167,6 +184,15 @@ namespace SomethingIO.Tests
             Engine.Run(1);
             Assert.InRange(food.transform.position.x - start.x, conveyor.Speed * 0.9f, conveyor.Speed * 1.1f);
             Assert.Equal(start.z, food.transform.position.z);
+
+            // A belt climbing to its last waypoint still carries the food up there and back.
+            conveyor.transform.GetChild(2).position += new Vector3(0, 0.5f, 0);
+            TestGame.RunUntil(() =>
+            {
+                var back = food.transform.position.x < x;
+                x = food.transform.position.x;
+                return back;
+            }, 8, "back again past the raised waypoint");
         }
 
         [Fact]
@@ -174,11 +200,33 @@ namespace SomethingIO.Tests
         {
             using var game = Loaded();
             Assert.Equal((1, 1, 4, 2), (Map.AllCarts.Count, Map.AllFridges.Count, Map.AllTiles.Count, Map.AllCollidableMeshes.Count));
+            // Living food switched off and on again, as when reused, walks on.
+            var walkers = new Component[] { Object.FindObjectOfType<Worker>(), Object.FindObjectOfType<Kurman>() };
+            foreach (var w in walkers)
+            {
+                w.gameObject.SetActive(false);
+                w.gameObject.SetActive(true);
+            }
+            var spots = walkers.Select(w => w.transform.position).ToArray();
+            TestGame.RunUntil(() => walkers.Select((w, i) => (w.transform.position - spots[i]).sqrMagnitude > 0f).All(m => m), 3, "walking again");
+
             var cart = Map.AllCarts[0];
             var (solid, broken) = (cart.transform.GetChild(0).gameObject, cart.transform.GetChild(1).gameObject);
             Self.transform.position = cart.transform.position + new Vector3(1.5f, 0, 0);
             TestGame.RunUntil(() => broken.activeSelf && !solid.activeSelf, 1, "crashed");
             TestGame.RunUntil(() => !cart.gameObject.activeSelf, 6, "cleared away");
+
+            // Switched off and on again, as when reused, the cart stands whole and food switched off
+            // out of sight gets its physics back once seen.
+            cart.gameObject.SetActive(true);
+            Assert.True(solid.activeSelf && !broken.activeSelf);
+            var food = Match.AllFoods.First(f => f.gameObject.activeSelf && f.Rigidbody && !f.Rigidbody.isKinematic && (f.transform.position - Self.transform.position).magnitude > 5);
+            food.View.Renderer.enabled = false;
+            TestGame.RunUntil(() => food.Rigidbody.isKinematic, 1, "out of sight");
+            food.gameObject.SetActive(false);
+            food.gameObject.SetActive(true);
+            food.View.Renderer.enabled = true;
+            TestGame.RunUntil(() => !food.Rigidbody.isKinematic, 1, "physics back");
         }
 
         [Fact]
@@ -210,6 +258,15 @@ namespace SomethingIO.Tests
             var stopped = camera.rotation;
             Engine.Run(1);
             Assert.Equal(stopped.eulerAngles.y, camera.rotation.eulerAngles.y, 1);
+
+            // A finger held still mid-drag sends no drag events, and the camera holds still too.
+            var area = TestGame.Contract<CUIManager>().OrbitCamControl.Value;
+            area.OnDrag(new PointerEventData { delta = new Vector2(30, 0) });
+            Engine.Run(1);
+            var held = camera.rotation;
+            Engine.Run(1);
+            area.OnEndDrag(new PointerEventData());
+            Assert.Equal(held.eulerAngles.y, camera.rotation.eulerAngles.y, 1);
         }
     }
 }

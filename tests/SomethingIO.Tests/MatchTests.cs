@@ -121,6 +121,14 @@ namespace SomethingIO.Tests
             Assert.InRange(Self.transform.position.x - start.x, 3f, 6f);
             Assert.Equal(start.z, Self.transform.position.z, 1);
 
+            // The stick flipped straight over turns the player straight back.
+            var right = Self.transform.position;
+            ConsoleView.Move(-1, 0);
+            Engine.Run(0.5f);
+            Assert.True(Self.transform.position.x < right.x, "turned back");
+            ConsoleView.Move(1, 0);
+            Engine.Run(0.5f);
+
             ConsoleView.Move(0, 0);
             Engine.Run(0.5f);
             Assert.False(Self.Move.Value.IsMoving.Value);
@@ -167,6 +175,8 @@ namespace SomethingIO.Tests
             var haptics = MMVibrationManager.Haptics.Count;
             var eatFood = TestGame.Contract<CConfig>().View.Sounds.EatFood;
             var (points, eaten) = (Self.Points.Value, Self.FoodEaten.Value);
+            var fire = ((ParticleSystem)typeof(PlayerViewComponent).GetField("_onFireEffect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Self.View.Value)).transform;
+            var fireScale = fire.localScale;
             var foods = Match.FoodStorage[0].Where(f => f.IsAlive.Value).Take(Core.PlayersConfig.Levels[1].Points).ToList();
             foods.ForEach(f => f.transform.position = Self.transform.position);
             TestGame.RunUntil(() => foods.All(f => !f.gameObject.activeSelf) && Self.Level.Value == 1, 5, "food eaten");
@@ -180,9 +190,13 @@ namespace SomethingIO.Tests
             Assert.DoesNotContain(Self, Match.PlayersStorage[0]);
             Assert.Contains(Self, Match.PlayersStorage[1]);
 
+            // A grown player switched off and on, as when reused, shrinks its effects back to the start size.
+            Self.gameObject.SetActive(false);
+            Self.gameObject.SetActive(true);
             Self.Points.Value = 0;
             TestGame.RunUntil(() => Self.Level.Value == 0, 5, "level 0");
             Assert.Equal(Core.PlayersConfig.Levels[0].SizeCoeff, Self.SizeCoeff.Value);
+            Assert.Equal(fireScale, fire.localScale);
             Assert.DoesNotContain(Self, Match.PlayersStorage[1]);
             Assert.Equal(1, Match.PlayersStorage[0].Count(p => p == Self));
         }
