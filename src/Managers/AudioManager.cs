@@ -38,10 +38,12 @@ namespace SyvaNix.SomethingIO.Managers
         {
             _contract = this.Get<CAudio>("");
             _config = await App.Common.ResolveAsync<CConfig>();
+            if (!isActiveAndEnabled) return;
             // _sounds stays null until the config view emits; a contract event before that would
             // throw inside its handler.
             _config.ViewRx.Subscribe(viewData => _sounds = viewData.Sounds).AddTo(_lifetimeDisposables);
             var userdata = await App.Common.ResolveAsync<CUserDataManager>();
+            if (!isActiveAndEnabled) return;
             // Any positive setting means full volume (0 dB) and anything else mutes the group at
             // -80 dB; there is no level in between.
             userdata.SoundSetting.Subscribe(val => _mixer.SetFloat("EffectsVol", val > 0 ? 0 : -80)).AddTo(_lifetimeDisposables);
@@ -51,6 +53,7 @@ namespace SyvaNix.SomethingIO.Managers
             // systems resolve the contract.
             App.Common.Register(_contract);
             _adsManager = await App.Common.ResolveAsync<CAdsManager>();
+            if (!isActiveAndEnabled) return;
             // Music stops when a rewarded ad is requested and restarts when it closes, with
             // whatever clip was last assigned, even if no music was playing before the ad.
             _adsManager.TryShowRewarded.Subscribe(oldAmount => _musicSource.Stop()).AddTo(_lifetimeDisposables);

@@ -25,6 +25,7 @@ namespace SyvaNix.SomethingIO.Managers
             // enabled.
             _contract = this.Get<CInputManager>();
             _settings = await App.Common.ResolveAsync<CConfig>();
+            if (!isActiveAndEnabled) return;
             InitBindings();
             App.IngameVisibleOnly.Register(_contract).AddTo(_lifetimeDisposables);
             _halfScreenSize = Utils.UIScreenSize / 2;
@@ -32,7 +33,8 @@ namespace SyvaNix.SomethingIO.Managers
 
         private void OnDisable()
         {
-            _joystick.gameObject.SetActive(false);
+            if (_joystick != null)
+                _joystick.gameObject.SetActive(false);
             // Clear rather than Dispose, so the same container can take new subscriptions when the
             // component is enabled again.
             _lifetimeDisposables.Clear();
@@ -41,6 +43,7 @@ namespace SyvaNix.SomethingIO.Managers
         private async void InitBindings()
         {
             _joystick = (await App.Common.ResolveAsync<CUIManager>()).Joystick.Value;
+            if (!isActiveAndEnabled) return;
             _joystick.gameObject.SetActive(true);
 
             // Subscription order matters. The joystick pass overwrites the direction first, and

@@ -42,7 +42,7 @@ public class NetworkManager : MonoBehaviour
     {
         if(_waiterForInternet != null)
             StopCoroutine(_waiterForInternet);
-        _lifeTimeDisposables.Dispose();
+        _lifeTimeDisposables.Clear();
     }
 
     private void OnCheckInternetConnection(float timer)

@@ -105,6 +105,7 @@ namespace SyvaNix.SomethingIO.Managers
             App.Common.Register(_contract);
 
             var network = await App.Common.ResolveAsync<CNetworkManager>();
+            if (!isActiveAndEnabled) return;
             network.InternetStatus
                 .Subscribe(s =>
                 {
@@ -128,9 +129,9 @@ namespace SyvaNix.SomethingIO.Managers
 
         void OnDisable()
         {
-            // Dispose, not Clear: the disposable cannot take new subscriptions, so enabling this
-            // component a second time would drop everything OnEnable adds.
-            _lifetimeDisposables.Dispose();
+            // Clear, not Dispose: the disposable stays usable, so enabling this component again
+            // subscribes everything OnEnable adds.
+            _lifetimeDisposables.Clear();
         }
 
         void LoadSettingsFromTitleData()

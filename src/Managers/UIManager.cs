@@ -37,9 +37,8 @@ namespace SyvaNix.SomethingIO.Managers {
         private readonly Stack<UIBase>       _currentStackUI = new Stack<UIBase>();
 
         /// <summary>
-        /// Subscriptions are added to one CompositeDisposable that OnDisable disposes; a disposed
-        /// CompositeDisposable disposes anything added later at once, so re-enabling this component
-        /// leaves the new subscriptions inactive.
+        /// Subscriptions are added to one CompositeDisposable that OnDisable clears; it stays
+        /// usable, so re-enabling this component subscribes again.
         /// </summary>
         private void OnEnable()
         {
@@ -102,7 +101,7 @@ namespace SyvaNix.SomethingIO.Managers {
             Debug.Log("dev--------------------------------10000000012");
         }
         
-        private void OnDisable() => _disposables.Dispose();
+        private void OnDisable() => _disposables.Clear();
 
         /// <summary>
         /// Reuses a UIRoot already in the scene and only instantiates the prefab, parented to this
@@ -182,9 +181,10 @@ namespace SyvaNix.SomethingIO.Managers {
         }
         
         /// <summary>
-        /// With back set, the menu that is now on top is shown again after the close finishes.
-        /// Callers passing true must leave at least one menu below, because ShowOnReturn peeks
-        /// without checking for an empty stack.
+        /// With back set, the menu that is now on top is shown again after the close finishes;
+        /// without it, CurrentMenuType names that menu once the close finishes, so it no longer
+        /// names the closed one. Callers passing true must leave at least one menu below, because
+        /// ShowOnReturn peeks without checking for an empty stack.
         /// </summary>
         private async void CloseCurrentMenu(bool back = false)
         {
@@ -196,6 +196,7 @@ namespace SyvaNix.SomethingIO.Managers {
             await menu.Close();
 
             if (back) ShowOnReturn();
+            else if (_currentStackUI.Count > 0) _contract.CurrentMenuType.Value = _currentStackUI.Peek().MenuType;
         }
         
         private async void ShowOnReturn(){

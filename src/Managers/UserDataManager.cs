@@ -41,6 +41,7 @@ namespace SyvaNix.SomethingIO.Managers
                         .First();
 
             await loginStateAsync;
+            if (!isActiveAndEnabled) return;
 
             if (!_playFab.IsLogged || _simulateOffline)
             {
@@ -93,7 +94,7 @@ namespace SyvaNix.SomethingIO.Managers
 
         private void OnDisable()
         {
-            _lifeTimeDisposables.Dispose();
+            _lifeTimeDisposables.Clear();
         }
 
         private void LoadData()
@@ -180,7 +181,7 @@ namespace SyvaNix.SomethingIO.Managers
             
             _contract.addCurrecy.Subscribe((val) =>
                      {
-                         _data.Value.softCurrency += val;
+                         _contract._userSoftCurrency.Value += val;
                          SaveSystem.SaveUserData(_data.Value);
                      })
                     .AddTo(_lifeTimeDisposables);

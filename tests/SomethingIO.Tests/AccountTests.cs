@@ -243,12 +243,25 @@ namespace SomethingIO.Tests
 
             game.Restart();
             Reachability.Offline = true;
+            // Switched off while it waits for the sign-in, the user data manager loads nothing
+            // until it is on again.
+            var userDataManager = UnityEngine.Object.FindObjectOfType<UserDataManager>();
+            userDataManager.enabled = false;
+            TestGame.RunUntil(() => PlayFab.LoginState.Value == PlayFabManager.LoginState.NotReachable, 30, "offline sign-in");
+            Engine.Run(1);
+            Assert.Null(UserData);
+            userDataManager.enabled = true;
             WaitForMenu(Menus.MainMenu);
             Assert.False(PlayFab.IsLogged);
             Assert.Equal(("Saver", 0, 100), (UserData.PlayerName.Value, UserData.SoundSetting.Value, UserData.SoftCurrency.Value));
             Assert.Contains("texts: 100 | Saver |", ConsoleView.Describe());
 
-            UserData._userSoftCurrency.Value += 30;
+            // Switched off and on again, the sign-in manager still signs in; coins added through
+            // the user data's input are synced.
+            var playFabManager = UnityEngine.Object.FindObjectOfType<PlayFabManager>();
+            playFabManager.enabled = false;
+            playFabManager.enabled = true;
+            UserData.addCurrecy.Value = 30;
             Reachability.Offline = false;
             TestGame.Contract<CNetworkManager>().UpdateConnectionStatus.Execute(5);
             TestGame.RunUntil(() => PlayFab.IsLogged && PlayFab.UserInventory.SoftCurrency.Value == 130, 10, "coins synced");

@@ -42,9 +42,24 @@ namespace SomethingIO.Tests
             Click("uiCloseButton");
             WaitForMenu(Menus.MainMenu);
 
+            // Switched off and on again, the UI manager still opens and closes menus.
+            var manager = Object.FindObjectOfType<UIManager>();
+            manager.enabled = false;
+            manager.enabled = true;
             Click("settingsButton");
             WaitForMenu(Menus.Settings);
             Input.PressKey(KeyCode.Escape);
+            WaitForMenu(Menus.MainMenu);
+
+            // A store closed without back, as the game's own flows close menus, is stacked again
+            // for its next tab, so closing it returns to the main menu.
+            Click("skinAreaButton");
+            WaitForMenu(Menus.Store);
+            UI.CloseCurrentMenu.Execute(false);
+            Engine.Run(1);
+            UI.Store.ShowCurrencyTab.Execute();
+            WaitForMenu(Menus.Store);
+            Click("uiCloseButton");
             WaitForMenu(Menus.MainMenu);
         }
 

@@ -59,9 +59,19 @@ namespace SomethingIO.Tests
             WaitForMenu(Menus.MainMenu);
 
             game.Restart();
+            // Switched off while it waits for the user data, the audio manager plays nothing until
+            // it is on again, and then binds once.
+            var audio = Object.FindObjectOfType<AudioManager>();
+            audio.enabled = false;
+            TestGame.RunUntil(() => User != null, 30, "user data");
+            Engine.Run(2);
+            music = Object.FindObjectsOfType<AudioSource>().Single(s => s.name == "musicSource");
+            Assert.Empty(music.Played);
+            audio.enabled = true;
             WaitForMenu(Menus.MainMenu);
             Assert.Equal((0, 0, 0), (User.SoundSetting.Value, User.MusicSetting.Value, User.VibrationSetting.Value));
             Assert.Equal((-80f, -80f), (Volume("EffectsVol"), Volume("MusicVol")));
+            Assert.Single(music.Played);
         }
 
         [Fact]
