@@ -30,12 +30,14 @@ namespace SyvaNix.SomethingIO.UI
             uiManager.ClosePopup.Execute();
             _storeMenu.InternetStatusText.enabled = false;
             // A loading popup is raised only when the catalogue or Unity IAP is not ready yet, and
-            // the unconditional close below dismisses it again.
+            // the close below dismisses it once both are.
             if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
             {
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playFabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             // The ItemClass match is exact, so only catalogue items classed "BundleItem" become
@@ -99,7 +101,8 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// Public entry point. The body below runs the same build as LoadCurrencyPacks.
+        /// Public entry point. The body below runs the same build as LoadCurrencyPacks, after
+        /// despawning the packs already listed.
         /// </summary>
         public async void ReloadCurrencyPacks ()
         {
@@ -114,6 +117,8 @@ namespace SyvaNix.SomethingIO.UI
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playFabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             var bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
@@ -121,6 +126,7 @@ namespace SyvaNix.SomethingIO.UI
             if (bundles.Count > 0)
             {
                 var ownedStarter = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+                ClearCurrencyPacks();
                 _currencyPacks = new List<UICurrencyPackItem>();
                 foreach (var b in bundles)
                 {
@@ -158,9 +164,8 @@ namespace SyvaNix.SomethingIO.UI
                 AutoControlVisibilityFX();
             }
             
-            // This second pass reads the catalogue again and spawns another set of packs. It then
-            // replaces _currencyPacks, so the first pass's items remain spawned but are no longer
-            // listed.
+            // This second pass reads the catalogue again and spawns another set of packs. The
+            // first pass's items are despawned before _currencyPacks is replaced.
             var bundlesAgain = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
 
             if (bundlesAgain.Count > 0)
@@ -168,6 +173,7 @@ namespace SyvaNix.SomethingIO.UI
                 // The owned-starter lookup is repeated, so an inventory change during the
                 // half-second wait is reflected here.
                 var ownedStarterAgain = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
+                ClearCurrencyPacks();
                 _currencyPacks = new List<UICurrencyPackItem>();
                 foreach (var b in bundlesAgain)
                 {
@@ -223,6 +229,8 @@ namespace SyvaNix.SomethingIO.UI
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playFabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             var bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");

@@ -18,7 +18,7 @@ namespace SyvaNix.SomethingIO.UI
     public partial class UICurrencyTab : MonoBehaviour
     {
         /// <summary>
-        /// The catalog pass runs first, then the currencyPacks pass replaces _currencyPacks.
+        /// The catalog pass runs first, then the currencyPacks pass adds to _currencyPacks.
         /// </summary>
         public async void OldInit()
         {
@@ -33,6 +33,8 @@ namespace SyvaNix.SomethingIO.UI
             _storeMenu.InternetStatusText.enabled = false;
             if (!playfab.Store.CatalogIsInitialized.Value || !playfab.Store.UnityIAPIsInitialized.Value)
                 popup.ShowPopup.Execute(PopupType.LoadingProcess);
+            await playfab.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playfab.Store.CatalogIsInitialized.Where(i => i).First();
             popup.ClosePopup.Execute();
 
             if (playfab.Store.CatalogItems.Value.Any(c=> c.ItemClass == "BundleItem"))
@@ -92,7 +94,7 @@ namespace SyvaNix.SomethingIO.UI
             {
                 var starter = playfab.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
 
-                _currencyPacks = new List<UICurrencyPackItem>();
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var item in content)
                 {
                 }
@@ -119,6 +121,8 @@ namespace SyvaNix.SomethingIO.UI
             _storeMenu.InternetStatusText.enabled = false;
             if (!playfab.Store.CatalogIsInitialized.Value || !playfab.Store.UnityIAPIsInitialized.Value)
                 popup.ShowPopup.Execute(PopupType.LoadingProcess);
+            await playfab.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playfab.Store.CatalogIsInitialized.Where(i => i).First();
             popup.ClosePopup.Execute();
 
             if (playfab.Store.CatalogItems.Value.Any(c=> c.ItemClass == "BundleItem"))
@@ -179,9 +183,9 @@ namespace SyvaNix.SomethingIO.UI
             {
                 var starter = playfab.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
 
-                // _currencyPacks is reassigned here, so later calls to SortPacks and
-                // AutoControlVisibilityFX work only on this list.
-                _currencyPacks = new List<UICurrencyPackItem>();
+                // _currencyPacks keeps the catalog packs, so SortPacks and
+                // AutoControlVisibilityFX still cover them.
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var item in content)
                 {
                 }

@@ -31,6 +31,8 @@ namespace SyvaNix.SomethingIO.UI
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playfabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playfabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             var items = playfabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
@@ -94,9 +96,9 @@ namespace SyvaNix.SomethingIO.UI
             // and a regular item. Two entries yield four to six items.
             if (currencyPacksData.Count > 0)
             {
-                // A new list is assigned, so the sort and the effects below see only the items
-                // from this loop.
-                _currencyPacks = new List<UICurrencyPackItem>();
+                // The items from this loop join the catalogue packs already listed, so the sort,
+                // the effects and hiding the tab cover both.
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var packData in currencyPacksData)
                 {
                     var currencyPack = new CurrencyItem(packData);
@@ -143,8 +145,7 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// Its catalogue pass matches RefreshPacks. In the pack data pass below, no
-        /// spawned item has Init called.
+        /// Its catalogue pass matches RefreshPacks, and so does its pack data pass.
         /// </summary>
         private async void SpawnPacks()
         {
@@ -160,6 +161,8 @@ namespace SyvaNix.SomethingIO.UI
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playfabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playfabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             var items = playfabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
@@ -223,12 +226,10 @@ namespace SyvaNix.SomethingIO.UI
             // catalogue result.
             if (currencyPacksData.Count > 0)
             {
-                _currencyPacks = new List<UICurrencyPackItem>();
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var packData in currencyPacksData)
                 {
-                    // The CurrencyItem built here is not kept, so these items get no pack data
-                    // from it.
-                    new CurrencyItem(packData);
+                    var currencyPack = new CurrencyItem(packData);
                     Debug.Log("dev10------------------------:currencyPackId:" + packData.currencyPackId);
                     Debug.Log("dev10------------------------:currencyPackIcon:" + packData.currencyPackIcon);
                     Debug.Log("dev10------------------------:fxPrefab:" + packData.fxPrefab);
@@ -240,8 +241,7 @@ namespace SyvaNix.SomethingIO.UI
                     var starterPackItem = Lean.Pool.LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero,
                         Quaternion.identity, _starterHolder);
 
-                    // The spawned item is added as returned by the pool, so it keeps whatever
-                    // state it had when it was last used.
+                    starterPackItem.Init(currencyPack, this);
                     _currencyPacks.Add(starterPackItem);
 
                     // A free coins item is spawned per entry only while free coins are available.
@@ -252,15 +252,16 @@ namespace SyvaNix.SomethingIO.UI
 
                         var freeCoinsItem = Lean.Pool.LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
 
+                        freeCoinsItem.Init(currencyPack, this);
                         _currencyPacks.Add(freeCoinsItem);
                     }
 
                     var obj = Lean.Pool.LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
+                    obj.Init(currencyPack, this);
                     _currencyPacks.Add(obj);
                 }
 
-                // The sort covers only the items gathered in this loop, since _currencyPacks was
-                // replaced above.
+                // The sort and the effects below see the catalogue packs as well as these items.
                 SortPacks();
 
                 await UniRx.Observable.Timer(TimeSpan.FromSeconds(0.5f));

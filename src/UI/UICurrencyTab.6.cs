@@ -31,6 +31,8 @@ namespace SyvaNix.SomethingIO.UI
             _storeMenu.InternetStatusText.enabled = false;
             if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            await playFabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             List<ItemPreview> bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
@@ -84,9 +86,9 @@ namespace SyvaNix.SomethingIO.UI
             {
                 ItemInstance ownedStarterPack = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
 
-                // Replacing the list means the later sort and effect pass cover only pack-data
-                // packs.
-                _currencyPacks = new List<UICurrencyPackItem>();
+                // The pack-data packs join the catalogue packs in the list, so the later effect
+                // pass and hiding the tab cover both.
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var element in packData)
                 {
                     CurrencyItem currencyItem = new CurrencyItem(element);
@@ -101,7 +103,7 @@ namespace SyvaNix.SomethingIO.UI
                         _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
                         _containsStarter = true;
                         UICurrencyPackItem pack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, Quaternion.identity, _starterHolder);
-                        pack.Init(currencyItem);
+                        pack.Init(currencyItem, this);
                         _currencyPacks.Add(pack);
                     }
                     else if (element.currencyPackId == "burger_pack_free")
@@ -111,14 +113,14 @@ namespace SyvaNix.SomethingIO.UI
                             _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
                             _containsFreeCoins = true;
                             UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
-                            pack.Init(currencyItem);
+                            pack.Init(currencyItem, this);
                             _currencyPacks.Add(pack);
                         }
                     }
                     else
                     {
                         UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
-                        pack.Init(currencyItem);
+                        pack.Init(currencyItem, this);
                         _currencyPacks.Add(pack);
                     }
                 }
@@ -142,6 +144,8 @@ namespace SyvaNix.SomethingIO.UI
             _storeMenu.InternetStatusText.enabled = false;
             if (!playFabManager.Store.CatalogIsInitialized.Value || !playFabManager.Store.UnityIAPIsInitialized.Value)
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
+            await playFabManager.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFabManager.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             List<ItemPreview> bundles = playFabManager.Store.CatalogItems.Value.FindAll(c => c.ItemClass == "BundleItem");
@@ -194,8 +198,8 @@ namespace SyvaNix.SomethingIO.UI
             {
                 ItemInstance ownedStarterPack = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
 
-                // New list, so the sort and effect pass below cover only pack-data packs.
-                _currencyPacks = new List<UICurrencyPackItem>();
+                // Added to the catalogue packs, so the effect pass below covers both.
+                _currencyPacks ??= new List<UICurrencyPackItem>();
                 foreach (var element in packData)
                 {
                     CurrencyItem currencyItem = new CurrencyItem(element);
@@ -213,14 +217,14 @@ namespace SyvaNix.SomethingIO.UI
                             _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
                             _containsFreeCoins = true;
                             UICurrencyPackItem pack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, Quaternion.identity, _freeCoinsHolder);
-                            pack.Init(currencyItem);
+                            pack.Init(currencyItem, this);
                             _currencyPacks.Add(pack);
                         }
                     }
                     else
                     {
                         UICurrencyPackItem pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, Quaternion.identity, _scrollRect.content);
-                        pack.Init(currencyItem);
+                        pack.Init(currencyItem, this);
                         _currencyPacks.Add(pack);
                     }
                 }

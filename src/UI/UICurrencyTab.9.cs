@@ -30,6 +30,8 @@ namespace SyvaNix.SomethingIO.UI
                 uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             }
 
+            await playFab.Store.UnityIAPIsInitialized.Where(val => val).First();
+            await playFab.Store.CatalogIsInitialized.Where(i => i).First();
             uiManager.ClosePopup.Execute();
 
             // Only catalog entries whose ItemClass is exactly "BundleItem" become packs; an empty
@@ -92,9 +94,8 @@ namespace SyvaNix.SomethingIO.UI
                 AutoControlVisibilityFX();
             }
 
-            // Local packs are read even when the catalog produced packs; this list replaces
-            // _currencyPacks, so only the local packs stay referenced, though the catalog items
-            // stay spawned in their holders.
+            // Local packs are read even when the catalog produced packs; they are added to the
+            // catalog packs already in _currencyPacks, so hiding the tab despawns both.
             var currencyPacks = main.ItemsData.Value.currencyPacks;
 
             Debug.Log("zys10------------------------:number:" + currencyPacks.Count);
@@ -103,7 +104,7 @@ namespace SyvaNix.SomethingIO.UI
             {
                 playFab.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
 
-                _currencyPacks = new List<UICurrencyPackItem>();
+                _currencyPacks ??= new List<UICurrencyPackItem>();
 
                 foreach (var currencyPack in currencyPacks)
                 {

@@ -30,8 +30,8 @@ namespace SyvaNix.SomethingIO.UI
 
             if (checkInternet)
             {
-                // The view is reset only when an internet check is requested; otherwise earlier
-                // spawned items remain.
+                // The detail view is reset only when an internet check is requested; earlier
+                // spawned items are cleared below either way.
                 ResetView();
             }
 
@@ -58,14 +58,13 @@ namespace SyvaNix.SomethingIO.UI
                             // their catalog order.
                             var sortList = itemList.OrderBy(s => s.SortingOrder)
                                                    .ToList();
+                            ClearSkinItems();
                             _skinItems = new List<UISkinItem>();
                             foreach (var sl in sortList)
                             {
-                                // Find returns null when no skin data has this id, and reading
-                                // category then throws, so every catalog skin needs a matching
-                                // entry in the skin data.
-                                var isCategory = main.ItemsData.Value.skins.Find(s => s.skindId == sl.Id)
-                                                                                .category;
+                                // The category comes from the skin data SkinItem.Init found for
+                                // this catalog skin.
+                                var isCategory = sl.skinDataElement.category;
                                 var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
                                                               GetCategoryHolder(isCategory));
                                 skinItem.Init(sl, this);
@@ -85,11 +84,11 @@ namespace SyvaNix.SomethingIO.UI
 
                             var sortList = itemList.OrderBy(s => s.SortingOrder)
                                                    .ToList();
+                            ClearSkinItems();
                             _skinItems = new List<UISkinItem>();
                             foreach (var sl in sortList)
                             {
-                                var isCategory = main.ItemsData.Value.skins.Find(s => s.skindId == sl.Id)
-                                                                                .category;
+                                var isCategory = sl.skinDataElement.category;
 
                                 var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
                                                               GetCategoryHolder(isCategory));

@@ -27,8 +27,8 @@ namespace SyvaNix.SomethingIO.UI
             if (_uiManager == null)
                 _uiManager = App.Common.Resolve<CUIManager>();
 
-            // Passing false keeps the current view, so items and page offsets from an earlier call
-            // are not cleared here.
+            // Passing false keeps the detail view; items and page offsets from an earlier call are
+            // cleared below either way.
             if (checkInternet)
                 ResetView();
 
@@ -56,15 +56,15 @@ namespace SyvaNix.SomethingIO.UI
             // OrderBy is stable, so skins with equal SortingOrder keep their catalogue order.
             var sortedSkins = skinItems.OrderBy(s => s.SortingOrder).ToList();
            
+            ClearSkinItems();
             _skinItems = new List<UISkinItem>();
 
             for (int i = 0; i < sortedSkins.Count; i++)
             {
                 var skin = sortedSkins[i];
 
-                // Find returns null when no local skin has this Id, and reading category then
-                // throws, stopping the rest of the method.
-                var category = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id).category;
+                // The category comes from the local skin data SkinItem.Init found for this skin.
+                var category = skin.skinDataElement.category;
 
                 var categoryHolder = GetCategoryHolder(category);
                 // Pooled items are parented to their category holder, so each category's layout
@@ -95,15 +95,16 @@ namespace SyvaNix.SomethingIO.UI
                     var sortedSkins456 = temp22.OrderBy(s => s.SortingOrder).ToList();
 
 
-                    // Replacing the list drops references to the catalogue items spawned above,
-                    // while those objects stay spawned under their holders.
+                    // The catalogue items spawned above are despawned before the list is
+                    // replaced, so each skin is listed once.
+                    ClearSkinItems();
                     _skinItems = new List<UISkinItem>();
 
                     for (int i = 0; i < sortedSkins456.Count; i++)
                     {
                         var skin = sortedSkins456[i];
 
-                        var category = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id).category;
+                        var category = skin.skinDataElement.category;
 
                         var categoryHolder = GetCategoryHolder(category);
                         var uiSkinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity, categoryHolder);

@@ -31,8 +31,8 @@ namespace SyvaNix.SomethingIO.UI
 
 			if (checkInternet)
 			{
-				// The view is reset only when checkInternet is true; otherwise entries spawned
-				// here are added next to any already present.
+				// The detail view is reset only when checkInternet is true; entries already
+				// present are cleared below either way.
 				ResetView();
 			}
 
@@ -54,13 +54,13 @@ namespace SyvaNix.SomethingIO.UI
 
 			// OrderBy is stable, so skins with equal SortingOrder keep their catalog order.
 			List<SkinItem> orderedItems = tempItemsPlayfabOrder.OrderBy(s => s.SortingOrder).ToList();
+			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
 			foreach (var skin in orderedItems)
 			{
-				// Every catalog skin needs a local entry with a matching skindId; Find returns
-				// null otherwise and reading category throws.
-				SkinDataElement skinData = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id);
+				// The local entry SkinItem.Init found for this catalog skin.
+				SkinDataElement skinData = skin.skinDataElement;
 				SkinCategory skinCategory = skinData.category;
 				var uiSkinItem = Lean.Pool.LeanPool.Spawn(
 					this._uiSkinItemPrefab,
@@ -91,6 +91,7 @@ namespace SyvaNix.SomethingIO.UI
 			}
 
 			List<SkinItem> orderedItems2 = tempOrder.OrderBy(s => s.SortingOrder).ToList();
+			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
 			foreach (var skin in orderedItems2)
@@ -115,7 +116,7 @@ namespace SyvaNix.SomethingIO.UI
 			foreach (var category in this._skinCategories)
 			{
 				// Subtracting half the width from anchoredPosition.x: x 600 and width 400 give
-				// 200. Values are appended, so _pages grows by one per category on every call.
+				// 200. ClearSkinItems emptied _pages above, so each category is added once.
 				this._pages.Add(category.RectTrans.anchoredPosition.x - category.RectTrans.sizeDelta.x / 2);
 			}
 
@@ -156,12 +157,12 @@ namespace SyvaNix.SomethingIO.UI
 				catalogItems.Add(catalogItem);
 			}
 
+			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
 			foreach (var skin in catalogItems.OrderBy(s => s.SortingOrder).ToList())
 			{
-				// Throws if no local skin has this catalog skin's Id, because Find returns null.
-				SkinCategory category = cMain.ItemsData.Value.skins.Find(s => s.skindId == skin.Id).category;
+				SkinCategory category = skin.skinDataElement.category;
 				var uiSkinItem = Lean.Pool.LeanPool.Spawn(
 					this._uiSkinItemPrefab,
 					Vector3.zero,
@@ -191,13 +192,13 @@ namespace SyvaNix.SomethingIO.UI
 				Debug.Log("zys11------------------------:skinType:" + element.skinType);
 				Debug.Log("zys11------------------------:sortingOrder:" + element.sortingOrder);
 				SkinItem localItem = new SkinItem(element);
-				// There must be at least as many names as local skins; the 18th skin would index
-				// past the 17 names and throw.
-				localItem.itemName = skinNames[nameIndex];
+				// Skins past the 17 names keep their display name.
+				localItem.itemName = skinNames.ElementAtOrDefault(nameIndex) ?? localItem.DisplayName;
 				localItems.Add(localItem);
 				nameIndex++;
 			}
 
+			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
 			// Names were assigned before sorting, so each stays with its skin whatever its

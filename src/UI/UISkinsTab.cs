@@ -198,13 +198,13 @@ namespace SyvaNix.SomethingIO.UI
 			foreach (Tuple<SkinCategory, List<SkinItem>> i in skinPages)
 			{
 				bool isFirstPage = true;
-				// j is advanced both here and by the inner column loop, so each outer pass spawns
-				// one page holding up to columnCount skins.
-				for (int j = 0; j < i.Item2.Count; j++)
+				// j is advanced only by the inner column loop, so each outer pass spawns one page
+				// holding up to columnCount skins.
+				for (int j = 0; j < i.Item2.Count;)
 				{
 					UISkinCategory cat = LeanPool.Spawn(_uiSkinCategoryPrefab, Vector3.zero, Quaternion.identity, _content);
 					cat.SetCategory(i.Item1);
-					cat.RectTrans.SetSiblingIndex(j);
+					cat.RectTrans.SetSiblingIndex(_skinCategories.Count);
 
 					// Only the first page of each category records a scroll stop, so _pages has
 					// one entry per category and LateUpdate snaps to category starts.
@@ -245,7 +245,7 @@ namespace SyvaNix.SomethingIO.UI
 							_skinItems = new List<UISkinItem>();
 						_skinItems.Add(skinItem);
 						skinItem.Init(skin, this);
-						cat.RectTrans.SetSiblingIndex(c);
+						skinItem.transform.SetSiblingIndex(c);
 					}
 				}
 			}

@@ -73,8 +73,12 @@ namespace SomethingIO.Tests
         {
             using var game = TestGame.AtMainMenu();
             EarnOnServer(2);
+            // Seven classic skins: more than a page's six columns, so the category takes a second page.
+            TestGame.Contract<CMain>().ItemsData.Value.skins.Single(s => s.skindId == "B07").category = SyvaNix.SomethingIO.Data.SkinCategory.Classic;
             OpenSkins();
             Assert.All(Shown<UISkinItem>(), s => Assert.Equal(s.SkinItem.Category, s.GetComponentInParent<UISkinCategory>().Category));
+            var pages = Shown<UISkinCategory>().OrderBy(p => p.transform.GetSiblingIndex());
+            Assert.Equal(Enumerable.Range(1, 17).Select(i => $"B{i:00}"), pages.SelectMany(p => p.GetComponentsInChildren<UISkinItem>()).Select(s => s.SkinItem.Id));
             int Price(string skin) => int.Parse(Skin(skin).GetComponentsInChildren<Text>().Single(t => t.name == "priceText").text);
             var price = Price("B02");
 
