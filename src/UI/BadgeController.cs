@@ -250,10 +250,10 @@ namespace SyvaNix.SomethingIO.UI
             }
 
             var lastFiveMatchesData = SaveSystem.LoadLastMatchesData();
-            // The history must hold more than five entries, and more than one map instance must be
+            // The history must hold at least five entries, and more than one map instance must be
             // tracked. With a single map there is nothing to switch to, so repeated play of it
             // raises no badge.
-            if (lastFiveMatchesData != null && list.Count > 1 && lastFiveMatchesData.Count > 5)
+            if (lastFiveMatchesData != null && list.Count > 1 && lastFiveMatchesData.Count >= 5)
             {
                 var currentTheme = _userData.SelectedMap.Value;
                 var badgeToShow = true;

@@ -31,14 +31,15 @@ namespace SyvaNix.SomethingIO.UI
         public Menus MenuType => _menuType;
 
         /// <summary>
-        /// The start state is applied before the await, so the canvas is set in the first frame,
-        /// while UIManager stays null until ResolveAsync completes.
+        /// The start state is applied once UIManager has resolved; UIManager registers before it
+        /// builds the UI root, so this is still before the first frame. The shared widgets that
+        /// SilentShow turns on follow once UIManager has filled them.
         /// </summary>
         protected virtual async void Awake()
         {
-            CheckStartState();
             var uiManager = await App.Common.ResolveAsync<CUIManager>();
             UIManager = uiManager;
+            CheckStartState();
         }
         #endregion
 
@@ -142,10 +143,10 @@ namespace SyvaNix.SomethingIO.UI
             State = VisbilityStates.Shown;
 
             if (_withCloseButton)
-                CloseButton.gameObject.SetActive(true);
+                UIManager.UICloseButton.Where(b => b != null).First().Subscribe(b => b.CloseButton.gameObject.SetActive(true));
 
             if (_withCurrencyPanel)
-                CurrencyPanel.SetActive(true);
+                UIManager.UICurrencyPanel.Where(p => p != null).First().Subscribe(p => p.gameObject.SetActive(true));
         }
 
         /// <summary>

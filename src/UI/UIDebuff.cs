@@ -48,7 +48,10 @@ namespace SyvaNix.SomethingIO.UI
 
         public DebuffEnum DebuffType { get; private set; }
 
-        private bool _isRandomize;
+        /// <summary>
+        /// Counts Energy loops started and stops; a loop runs only while it is the latest.
+        /// </summary>
+        private int _energyLoop;
         private Tween _glowColorTween;
         private Tween _debuffColorTween;
         private Tween _frameColorTween;
@@ -106,27 +109,27 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// Clearing _isRandomize ends the Energy loop only after the current wait. Up to one more
-        /// colour step can start before it exits.
+        /// Ends the Energy loop after its current wait, before it starts another colour step.
         /// </summary>
         public void StopEffects()
         {
             _glowColorTween.Kill();
             _debuffColorTween.Kill();
             _frameColorTween.Kill();
-            _isRandomize = false;
+            _energyLoop++;
         }
 
         /// <summary>
         /// Fire-and-forget loop. Each colour tweens over _energyGlowDuration and the loop waits
-        /// that same time, so consecutive tweens meet end to end. With an empty _energyColors array
-        /// the while loop never awaits and spins forever.
+        /// that same time, so consecutive tweens meet end to end. A later StopEffects or Energy
+        /// binding ends it. With an empty _energyColors array the while loop never awaits and
+        /// spins forever.
         /// </summary>
         private async void EnergyColor()
         {
-            _isRandomize = true;
+            var loop = ++_energyLoop;
 
-            while (_isRandomize)
+            while (loop == _energyLoop)
             {
                 foreach (var color in _energyColors)
                 {
@@ -135,6 +138,7 @@ namespace SyvaNix.SomethingIO.UI
                     _frameColorTween = _frameImage.DOColor(color, _energyGlowDuration);
 
                     await Observable.Timer(System.TimeSpan.FromSeconds(_energyGlowDuration));
+                    if (loop != _energyLoop) break;
                 }
             }
         }

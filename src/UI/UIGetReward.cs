@@ -75,8 +75,8 @@ namespace SyvaNix.SomethingIO.UI
             _getTripleRewardButton.OnClickAsObservable().Subscribe(_ => OnGetTripleRewardButtonClick()).AddTo(_lifeTimeDisposables);
             _okButton.OnClickAsObservable().Subscribe(_ => OnOkButtonClick()).AddTo(_lifeTimeDisposables);
 
-            // The async resolves may not finish before the first show. OnShowBegin falls back to
-            // synchronous Resolve for any that are still null.
+            // The async resolves may not finish before the first binding or show. BindingReward and
+            // OnShowBegin fall back to synchronous Resolve for any that are still null.
             if(_main == null)
             {
                 _main = await App.Common.ResolveAsync<CMain>();
@@ -200,9 +200,10 @@ namespace SyvaNix.SomethingIO.UI
 
             _isFixedRewardForAdsVideo = false;
             ShowHideFX(false);
-            // Restores full alpha and active state so the next show starts from a visible button.
+            // Restores full alpha and hides the button; the next show turns it on after its delay,
+            // except for store items, which close through OK.
             _collectButton.image.color = new Color(1f, 1f, 1f, 1f);
-            _collectButton.gameObject.SetActive(true);
+            _collectButton.gameObject.SetActive(false);
             _showTimeDisposables.Clear();
             // Resets the per-show state. _isStoreItem and _isStarterPack are reset only by the OK
             // button.
@@ -279,6 +280,11 @@ namespace SyvaNix.SomethingIO.UI
         public void BindingReward(int rewardSum, bool isDaily = false)
         {
             Debug.Log("dbg18-------------------:10UIGetRewardname:" + name);
+            if (_userData == null)
+            {
+                _userData = App.Common.Resolve<CUserDataManager>();
+            }
+
             // Also undoes any starter-pack view left by an earlier store binding.
             BindDailyBoxSprite(isDaily);
 

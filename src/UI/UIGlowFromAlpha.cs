@@ -15,6 +15,7 @@ namespace SyvaNix.SomethingIO.UI
         [SerializeField] private float _duration = 1f;
         private Image _image;
         private Tween _glowTween;
+        private float _alpha;
 
         private void OnEnable()
         {
@@ -24,7 +25,8 @@ namespace SyvaNix.SomethingIO.UI
             }
 
             // Int32.MaxValue loops with Yoyo run effectively forever; the tween is rebuilt on
-            // every enable and killed on disable.
+            // every enable and killed on disable, which puts back the alpha the image had on enable.
+            _alpha = _image.color.a;
             _glowTween = _image.DOFade(0, _duration).SetLoops(Int32.MaxValue, LoopType.Yoyo);
             _glowTween.Play();
         }
@@ -32,6 +34,7 @@ namespace SyvaNix.SomethingIO.UI
         private void OnDisable()
         {
             _glowTween.Kill();
+            _image.color = new Color(_image.color.r, _image.color.g, _image.color.b, _alpha);
         }
 
         public void RestartGlow()

@@ -73,12 +73,15 @@ namespace SyvaNix.SomethingIO.UI
             // The first value can arrive before the burger is spawned. ChangeCharacterSkin then
             // returns early, and ShowBurger applies the skin later.
             _userData.SkinID.Subscribe(ChangeCharacterSkin).AddTo(_lifetimeDisposables);
+            // Holds the highscore label's subscription for the current mode only.
+            var highscoreDisposables = new CompositeDisposable().AddTo(_lifetimeDisposables);
             _userData.SelectedMode.Subscribe(val =>
             {
+                highscoreDisposables.Clear();
                 // Single mode shows its best score as a percentage. Every other mode shows points.
                 if (val == GameModes.Single)
-                    _userData.HighscoreSingle.SubscribeToText(_highscoreText, hs => $"{hs} %");
-                else _userData.Highscore.SubscribeToText(_highscoreText, h => $"{h} 分");
+                    _userData.HighscoreSingle.SubscribeToText(_highscoreText, hs => $"{hs} %").AddTo(highscoreDisposables);
+                else _userData.Highscore.SubscribeToText(_highscoreText, h => $"{h} 分").AddTo(highscoreDisposables);
             }).AddTo(_lifetimeDisposables);
 
             _playFab = await App.Common.ResolveAsync<CPlayFabManager>();

@@ -41,6 +41,7 @@ namespace SyvaNix.SomethingIO.UI
         private float _handleOffsetX = 0.025f;
 
         private List<UIMatchEndedResultElement> _resultElements;
+        private List<UISingleGMRewardElement> _rewardElements;
         private CCameraManager          _cameraManager;
         private CMatchManager           _match;
 
@@ -170,7 +171,7 @@ namespace SyvaNix.SomethingIO.UI
             }
 
             var rewardArray = App.Common.Resolve<CConfig>().Core.SingleRewards;
-            var rewardElems = new List<UISingleGMRewardElement>();
+            var rewardElems = _rewardElements = new List<UISingleGMRewardElement>();
             for (int i = 0; i < rewardArray.Length; i++)
             {
                 var singleReward = rewardArray[i];
@@ -197,6 +198,9 @@ namespace SyvaNix.SomethingIO.UI
 
         private void ClearResults()
         {
+            _rewardElements?.ForEach(elem => LeanPool.Despawn(elem));
+            _rewardElements = null;
+
             if (_resultElements == null || _resultElements.Count == 0)
             {
                 return;

@@ -48,8 +48,8 @@ namespace SyvaNix.SomethingIO.UI
 
 
         /// <summary>
-        /// Set only by NameCorrection when the typed text differs from the saved name; checked and
-        /// reset in OnHideEnd.
+        /// Set by NameCorrection when the typed text differs from the saved name, cleared when it is
+        /// the saved name again; checked and reset in OnHideEnd.
         /// </summary>
         private bool _nickEdited;
         private BoolReactiveProperty _inputFieldIsFocused;
@@ -124,7 +124,7 @@ namespace SyvaNix.SomethingIO.UI
             _userData.SaveUserData.Execute();
 
             var playFabManager = App.Common.Resolve<CPlayFabManager>();
-            playFabManager.Account.UpdatePlayerName.Execute(_playerName);
+            playFabManager.Account.UpdatePlayerName.Execute(_userData.PlayerName.Value);
             _nickEdited = false;
 
             return Task.CompletedTask;
@@ -249,9 +249,10 @@ namespace SyvaNix.SomethingIO.UI
 
         private void NameCorrection()
         {
-            // Text equal to the saved name changes nothing, so _nickEdited stays false.
+            // Text equal to the saved name drops any earlier edit, so nothing is saved on close.
             if (_playerNameInputField.text == _userData.PlayerName.Value)
             {
+                _nickEdited = false;
                 return;
             }
 

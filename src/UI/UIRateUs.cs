@@ -81,13 +81,17 @@ namespace SyvaNix.SomethingIO.UI
             {
                 _userData = await App.Common.ResolveAsync<CUserDataManager>();
             }
+
+            if (_playFab == null)
+            {
+                _playFab = await App.Common.ResolveAsync<CPlayFabManager>();
+            }
             
             if (_userData.PlayerGaveRating.Value)
             {
                 return false;
             }
-            // This needs _playFab, which is set only in OnEnable. A missing profile, or a missing
-            // win or played statistic, gives false.
+            // A missing profile, or a missing win or played statistic, gives false.
             List<StatisticModel> statistics = _playFab.Payload.Value?.PlayerProfile?.Statistics;
             if (statistics != null)
             {

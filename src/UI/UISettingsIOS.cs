@@ -73,6 +73,8 @@ namespace SyvaNix.SomethingIO.UI
 			// Clear rather than Dispose, so the same composite can collect subscriptions again on
 			// the next enable.
 			_showTimeDisposables.Clear();
+			// Undoes the raise made on enable, so the next enable starts from the button's slot.
+			_restorePurchasesButton.transform.position -= new Vector3(0, 20, 0);
 		}
 
 		public void Init(UISettingsMenu settings)

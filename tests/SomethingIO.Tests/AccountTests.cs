@@ -103,6 +103,15 @@ namespace SomethingIO.Tests
             TestGame.RunUntil(() => PlayFab.Account.DisplayName.Value == "Al_", 5, "name from the server");
             Assert.Equal("Al_", UserData.PlayerName.Value);
             Assert.Contains("| Al_ |", ConsoleView.Describe());
+
+            // An edit typed back to the saved name before closing keeps the saved name.
+            Click("playerAreaButton");
+            WaitForMenu(Menus.PlayerEditor);
+            Assert.True(ConsoleView.Type("playerNameInputField", "Zed") && ConsoleView.Type("playerNameInputField", "Al_"));
+            Click("uiCloseButton");
+            WaitForMenu(Menus.MainMenu);
+            Engine.Run(1);
+            Assert.Equal(("Al_", "Al_"), (UserData.PlayerName.Value, PlayFab.Account.DisplayName.Value));
         }
 
         [Fact]
@@ -159,6 +168,18 @@ namespace SomethingIO.Tests
             WaitForMenu(Menus.MainMenu);
             TestGame.RunUntil(() => ConsoleView.Describe().Contains("texts: 150 |"), 5, "coins credited and shown");
             Assert.True(UserData.InformedAboutDailyReward.Value);
+
+            // A paid pack's reward on the same screen, as a purchase shows it, closes through OK only.
+            var pack = new CurrencyItem();
+            pack.Init(PlayFab.Store.CatalogItems.Value.Single(i => i.ItemId == "burger_pack_1"));
+            UI.HideCurrentMenu.Execute();
+            UI.GetReward.BindingItemReward.Execute(pack);
+            UI.ShowMenu.Execute(Menus.GetReward);
+            WaitForMenu(Menus.GetReward);
+            Engine.Run(0.5f);
+            Assert.DoesNotContain("collectButton", ConsoleView.Describe());
+            Click("okButton");
+            WaitForMenu(Menus.MainMenu);
         }
 
         [Fact]

@@ -137,10 +137,24 @@ namespace SomethingIO.Tests
             Match.AllFoods.First(f => f.IsSpeedBoost).transform.position = Self.transform.position;
             TestGame.RunUntil(() => Self.IsSpeedBoosted.Value, 2, "boosted");
             Assert.Equal(Core.SpeedBoost.BoostRatio, Self.SpeedMultiplier.Value);
+            var icon = Object.FindObjectsOfType<UIDebuff>().Single(d => d.DebuffType == DebuffEnum.Energy);
             var ticks = Match.RemainingTicks.Value;
             TestGame.RunUntil(() => !Self.IsSpeedBoosted.Value, Core.SpeedBoost.EffectTime + 1, "boost over");
             Assert.Equal(1f, Self.SpeedMultiplier.Value);
             Assert.True(Match.RemainingTicks.Value < ticks);
+
+            // A second boost at once, then a poison: the pooled icon's colour loops end with their
+            // boosts, so the poison icon keeps the poison colour.
+            Match.AllFoods.First(f => f.IsSpeedBoost && f.IsAlive.Value).transform.position = Self.transform.position;
+            TestGame.RunUntil(() => Self.IsSpeedBoosted.Value, 2, "boosted again");
+            TestGame.RunUntil(() => !Self.IsSpeedBoosted.Value, Core.SpeedBoost.EffectTime + 1, "second boost over");
+            Match.AllFoods.First(f => f.IsPoisoned && f.IsAlive.Value).transform.position = Self.transform.position;
+            TestGame.RunUntil(() => Self.IsPoisoned.Value, 2, "poisoned");
+            Assert.Equal(DebuffEnum.Poison, icon.DebuffType);
+            var image = icon.GetComponentsInChildren<UnityEngine.UI.Image>().Single(i => i.name == "debuffImage");
+            var poisonColor = image.color;
+            Engine.Run(1.5f);
+            Assert.Equal(poisonColor, image.color);
         }
 
         [Fact]

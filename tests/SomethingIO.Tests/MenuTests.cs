@@ -46,6 +46,15 @@ namespace SomethingIO.Tests
             WaitForMenu(Menus.Settings);
             Input.PressKey(KeyCode.Escape);
             WaitForMenu(Menus.MainMenu);
+
+            // After a switch to single mode the highscore shows as a share, also when a points
+            // highscore comes in later.
+            var user = TestGame.Contract<CUserDataManager>();
+            user.SelectMode.Execute(GameModes.Single);
+            TestGame.RunUntil(() => TestGame.Contract<CPlayFabManager>().IsLogged, 10, "signed in");
+            TestGame.Contract<CPlayFabManager>().Statistics.UpdateStatistics.Execute(40);
+            TestGame.RunUntil(() => user.Highscore.Value == 40, 10, "highscore");
+            Assert.Contains("| 0 %", ConsoleView.Describe());
         }
 
         [Fact]

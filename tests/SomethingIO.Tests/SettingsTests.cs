@@ -195,6 +195,14 @@ namespace SomethingIO.Tests
                 new[] { Need(1, 2, 0), Need(1, 1, 0), Need(0, 5, 0), Need(0, 4, 0), Need(0, 6, 0), Need(3, 12, 12), Need(3, 12, 17) });
             User.PlayerGaveRating.Value = true;
             Assert.False(Need(1, 2, 0));
+
+            // Asked at the next start before the rate-us window was ever switched on.
+            game.Restart();
+            var rateUs = Object.FindObjectOfType<UIRoot>().AvialiableMenus.OfType<UIRateUs>().Single();
+            var need = rateUs.NeedToShowRateUs();
+            TestGame.RunUntil(() => need.IsCompleted, 10, "rate-us rule");
+            Assert.False(rateUs.isActiveAndEnabled);
+            Assert.False(need.Result);
         }
 
         [Fact]
