@@ -142,7 +142,11 @@ namespace SomethingIO.Tests
         public void ABoostFoodEatenInTheMatchSpeedsThePlayerUpForTheBoostTimeAndTheMatchGoesOn()
         {
             using var game = StartMatch();
-            Match.AllFoods.First(f => f.IsSpeedBoost).transform.position = Self.transform.position;
+            // A second boost and a poison wait off the map, out of the bots' way, until the player takes them.
+            var boosts = Match.AllFoods.Where(f => f.IsSpeedBoost).ToList();
+            var poison = Match.AllFoods.First(f => f.IsPoisoned);
+            boosts[1].transform.position = poison.transform.position = new Vector3(500, 0, 500);
+            boosts[0].transform.position = Self.transform.position;
             TestGame.RunUntil(() => Self.IsSpeedBoosted.Value, 2, "boosted");
             Assert.Equal(Core.SpeedBoost.BoostRatio, Self.SpeedMultiplier.Value);
             var icon = Object.FindObjectsOfType<UIDebuff>().Single(d => d.DebuffType == DebuffEnum.Energy);
@@ -153,10 +157,10 @@ namespace SomethingIO.Tests
 
             // A second boost at once, then a poison: the pooled icon's colour loops end with their
             // boosts, so the poison icon keeps the poison colour.
-            Match.AllFoods.First(f => f.IsSpeedBoost && f.IsAlive.Value).transform.position = Self.transform.position;
+            boosts[1].transform.position = Self.transform.position;
             TestGame.RunUntil(() => Self.IsSpeedBoosted.Value, 2, "boosted again");
             TestGame.RunUntil(() => !Self.IsSpeedBoosted.Value, Core.SpeedBoost.EffectTime + 1, "second boost over");
-            Match.AllFoods.First(f => f.IsPoisoned && f.IsAlive.Value).transform.position = Self.transform.position;
+            poison.transform.position = Self.transform.position;
             TestGame.RunUntil(() => Self.IsPoisoned.Value, 2, "poisoned");
             Assert.Equal(DebuffEnum.Poison, icon.DebuffType);
             var image = icon.GetComponentsInChildren<UnityEngine.UI.Image>().Single(i => i.name == "debuffImage");
