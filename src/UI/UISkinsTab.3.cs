@@ -37,9 +37,9 @@ namespace SyvaNix.SomethingIO.UI
 
             _uiManager.ClosePopup.Execute();
 
-            // Only catalogue entries whose ItemClass is exactly "SkinItem" become skins; other
-            // classes are ignored.
-            var playfabSkins = _playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem"); 
+            // Only catalogue entries whose ItemClass is exactly "SkinItem" and that the local skin
+            // data holds become skins; other classes are ignored.
+            var playfabSkins = _playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem" && cMain.ItemsData.Value.skins.Exists(s => s.skindId == ip.ItemId)); 
 
             var skinItems = new List<SkinItem>();
 
