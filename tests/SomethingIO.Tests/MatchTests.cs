@@ -326,6 +326,7 @@ namespace SomethingIO.Tests
             Assert.Equal($"{Self.FoodEaten.Value * 100f / Match.AllFoods.Count:F1}%", Text("pointsText"));
 
             WaitForMenu(Menus.MatchEnded, Core.RoundTime + 5);
+            var marks = Object.FindObjectsOfType<UISingleGMRewardElement>().Length;
             var percent = Match.SelfMatchResults.Value.FoodEatenPercentage;
             Assert.Equal(Self.FoodEaten.Value * 100f / Match.AllFoods.Count, percent, 3);
             Assert.Equal($"{(int)percent}%", Text("singleResultText"));
@@ -333,6 +334,12 @@ namespace SomethingIO.Tests
             ToRewardScreen();
             Click("collectButton");
             Assert.Equal(coins + Core.SingleRewards.Last(r => r.targetInPercent <= percent).count, User.SoftCurrency.Value);
+
+            // The next single match's results show one set of reward marks, not a second beside the first.
+            BackToMenu();
+            Play();
+            WaitForMenu(Menus.MatchEnded, Core.RoundTime + 5);
+            Assert.Equal(marks, Object.FindObjectsOfType<UISingleGMRewardElement>().Length);
         }
 
         [Fact]
