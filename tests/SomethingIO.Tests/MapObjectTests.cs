@@ -8,6 +8,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static SomethingIO.Tests.TestGame;
 using Object = UnityEngine.Object;
 
 namespace SomethingIO.Tests
@@ -22,9 +23,6 @@ namespace SomethingIO.Tests
         private static PlayerInfoComponent Self => TestGame.Contract<CPlayerManager>().SelfPlayer.Value;
 
         private static CoreData Core => TestGame.Contract<CConfig>().Core;
-
-        private static T Get<T>(object target, string field) =>
-            (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
         /// <summary>A first match, loaded and waiting on the gameplay help: the systems run, nobody walks yet.</summary>
         private static TestGame Loaded()

@@ -71,7 +71,7 @@ namespace SomethingIO.Tests
         }
 
         private static object Field(PlayerInfoComponent bot, string name) =>
-            typeof(BotAiComponent).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bot.BotAI.Value);
+            Get<object>(bot.BotAI.Value, name);
 
         private static string State(PlayerInfoComponent bot) => Field(bot, "_state").ToString();
 
@@ -193,7 +193,7 @@ namespace SomethingIO.Tests
             var haptics = MMVibrationManager.Haptics.Count;
             var eatFood = TestGame.Contract<CConfig>().View.Sounds.EatFood;
             var (points, eaten) = (Self.Points.Value, Self.FoodEaten.Value);
-            var fire = ((ParticleSystem)typeof(PlayerViewComponent).GetField("_onFireEffect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Self.View.Value)).transform;
+            var fire = Get<ParticleSystem>(Self.View.Value, "_onFireEffect").transform;
             var fireScale = fire.localScale;
             var foods = Match.FoodStorage[0].Where(f => f.IsAlive.Value).Take(Core.PlayersConfig.Levels[1].Points).ToList();
             foods.ForEach(f => f.transform.position = Self.transform.position);

@@ -70,6 +70,9 @@ namespace SomethingIO.Tests
 
         public static T Contract<T>() => App.Common.Resolve<T>();
 
+        /// <summary>A private field's value, as the prefab or the game holds it.</summary>
+        public static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, Flags).GetValue(target);
+
         /// <summary>Runs frames until the condition holds; fails the test if it never does.</summary>
         public static void RunUntil(Func<bool> condition, float seconds = 30f, string what = "condition")
         {
