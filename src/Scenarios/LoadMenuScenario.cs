@@ -83,11 +83,11 @@ namespace SyvaNix.SomethingIO.Scenarios
 			uiManager.LoadInMenuWindows.Execute();
 			uiManager.CloseCurrentMenu.Execute(false);
 
-            CUserDataManager cuserDataManager = await Common.ResolveAsync<CUserDataManager>();
+            CUserDataManager userDataManager = await Common.ResolveAsync<CUserDataManager>();
 			Debug.Log("zys2------------------------017");
 			// The intro comic takes priority, and the main menu is shown only once it has been
 			// viewed.
-			if (!cuserDataManager.ComicsViewed.Value)
+			if (!userDataManager.ComicsViewed.Value)
 			{
 				uiManager.Comics.Show.Execute();
 			}
@@ -101,7 +101,7 @@ namespace SyvaNix.SomethingIO.Scenarios
             // The store suggestion appears only after a match, and only while fully connected.
             if (referrer == LoadMenuReferrer.MatchFinish && network.InternetStatus.Value ==  NetworkManager.InternetStatus.Connected)
             {
-                CheckShowSkinsWindow(cuserDataManager, uiManager);
+                CheckShowSkinsWindow(userDataManager, uiManager);
             }
 			Debug.Log("zys2------------------------019");
 		}
