@@ -79,7 +79,7 @@ namespace SyvaNix.SomethingIO.Scenarios
                         }
                         else
                         {
-                            (config.Core.Bots.Types).ForEach(type => { playerManager.CreateBotPlayersByType.Execute(type); });
+                            config.Core.Bots.Types.ForEach(type => { playerManager.CreateBotPlayersByType.Execute(type); });
                         }
                     }
                 }
