@@ -198,10 +198,10 @@ namespace SyvaNix.SomethingIO.Cloud
             if (!_playFab.IsLogged) return;
 
             // The crest string is sent as a JSON string literal, quoted, not as an object.
-            string dtCrest = JsonConvert.SerializeObject(currentCrest);
+            string crestJson = JsonConvert.SerializeObject(currentCrest);
 
             PlayFab.PlayFabClientAPI.ExecuteCloudScript(
-                CloudScriptRequest(UPDATE_CREST_ACTION, dtCrest),
+                CloudScriptRequest(UPDATE_CREST_ACTION, crestJson),
                 result =>
                 {
                     // The local crest only changes once the server accepts it. On an error it
@@ -239,10 +239,10 @@ namespace SyvaNix.SomethingIO.Cloud
             StatsManager.SendGetDailyReward(_dailyRewardData.Streak);
 
             _dailyRewardData.Rewarded = rewarded;
-            var pfCheckInData = JsonConvert.SerializeObject(_dailyRewardData);
+            var dailyRewardJson = JsonConvert.SerializeObject(_dailyRewardData);
 
             PlayFab.PlayFabClientAPI.ExecuteCloudScript(
-                CloudScriptRequest(GET_DAILY_REWARD, pfCheckInData, true),
+                CloudScriptRequest(GET_DAILY_REWARD, dailyRewardJson, true),
                 result => 
                 {
                     // Clearing the data blocks a second claim until the next check-in. That
@@ -279,10 +279,10 @@ namespace SyvaNix.SomethingIO.Cloud
             {
                 // Looks up the statistic by the enum member's name. Renaming that member breaks
                 // the match, and the score reads as 0.
-                StatisticModel srPoints = _payload.PlayerProfile.Statistics.Find(s => s.Name == StatisticNameEnum.Highscore.ToString());
+                StatisticModel highscoreStat = _payload.PlayerProfile.Statistics.Find(s => s.Name == StatisticNameEnum.Highscore.ToString());
 
-                if (srPoints == null) return default;
-                return srPoints.Value;
+                if (highscoreStat == null) return default;
+                return highscoreStat.Value;
             }
             else
             {
@@ -294,10 +294,10 @@ namespace SyvaNix.SomethingIO.Cloud
         {
             if (_payload.PlayerProfile.Statistics != null && _payload.PlayerProfile.Statistics.Count > 0)
             {
-                StatisticModel srPoints = _payload.PlayerProfile.Statistics.Find(s => s.Name == StatisticNameEnum.Highscore_Single.ToString());
+                StatisticModel highscoreStat = _payload.PlayerProfile.Statistics.Find(s => s.Name == StatisticNameEnum.Highscore_Single.ToString());
 
-                if (srPoints == null) return default;
-                return srPoints.Value;
+                if (highscoreStat == null) return default;
+                return highscoreStat.Value;
             }
             else
             {
