@@ -18,8 +18,6 @@ namespace SyvaNix.SomethingIO.Cloud
         /// </summary>
         private int StatsCount => Enum.GetValues(typeof(StatisticNameEnum)).Length;
 
-        private List<StatisticUpdate> _toSendStatistics;
-
         private CPlayFabManager _playFab;
 
         private CStatisticController _contract;
@@ -49,19 +47,19 @@ namespace SyvaNix.SomethingIO.Cloud
         /// </summary>
         private void OnPlayFabLoginHandler()
         {
-            var statistics = _playFab.Payload.Value.PlayerProfile;
+            var profile = _playFab.Payload.Value.PlayerProfile;
 
-            if (statistics == null)
+            if (profile == null)
             {
                 UploadAllStatisticsValues();
                 return;
             }
 
-            var singledStatsList = _contract.GetOnlyLastVersionsOfStats(statistics.Statistics);
+            var lastVersionStats = _contract.GetOnlyLastVersionsOfStats(profile.Statistics);
 
-            if (singledStatsList == null || singledStatsList.Count != StatsCount)
+            if (lastVersionStats == null || lastVersionStats.Count != StatsCount)
             {
-                UploadAllStatisticsValues(singledStatsList);
+                UploadAllStatisticsValues(lastVersionStats);
                 return;
             }
         }
