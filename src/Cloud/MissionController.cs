@@ -35,7 +35,7 @@ namespace SyvaNix.SomethingIO.Cloud
                 // A zero target returns 0 instead of dividing by zero, even though IsCompleted is
                 // then true.
                 if (CurrentProgress == 0 || RequiredValueForCompleted == 0) return 0;
-                var result = (float) CurrentProgress / (float) RequiredValueForCompleted;
+                var result = (float) CurrentProgress / RequiredValueForCompleted;
                 // Capped at 1, e.g. 15 of 10 gives 1 rather than 1.5.
                 if (result > 1) result = 1f;
                 return result;
