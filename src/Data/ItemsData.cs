@@ -149,7 +149,7 @@ namespace SyvaNix.SomethingIO.Data
 
         public Sprite GetSkinSpriteById(string id)
         {
-            return skins.Find((SkinDataElement c) => c.skindId == id).skinIcon;
+            return skins.Find((SkinDataElement s) => s.skindId == id).skinIcon;
         }
 
         /// <summary>

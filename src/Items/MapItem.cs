@@ -41,7 +41,7 @@ namespace SyvaNix.SomethingIO.Items
         {
             // Init overwrites the values from the constructor with the catalogue entry matching
             // the preview id; an id missing from maps throws here.
-            mapDataElement = ItemsData.maps.Find((MapDataElement i) => i.mapId == ip.ItemId);
+            mapDataElement = ItemsData.maps.Find((MapDataElement m) => m.mapId == ip.ItemId);
             base.Init(ip);
 
             Quality = mapDataElement.quality;
