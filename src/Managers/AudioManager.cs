@@ -56,8 +56,8 @@ namespace SyvaNix.SomethingIO.Managers
             if (!isActiveAndEnabled) return;
             // Music stops when a rewarded ad is requested and restarts when it closes, with
             // whatever clip was last assigned, even if no music was playing before the ad.
-            _adsManager.TryShowRewarded.Subscribe(oldAmount => _musicSource.Stop()).AddTo(_lifetimeDisposables);
-            _adsManager.OnRewardedVideoClosed.Subscribe(oldAmount => _musicSource.Play()).AddTo(_lifetimeDisposables);
+            _adsManager.TryShowRewarded.Subscribe(_ => _musicSource.Stop()).AddTo(_lifetimeDisposables);
+            _adsManager.OnRewardedVideoClosed.Subscribe(_ => _musicSource.Play()).AddTo(_lifetimeDisposables);
         }
 
         private void InitBindings()
