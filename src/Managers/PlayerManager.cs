@@ -101,7 +101,7 @@ namespace SyvaNix.SomethingIO.Managers
             
             var playerInfo = player.GetComponent<PlayerInfoComponent>();
             // This reads Levels at whatever Level holds before line 94 resets it to 0.
-            playerInfo.SizeCoeff.Value = this._config.Core.PlayersConfig.Levels[(int) playerInfo.Level.Value].SizeCoeff;
+            playerInfo.SizeCoeff.Value = this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].SizeCoeff;
             playerInfo.IsPoisoned.Value = false;
             playerInfo.PoisonedTimestamp.Value = float.MinValue;
             playerInfo.Id = IdManager.CreateId();
@@ -125,9 +125,9 @@ namespace SyvaNix.SomethingIO.Managers
                 var movement = player.GetComponent<PlayerMoveComponent>();
                 // Level was just set to 0, so this is BaseMoveSpeed * Levels[0].MoveSpeedCoeff;
                 // with a base of 5 and a coefficient of 1.2 the speed is 6.
-                movement.SetMoveSpeed(this._config.Core.PlayersConfig.BaseMoveSpeed * this._config.Core.PlayersConfig.Levels[(int)playerInfo.Level.Value].MoveSpeedCoeff);
+                movement.SetMoveSpeed(this._config.Core.PlayersConfig.BaseMoveSpeed * this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].MoveSpeedCoeff);
                 movement.SetSpeedMultiplier(1);
-                movement.SetRotationSpeed(this._config.Core.PlayersConfig.BaseRotationSpeed * this._config.Core.PlayersConfig.Levels[(int) playerInfo.Level.Value].RotationSpeedCoeff);
+                movement.SetRotationSpeed(this._config.Core.PlayersConfig.BaseRotationSpeed * this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].RotationSpeedCoeff);
                 // The local player interpolates for smooth rendering, while bots use no
                 // interpolation and their own drag.
                 rBody.interpolation = RigidbodyInterpolation.Interpolate;
@@ -156,8 +156,8 @@ namespace SyvaNix.SomethingIO.Managers
                 var ai = player.GetComponent<BotAiComponent>();
                 ai.SetTypeData(botData);
                 ai.SetSpeedMultiplier(1);
-                ai.SetMoveSpeed(this._config.Core.PlayersConfig.BaseBotMoveSpeed * this._config.Core.PlayersConfig.Levels[(int)playerInfo.Level.Value].MoveSpeedCoeff);
-                ai.SetRotationSpeed(this._config.Core.PlayersConfig.BaseRotationSpeed * this._config.Core.PlayersConfig.Levels[(int) playerInfo.Level.Value].RotationSpeedCoeff);
+                ai.SetMoveSpeed(this._config.Core.PlayersConfig.BaseBotMoveSpeed * this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].MoveSpeedCoeff);
+                ai.SetRotationSpeed(this._config.Core.PlayersConfig.BaseRotationSpeed * this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].RotationSpeedCoeff);
                 rBody.interpolation = RigidbodyInterpolation.None;
                 rBody.drag = this._config.Core.PlayersConfig.BotDrag;
                 playerInfo.Move.Value = ai;
