@@ -326,11 +326,11 @@ namespace SyvaNix.SomethingIO.Managers
 
             if (_contract.SelectedMode.Value == GameModes.Classic)
             {
-                int adPlace = place > 2
+                int adReward = place > 2
                     ? _config.Core.Rewards[_config.Core.PlaceForFixedAdsVideoReward - 1]
                     : (int) (lastMatchResults.Reward * _config.Core.AdRewardMultiplier);
 
-                income = adsWatched ? adPlace : lastMatchResults.Reward;
+                income = adsWatched ? adReward : lastMatchResults.Reward;
 
                 if (_playFab.IsLogged)
                 {
