@@ -103,7 +103,7 @@ namespace SyvaNix.SomethingIO.Components
         private IDisposable _initDisposable;
         private float _lastPureSpeed;
         private float _speedMultiplier;
-        private NavMeshHit _testNMH;
+        private NavMeshHit _navMeshHit;
 
         /// <summary>
         /// The view radius is measured from the bot's edge, the configured zone plus the body
@@ -684,7 +684,7 @@ namespace SyvaNix.SomethingIO.Components
 
                         // The food must lie within 0.5 units of the navmesh in the given area
                         // mask, so the agent is never sent to a point it cannot path to.
-                        if (NavMesh.SamplePosition(f.transform.position, out _testNMH, 0.5f, 3))
+                        if (NavMesh.SamplePosition(f.transform.position, out _navMeshHit, 0.5f, 3))
                         {
                             closestFood = f;
                             closestFoodDist = dist;
@@ -705,14 +705,14 @@ namespace SyvaNix.SomethingIO.Components
 
         private IEnumerator PrepareRandomPoints()
         {
-            var waitTime = 25f;
+            var radius = 25f;
             for (int j = 0; j < 35; j++)
             {
                 var center = _mapManager.GetRandomInMapPoint();
                 for (int i = 0; i < 30; i++)
                 {
                     var randomInCircle = UnityEngine.Random.insideUnitCircle;
-                    if (NavMesh.SamplePosition(center + new Vector3(randomInCircle.x, 0f, randomInCircle.y) * waitTime,
+                    if (NavMesh.SamplePosition(center + new Vector3(randomInCircle.x, 0f, randomInCircle.y) * radius,
                             out var hit,
                             1f,
                             NavMesh.AllAreas))

@@ -16,7 +16,7 @@ namespace SyvaNix.SomethingIO.Components
         private readonly CompositeDisposable _lifetimeDisposables = new CompositeDisposable();
         private float _timeToStartPlayingRareIdle;
         private IDisposable _rareIdleAwaiter;
-        private Animator _animator2;
+        private Animator _eyesAnimator;
 
         private void OnDisable()
         {
@@ -30,20 +30,20 @@ namespace SyvaNix.SomethingIO.Components
         public void OnSkinStageChanged(SkinStage stage)
         {
             _animator = stage.MainAnimator;
-            _animator2 = stage.EyesAnimator == null ? null : stage.EyesAnimator;
+            _eyesAnimator = stage.EyesAnimator == null ? null : stage.EyesAnimator;
         }
 
         public void OnStartWalk()
         {
             _rareIdleAwaiter?.Dispose();
             _animator.SetBool("IsMoving", true);
-            _animator2?.SetBool("IsMoving", true);
+            _eyesAnimator?.SetBool("IsMoving", true);
         }
 
         public void OnStartStay()
         {
             _animator.SetBool("IsMoving", false);
-            _animator2?.SetBool("IsMoving", false);
+            _eyesAnimator?.SetBool("IsMoving", false);
 
             // Standing still schedules a rare idle; walking cancels it.
             InitRareIdleAwaiter();
@@ -53,13 +53,13 @@ namespace SyvaNix.SomethingIO.Components
         {
             _walkSpeedMultiplier = val;
             _animator.SetFloat("WalkSpeedMultiplier", val);
-            _animator2?.SetFloat("WalkSpeedMultiplier", val);
+            _eyesAnimator?.SetFloat("WalkSpeedMultiplier", val);
         }
 
         private void PlayRareIdle()
         {
             _animator.Play("Idle Rare");
-            _animator2?.Play("Idle Rare");
+            _eyesAnimator?.Play("Idle Rare");
 
             // Schedules the next rare idle only while the character still stands.
             if (!_animator.GetBool("IsMoving"))
@@ -87,7 +87,7 @@ namespace SyvaNix.SomethingIO.Components
                 return; 
 
             _animator.Play("Eat");
-            _animator2?.Play("Eat");
+            _eyesAnimator?.Play("Eat");
         }
     }
 

@@ -95,12 +95,12 @@ namespace SyvaNix.SomethingIO.Components
                 _rigidbody.MoveRotation(Quaternion.Euler(0, rotationVal, 0));
             }
 
-            var gravity = _rigidbody.velocity;
+            var oldVelocity = _rigidbody.velocity;
             _rigidbody.velocity =
                 transform.rotation * Vector3.forward * _moveSpeed * _moveSpeedMultiplier;
             // The planar push replaces x and z each frame, but y is restored from the velocity
             // captured before, so gravity and jumps keep acting.
-            _rigidbody.velocity = new Vector3(_rigidbody.velocity.x, gravity.y, _rigidbody.velocity.z);
+            _rigidbody.velocity = new Vector3(_rigidbody.velocity.x, oldVelocity.y, _rigidbody.velocity.z);
         }
 
         private void MakeDash()
