@@ -641,7 +641,7 @@ namespace SyvaNix.SomethingIO.Components
         public void CheckFoodInRadius()
         {
             var sqRadius = _actualViewRadius * _actualViewRadius;
-            var closestFood = (FoodInfoComponent) null;
+            FoodInfoComponent closestFood = null;
             var closestFoodDist = float.MaxValue;
             // Food is stored by level, and only levels up to the bot's own are scanned, from the
             // highest down. With TopLevelFoodFirst the scan stops at the highest level that holds

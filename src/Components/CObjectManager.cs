@@ -47,7 +47,7 @@ namespace SyvaNix.SomethingIO.Components
 		{
 			// Find yields null when no skin of the given type is configured, and the chained calls
 			// then throw.
-			return (Object.Instantiate(_config.View.Skins.Find(x => x.Type == type).Skin)as GameObject).GetComponent<SkinComponent>();
+			return Object.Instantiate(_config.View.Skins.Find(x => x.Type == type).Skin).GetComponent<SkinComponent>();
 		}
 		
 		/// <summary>

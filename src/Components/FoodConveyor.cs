@@ -166,16 +166,15 @@ namespace SyvaNix.SomethingIO.Components
                 {
                     if (nextWP.Index >= _waypoints.Count - 1)
                     {
-                        var nextCycleIndex = _cyclePointIndex;
                         if (_teleport)
                         {
-                            f.transform.position = _waypoints[nextCycleIndex].transform.position;
-                            f.ConveyorInfo.WaypointIndex = nextCycleIndex + 1;
-                            f.ConveyorInfo.PrevWaypointIndex = nextCycleIndex;
+                            f.transform.position = _waypoints[_cyclePointIndex].transform.position;
+                            f.ConveyorInfo.WaypointIndex = _cyclePointIndex + 1;
+                            f.ConveyorInfo.PrevWaypointIndex = _cyclePointIndex;
                         }
                         else
                         {
-                            f.ConveyorInfo.WaypointIndex = nextCycleIndex;
+                            f.ConveyorInfo.WaypointIndex = _cyclePointIndex;
                             f.ConveyorInfo.PrevWaypointIndex = nextWP.Index;
                         }
                     }

@@ -42,8 +42,7 @@ namespace SyvaNix.SomethingIO.Components
         /// </summary>
         private async void InitAsync()
         {
-            var player = await App.Common.ResolveAsync<SyvaNix.SomethingIO.Managers.CPlayerManager>();
-            _playerManager = player;
+            _playerManager = await App.Common.ResolveAsync<SyvaNix.SomethingIO.Managers.CPlayerManager>();
             _config = App.Common.Resolve<SyvaNix.SomethingIO.Managers.CConfig>();
             _cameraDistance = _config.Core.CameraBaseDistance;
         }

@@ -126,8 +126,7 @@ namespace SyvaNix.SomethingIO.Components
 				angle += 360F;
 			if (angle > 360F)
 				angle -= 360F;
-			var clampAngle = Mathf.Clamp(angle, min, max);
-			return clampAngle;
+			return Mathf.Clamp(angle, min, max);
 		}
 		
 	}
