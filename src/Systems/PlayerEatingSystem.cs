@@ -48,11 +48,11 @@ namespace SyvaNix.SomethingIO.Systems
         {
             foreach (var playersGroup in _matchManager.PlayersStorage.Values)
             {
-                playersGroup.ForEach(CheckFoodForPlayer);
+                playersGroup.ForEach(CheckVictimsForPlayer);
             }
         }
 
-        private void CheckFoodForPlayer(PlayerInfoComponent player)
+        private void CheckVictimsForPlayer(PlayerInfoComponent player)
         {
             if (!player.IsAlive.Value)
                 return;
@@ -61,16 +61,16 @@ namespace SyvaNix.SomethingIO.Systems
             // the Level check in CanEat.
             for (var i = player.Level.Value - 1; i >= 0; i--)
             {
-                if (_matchManager.PlayersStorage.TryGetValue(i, out var play))
+                if (_matchManager.PlayersStorage.TryGetValue(i, out var players))
                 {
-                    foreach (var choto in play)
+                    foreach (var victim in players)
                     {
                         // A victim eaten earlier this pass has IsAlive false and is skipped, so no
                         // one is eaten twice.
-                        if (choto.IsAlive.Value && choto.gameObject.activeInHierarchy &&
-                            choto != player && CanEat(player, choto) && ShouldEat(player, choto))
+                        if (victim.IsAlive.Value && victim.gameObject.activeInHierarchy &&
+                            victim != player && CanEat(player, victim) && ShouldEat(player, victim))
                         {
-                            Eat(player, choto);
+                            Eat(player, victim);
                         }
                     }
                 }
