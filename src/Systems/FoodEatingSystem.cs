@@ -87,9 +87,9 @@ namespace SyvaNix.SomethingIO.Systems
                 // distance.
                 for (var i = 0; i >= 0; --i)
                 {
-                    if (_matchManager.FoodStorage.TryGetValue(i, out var l))
+                    if (_matchManager.FoodStorage.TryGetValue(i, out var foods))
                     {
-                        foreach (var f in l)
+                        foreach (var f in foods)
                         {
                             if (f.IsAlive.Value && f.gameObject.activeInHierarchy && CanEatNoRb(player, f))
                                 Eat(player, f);
