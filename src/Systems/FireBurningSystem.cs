@@ -129,15 +129,15 @@ namespace SyvaNix.SomethingIO.Systems
 
                 // Damage scales with the next level's point threshold; the top level uses its own
                 // threshold.
-                var divider = player.Level.Value == _config.Core.PlayersConfig.Levels.Length - 1
+                var nextLevelPoints = player.Level.Value == _config.Core.PlayersConfig.Levels.Length - 1
                     ? _config.Core.PlayersConfig.Levels.GetLast().Points
                     : _config.Core.PlayersConfig.Levels[player.Level.Value + 1].Points;
 
-                var damageRatio = divider * _tickDamageRatio;
+                var damage = nextLevelPoints * _tickDamageRatio;
                 // Resistance coeff 0.25 keeps 75% of the damage. Example: threshold 1000, ratio
                 // 0.02, gives 20 minus 5, so 15 points per tick.
-                damageRatio -= damageRatio * _config.Core.PlayersConfig.Levels[player.Level.Value].PoisonResistanceCoeff;
-                var newPoints = player.Points.Value - damageRatio;
+                damage -= damage * _config.Core.PlayersConfig.Levels[player.Level.Value].PoisonResistanceCoeff;
+                var newPoints = player.Points.Value - damage;
                 // Points are clamped at zero and truncated to int.
                 player.Points.Value = (int) Mathf.Max(0.0f, newPoints);
             });
