@@ -80,7 +80,7 @@ namespace SyvaNix.SomethingIO.Systems
                 
                 p.Name.Subscribe(playerName => displayInfo.SetName(playerName)).AddTo(_lifetimeDisposables);
                 
-                p.CrestId.Subscribe(cId => displayInfo.SetCrest(cId)).AddTo(_lifetimeDisposables);
+                p.CrestId.Subscribe(crestId => displayInfo.SetCrest(crestId)).AddTo(_lifetimeDisposables);
                 
                 p.Level.Subscribe(level =>
                 {
@@ -91,7 +91,7 @@ namespace SyvaNix.SomethingIO.Systems
                     // 3.
                     p.Rigidbody.Value.mass = _playersConfig.BaseMass + _playersConfig.MassStep * level;
                     // Level 7 gives angularDrag 0.8 + 2 = 2.8.
-                    p.Rigidbody.Value.angularDrag = 0.8f + (float)level / 3.5f;
+                    p.Rigidbody.Value.angularDrag = 0.8f + level / 3.5f;
 
                     view.SetLevel(level, p.SizeCoeff.Value, out bool skinChaged);
                     displayInfo.SetLevel(level, p.SizeCoeff.Value);
