@@ -178,8 +178,6 @@ namespace SyvaNix.SomethingIO.Systems
                     continue;
                 }
 
-                var distance  = (bomb.transform.position.GetXZ() - food.transform.position.GetXZ()).magnitude;
-
                 var rb = food.GetComponent<Rigidbody>();
                 if (rb == null)
                 {

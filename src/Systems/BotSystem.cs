@@ -56,15 +56,13 @@ namespace SyvaNix.SomethingIO.Systems
             if (FoodStatsUpdatePortionsCount > _bots.Count)
             {
                 FoodStatsUpdatePortionsCount = _bots.Count;
-                const string warnText = "FoodStatsUpdatePortionsCount cant be more than bots total count";
-                Debug.LogWarning($"{warnText}");
+                Debug.LogWarning("FoodStatsUpdatePortionsCount cant be more than bots total count");
             }
 
             if (PlayerStatsUpdatePortionsCount > _bots.Count)
             {
                 PlayerStatsUpdatePortionsCount = _bots.Count;
-                const string warnText = "PlayerStatsUpdatePortionsCount cant be more than bots total count";
-                Debug.LogWarning($"{warnText}");
+                Debug.LogWarning("PlayerStatsUpdatePortionsCount cant be more than bots total count");
             }
 
             // Ceiling division: 7 bots in 5 portions gives size 2, so indices 0..6 go to portions
