@@ -128,34 +128,34 @@ namespace SyvaNix.SomethingIO.UI
                 var ownedStarter = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
                 ClearCurrencyPacks();
                 _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var b in bundles)
+                foreach (var bundle in bundles)
                 {
-                    var ci = new CurrencyItem();
-                    ci.Init(b);
-                    if (b.ItemId.Contains("starter") && ownedStarter == null)
+                    var item = new CurrencyItem();
+                    item.Init(bundle);
+                    if (bundle.ItemId.Contains("starter") && ownedStarter == null)
                     {
                         _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
                         _containsStarter = true;
-                        var cj = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _starterHolder);
-                        cj.Init(ci, this);
-                        _currencyPacks.Add(cj);
+                        var starterPack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _starterHolder);
+                        starterPack.Init(item, this);
+                        _currencyPacks.Add(starterPack);
                     }
-                    else if (b.ItemId.Contains("free"))
+                    else if (bundle.ItemId.Contains("free"))
                     {
                         if (_freeCoinsIsAvailable) 
                         {
                             _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
                             _containsFreeCoins = true;
-                            var ck = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _freeCoinsHolder);
-                            ck.Init(ci, this);
-                            _currencyPacks.Add(ck);
+                            var freePack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _freeCoinsHolder);
+                            freePack.Init(item, this);
+                            _currencyPacks.Add(freePack);
                         }
                     }
-                    else if (!b.ItemId.Contains("starter") && !b.ItemId.Contains("free"))
+                    else if (!bundle.ItemId.Contains("starter") && !bundle.ItemId.Contains("free"))
                     {
-                        var cl = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _scrollRect.content);
-                        cl.Init(ci, this);
-                        _currencyPacks.Add(cl);
+                        var pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _scrollRect.content);
+                        pack.Init(item, this);
+                        _currencyPacks.Add(pack);
                     }
                 }
 
@@ -175,34 +175,34 @@ namespace SyvaNix.SomethingIO.UI
                 var ownedStarterAgain = playFabManager.UserInventory.Items.Find(i => i.ItemId.Contains("starter"));
                 ClearCurrencyPacks();
                 _currencyPacks = new List<UICurrencyPackItem>();
-                foreach (var b in bundlesAgain)
+                foreach (var bundle in bundlesAgain)
                 {
-                    var ci = new CurrencyItem();
-                    ci.Init(b);
-                    if (b.ItemId.Contains("starter") && ownedStarterAgain == null)
+                    var item = new CurrencyItem();
+                    item.Init(bundle);
+                    if (bundle.ItemId.Contains("starter") && ownedStarterAgain == null)
                     {
                         _starterHolder.sizeDelta = _sizeDeltaStarterHolder;
                         _containsStarter = true;
-                        var cj = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _starterHolder);
-                        cj.Init(ci, this);
-                        _currencyPacks.Add(cj);
+                        var starterPack = LeanPool.Spawn(_starterPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _starterHolder);
+                        starterPack.Init(item, this);
+                        _currencyPacks.Add(starterPack);
                     }
-                    else if (b.ItemId.Contains("free"))
+                    else if (bundle.ItemId.Contains("free"))
                     {
                         if (_freeCoinsIsAvailable) 
                         {
                             _freeCoinsHolder.sizeDelta = _sizeDeltaFreeCoinsHolder;
                             _containsFreeCoins = true;
-                            var ck = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _freeCoinsHolder);
-                            ck.Init(ci, this);
-                            _currencyPacks.Add(ck);
+                            var freePack = LeanPool.Spawn(_freeCoinsPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _freeCoinsHolder);
+                            freePack.Init(item, this);
+                            _currencyPacks.Add(freePack);
                         }
                     }
-                    else if (!b.ItemId.Contains("starter") && !b.ItemId.Contains("free"))
+                    else if (!bundle.ItemId.Contains("starter") && !bundle.ItemId.Contains("free"))
                     {
-                        var cl = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _scrollRect.content);
-                        cl.Init(ci, this);
-                        _currencyPacks.Add(cl);
+                        var pack = LeanPool.Spawn(_currencyPackItemPrefab, Vector3.zero, UnityEngine.Quaternion.identity, _scrollRect.content);
+                        pack.Init(item, this);
+                        _currencyPacks.Add(pack);
                     }
                 }
 

@@ -45,7 +45,7 @@ namespace SyvaNix.SomethingIO.UI
         private async void OnEnable()
         {
             var adsService = await App.Common.ResolveAsync<CAdsManager>();
-            adsService.IsRewardedAvailable.Subscribe(_ => _freeCoinsIsAvailable = _).AddTo(_lifeTimeDisposables);
+            adsService.IsRewardedAvailable.Subscribe(isAvailable => _freeCoinsIsAvailable = isAvailable).AddTo(_lifeTimeDisposables);
         }
 
         private void OnDisable()
@@ -201,22 +201,22 @@ namespace SyvaNix.SomethingIO.UI
         {
             // Also finds packs inside the holders if they are children of the content, so "last"
             // is the final pack in hierarchy order.
-            var parentPack = _scrollRect.content.GetComponentsInChildren<UICurrencyPackItem>().LastOrDefault();
-            if (parentPack == null) return;
-            var parentPackIndex = parentPack.transform.GetSiblingIndex();
+            var lastPack = _scrollRect.content.GetComponentsInChildren<UICurrencyPackItem>().LastOrDefault();
+            if (lastPack == null) return;
+            var lastPackIndex = lastPack.transform.GetSiblingIndex();
 
             if (!_containsFreeCoins && !_containsStarter)
             {
-                _freeCoinsHolder.transform.SetSiblingIndex(parentPackIndex + 1);
-                _starterHolder.transform.SetSiblingIndex(parentPackIndex + 2);
+                _freeCoinsHolder.transform.SetSiblingIndex(lastPackIndex + 1);
+                _starterHolder.transform.SetSiblingIndex(lastPackIndex + 2);
             }
             else if (!_containsFreeCoins)
             {
-                _freeCoinsHolder.transform.SetSiblingIndex(parentPackIndex + 1);
+                _freeCoinsHolder.transform.SetSiblingIndex(lastPackIndex + 1);
             }
             else if (!_containsStarter)
             {
-                _starterHolder.transform.SetSiblingIndex(parentPackIndex + 1);
+                _starterHolder.transform.SetSiblingIndex(lastPackIndex + 1);
             }
         }
 
