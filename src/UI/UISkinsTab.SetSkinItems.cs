@@ -42,22 +42,22 @@ namespace SyvaNix.SomethingIO.UI
 			this._uiManager.ClosePopup.Execute();
 
 			// Only catalog entries whose ItemClass is exactly "SkinItem" become skins.
-			List<ItemPreview> tempItemsPlayfab = this._playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem");
-			List<SkinItem> tempItemsPlayfabOrder = new List<SkinItem>();
+			List<ItemPreview> catalogSkins = this._playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == "SkinItem");
+			List<SkinItem> catalogItems = new List<SkinItem>();
 
-			foreach (var item in tempItemsPlayfab)
+			foreach (var item in catalogSkins)
 			{
 				SkinItem newSkinItem = new SkinItem();
 				newSkinItem.Init(item);
-				tempItemsPlayfabOrder.Add(newSkinItem);
+				catalogItems.Add(newSkinItem);
 			}
 
 			// OrderBy is stable, so skins with equal SortingOrder keep their catalog order.
-			List<SkinItem> orderedItems = tempItemsPlayfabOrder.OrderBy(s => s.SortingOrder).ToList();
+			List<SkinItem> orderedCatalogItems = catalogItems.OrderBy(s => s.SortingOrder).ToList();
 			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
-			foreach (var skin in orderedItems)
+			foreach (var skin in orderedCatalogItems)
 			{
 				// The local entry SkinItem.Init found for this catalog skin.
 				SkinDataElement skinData = skin.skinDataElement;
@@ -73,10 +73,10 @@ namespace SyvaNix.SomethingIO.UI
 				this._skinItems.Add(uiSkinItem);
 			}
 
-			List<SkinDataElement> temp = cMain.ItemsData.Value.skins;
-			List<SkinItem> tempOrder = new List<SkinItem>();
-			Debug.Log("zys11------------------------:number:" + temp.Count);
-			foreach (var item in temp)
+			List<SkinDataElement> localSkins = cMain.ItemsData.Value.skins;
+			List<SkinItem> localItems = new List<SkinItem>();
+			Debug.Log("zys11------------------------:number:" + localSkins.Count);
+			foreach (var item in localSkins)
 			{
 				Debug.Log("zys11------------------------:skindId:" + item.skindId);
 				Debug.Log("zys11------------------------:skinIcon:" + item.skinIcon);
@@ -87,14 +87,14 @@ namespace SyvaNix.SomethingIO.UI
 				Debug.Log("zys11------------------------:skinType:" + item.skinType);
 				Debug.Log("zys11------------------------:sortingOrder:" + item.sortingOrder);
 				SkinItem newSkinItem = new SkinItem(item);
-				tempOrder.Add(newSkinItem);
+				localItems.Add(newSkinItem);
 			}
 
-			List<SkinItem> orderedItems2 = tempOrder.OrderBy(s => s.SortingOrder).ToList();
+			List<SkinItem> orderedLocalItems = localItems.OrderBy(s => s.SortingOrder).ToList();
 			ClearSkinItems();
 			this._skinItems = new List<UISkinItem>();
 
-			foreach (var skin in orderedItems2)
+			foreach (var skin in orderedLocalItems)
 			{
 				SkinDataElement skinData = skin.skinDataElement;
 				SkinCategory skinCategory = skinData.category;

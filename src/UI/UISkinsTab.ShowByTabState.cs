@@ -47,11 +47,11 @@ namespace SyvaNix.SomethingIO.UI
                             var skinList = _playFab.Store.CatalogItems.Value.FindAll(ip => ip.ItemClass == typeof(SkinItem).Name);
 
                             var itemList = new List<SkinItem>();
-                            foreach (var sis in skinList)
+                            foreach (var preview in skinList)
                             {
-                                var si = new SkinItem();
-                                si.Init(sis);
-                                itemList.Add(si);
+                                var skin = new SkinItem();
+                                skin.Init(preview);
+                                itemList.Add(skin);
                             }
 
                             // OrderBy is a stable sort, so skins sharing a sorting order keep
@@ -60,14 +60,14 @@ namespace SyvaNix.SomethingIO.UI
                                                    .ToList();
                             ClearSkinItems();
                             _skinItems = new List<UISkinItem>();
-                            foreach (var sl in sortList)
+                            foreach (var skin in sortList)
                             {
                                 // The category comes from the skin data SkinItem.Init found for
                                 // this catalog skin.
-                                var isCategory = sl.skinDataElement.category;
+                                var category = skin.skinDataElement.category;
                                 var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
-                                                              GetCategoryHolder(isCategory));
-                                skinItem.Init(sl, this);
+                                                              GetCategoryHolder(category));
+                                skinItem.Init(skin, this);
                                 _skinItems.Add(skinItem);
                             }
                         }
@@ -76,23 +76,23 @@ namespace SyvaNix.SomethingIO.UI
                         {
                             List<SkinDataElement> skinsDataList = main.ItemsData.Value.skins;
                             var itemList = new List<SkinItem>();
-                            foreach (var sis in skinsDataList)
+                            foreach (var skinData in skinsDataList)
                             {
-                                var si = new SkinItem(sis);
-                                itemList.Add(si);
+                                var skin = new SkinItem(skinData);
+                                itemList.Add(skin);
                             }
 
                             var sortList = itemList.OrderBy(s => s.SortingOrder)
                                                    .ToList();
                             ClearSkinItems();
                             _skinItems = new List<UISkinItem>();
-                            foreach (var sl in sortList)
+                            foreach (var skin in sortList)
                             {
-                                var isCategory = sl.skinDataElement.category;
+                                var category = skin.skinDataElement.category;
 
                                 var skinItem = LeanPool.Spawn(_uiSkinItemPrefab, Vector3.zero, Quaternion.identity,
-                                                              GetCategoryHolder(isCategory));
-                                skinItem.Init(sl, this);
+                                                              GetCategoryHolder(category));
+                                skinItem.Init(skin, this);
                                 _skinItems.Add(skinItem);
                             }
                         }

@@ -78,9 +78,9 @@ namespace SyvaNix.SomethingIO.UI
 
 
 
-                    var localSkins22= cMain.ItemsData.Value.skins;
-                    List<SkinItem> temp22 = new List<SkinItem>();
-                    foreach (var localSkin in localSkins22) {
+                    var localSkins= cMain.ItemsData.Value.skins;
+                    List<SkinItem> localItems = new List<SkinItem>();
+                    foreach (var localSkin in localSkins) {
                     UnityEngine.Debug.Log("dbg11------------------------:skindId:"+ localSkin.skindId);
                     UnityEngine.Debug.Log("dbg11------------------------:skinIcon:"+localSkin.skinIcon);
                     UnityEngine.Debug.Log("dbg11------------------------:category:"+localSkin.category);
@@ -90,9 +90,9 @@ namespace SyvaNix.SomethingIO.UI
                     UnityEngine.Debug.Log("dbg11------------------------:skinType:"+localSkin.skinType);
                     UnityEngine.Debug.Log("dbg11------------------------:sortingOrder:"+localSkin.sortingOrder);
                     SkinItem newItem= new SkinItem(localSkin);
-                    temp22.Add(newItem);
+                    localItems.Add(newItem);
                     }
-                    var sortedSkins456 = temp22.OrderBy(s => s.SortingOrder).ToList();
+                    var sortedLocalSkins = localItems.OrderBy(s => s.SortingOrder).ToList();
 
 
                     // The catalogue items spawned above are despawned before the list is
@@ -100,9 +100,9 @@ namespace SyvaNix.SomethingIO.UI
                     ClearSkinItems();
                     _skinItems = new List<UISkinItem>();
 
-                    for (int i = 0; i < sortedSkins456.Count; i++)
+                    for (int i = 0; i < sortedLocalSkins.Count; i++)
                     {
-                        var skin = sortedSkins456[i];
+                        var skin = sortedLocalSkins[i];
 
                         var category = skin.skinDataElement.category;
 
@@ -116,8 +116,8 @@ namespace SyvaNix.SomethingIO.UI
                 // Waits half a second so category layouts settle before their positions are read.
                 await Observable.Timer(TimeSpan.FromSeconds(0.5));
 
-            foreach (var v_skinCategory in _skinCategories)
-                _pages.Add(v_skinCategory.RectTrans.anchoredPosition.x - v_skinCategory.RectTrans.sizeDelta.x / 2);
+            foreach (var skinCategory in _skinCategories)
+                _pages.Add(skinCategory.RectTrans.anchoredPosition.x - skinCategory.RectTrans.sizeDelta.x / 2);
 
             // Category checks are enabled only once the page offsets exist.
             _canCheckCategory = true;
