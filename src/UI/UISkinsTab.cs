@@ -145,7 +145,6 @@ namespace SyvaNix.SomethingIO.UI
 				var network = await App.Common.ResolveAsync<CNetworkManager>();
 				var availableInternetObservable = network.InternetStatus
 					.Select(val => (int) val > 0)
-					.Select(i => i)
 					.Take(1);
 
 				var netAvailable = await availableInternetObservable.ToTask();
@@ -195,15 +194,15 @@ namespace SyvaNix.SomethingIO.UI
 			// loop above.
 			skinPages = skinPages.OrderBy(i => i.Item1).ToList();
 			int columnCount = GetComponent<GridLayoutGroup>().constraintCount;
-			foreach (Tuple<SkinCategory, List<SkinItem>> i in skinPages)
+			foreach (Tuple<SkinCategory, List<SkinItem>> page in skinPages)
 			{
 				bool isFirstPage = true;
 				// j is advanced only by the inner column loop, so each outer pass spawns one page
 				// holding up to columnCount skins.
-				for (int j = 0; j < i.Item2.Count;)
+				for (int j = 0; j < page.Item2.Count;)
 				{
 					UISkinCategory cat = LeanPool.Spawn(_uiSkinCategoryPrefab, Vector3.zero, Quaternion.identity, _content);
-					cat.SetCategory(i.Item1);
+					cat.SetCategory(page.Item1);
 					cat.RectTrans.SetSiblingIndex(_skinCategories.Count);
 
 					// Only the first page of each category records a scroll stop, so _pages has
@@ -220,9 +219,9 @@ namespace SyvaNix.SomethingIO.UI
 					// becomes 1080 by 1920.
 					cat.RectTrans.sizeDelta = new Vector2(1080 * _content.rect.width, 1920 * _content.rect.height);
 					cat.RectTrans.localScale = new Vector3(1, 1, 1);
-					for (int c = 0; c < columnCount && j < i.Item2.Count; c++, j++)
+					for (int c = 0; c < columnCount && j < page.Item2.Count; c++, j++)
 					{
-						SkinItem skin = i.Item2[j];
+						SkinItem skin = page.Item2[j];
 						// With no stored skins every entry is marked Locked and no item view is
 						// spawned.
 						if(storedSkins.Count <= 0)
@@ -234,7 +233,7 @@ namespace SyvaNix.SomethingIO.UI
 						// Opened, which gives them the select button.
 						if(!skin.FromStarterPack &&
 						   skin.Price <= 0 &&
-						   (bool)(UserInventory != null
+						   (UserInventory != null
 						          && (UserInventory.Exists(item => item.ItemId == skin.Id))))
 						{
 							skin.State = ItemStoreState.Opened;
