@@ -279,7 +279,7 @@ namespace SyvaNix.SomethingIO.UI
         {
             // Overrides per-pack visibility for all packs at once; the next scroll event or fill
             // may change it again through AutoControlVisibilityFX.
-            if (_currencyPacks == null || _currencyPacks?.Count == 0)
+            if (_currencyPacks == null || _currencyPacks.Count == 0)
                 return;
             
             foreach (var packItem in _currencyPacks)
