@@ -89,9 +89,8 @@ namespace SyvaNix.SomethingIO.Components
             // Lerp with 4 * deltaTime moves about 4 percent of the gap per frame at 100 fps;
             // distance eases four times slower.
             this._actualCameraAngle = Mathf.Lerp(this._actualCameraAngle, level.CameraAngle, 4f * Time.deltaTime);
-            // 0.017453292 is pi/180, degrees to radians.
-            this._cosCoeff = Mathf.Cos(_actualCameraAngle * 0.017453292f);
-            this._sinCoeff = Mathf.Sin(_actualCameraAngle * 0.017453292f);
+            this._cosCoeff = Mathf.Cos(_actualCameraAngle * Mathf.Deg2Rad);
+            this._sinCoeff = Mathf.Sin(_actualCameraAngle * Mathf.Deg2Rad);
             this.transform.rotation = Quaternion.identity;
             this.transform.Rotate(Vector3.right, _actualCameraAngle);
             _cameraDistance = Mathf.Lerp(_cameraDistance, _config.Core.CameraBaseDistance * level.CameraDistanceCoeff, 1 * Time.deltaTime);

@@ -5,6 +5,8 @@ namespace UnityEngine
 {
     public static class Mathf
     {
+        public const float Deg2Rad = MathF.PI / 180f;
+
         public static float Abs(float f)
         {
             return MathF.Abs(f);

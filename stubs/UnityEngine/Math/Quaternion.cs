@@ -10,7 +10,6 @@ namespace UnityEngine
     [DataContract]
     public struct Quaternion
     {
-        const float Deg2Rad = MathF.PI / 180f;
         const float Rad2Deg = 180f / MathF.PI;
 
         [DataMember] public float x;
@@ -32,7 +31,7 @@ namespace UnityEngine
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
-            float half = angle * Deg2Rad * 0.5f;
+            float half = angle * Mathf.Deg2Rad * 0.5f;
             float s = MathF.Sin(half);
             return new Quaternion(n.x * s, n.y * s, n.z * s, MathF.Cos(half));
         }
