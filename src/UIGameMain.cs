@@ -265,7 +265,7 @@ Debug.Log("zys8------------------------:035");
 			}
 		}
 
-		void OnMatchEnded(bool a)
+		void OnMatchEnded(bool showResults)
 		{
 			Debug.Log("zys8------------------------:004");
 			OnMatchEnded();
@@ -312,7 +312,7 @@ Debug.Log("zys8------------------------:035");
 			var rt = _topPanel.transform as RectTransform;
 			// Markers are offset by the top panel's height plus its distance from the anchor, so
 			// they sit below it.
-			float anchoredPosition = rt.sizeDelta.y + Mathf.Abs(rt.anchoredPosition.y);
+			float topOffset = rt.sizeDelta.y + Mathf.Abs(rt.anchoredPosition.y);
 
 			_botInfos = new List<UIBotInfo>();
 			// Copied with ToList so the loop works on a snapshot of AllPlayers. The local player
@@ -330,7 +330,7 @@ Debug.Log("zys8------------------------:035");
 				ui.transform.localRotation = Quaternion.identity;
 				ui.transform.localScale = Vector3.one;
 
-				ui.BindingInfo(bot, player.transform, anchoredPosition);
+				ui.BindingInfo(bot, player.transform, topOffset);
 				_botInfos.Add(ui);
 			}
 		}

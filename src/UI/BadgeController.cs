@@ -33,9 +33,9 @@ namespace SyvaNix.SomethingIO.UI
         private async void OnEnable()
         {
             _userData = await App.Common.ResolveAsync<CUserDataManager>();
-            var payfabManager = await App.Common.ResolveAsync<CPlayFabManager>();
-            _inventory = payfabManager.UserInventory;
-            _store = payfabManager.Store;
+            var playFabManager = await App.Common.ResolveAsync<CPlayFabManager>();
+            _inventory = playFabManager.UserInventory;
+            _store = playFabManager.Store;
 
             // An empty or missing save rebuilds the list from the current inventory. Otherwise
             // only inventory items not yet tracked are appended, so existing viewed flags are
@@ -49,7 +49,7 @@ namespace SyvaNix.SomethingIO.UI
 
             // Each payload with a player profile merges newly received inventory items into the
             // saved list. Payloads without a profile are ignored.
-            payfabManager.Payload.Subscribe(val =>
+            playFabManager.Payload.Subscribe(val =>
             {
                 if(val?.PlayerProfile == null) return;
                 UpdateItemInstancesData(_itemInstancesData == null || _itemInstancesData.Count == 0);

@@ -266,11 +266,11 @@ namespace SyvaNix.SomethingIO.UI
             Debug.Log("dev16----------------------------------:001+1");
             _currencyTab.SetVisibilityFx(true);
             SyvaNix.SomethingIO.Systems.SaveSystem.SaveIncome(_currencyItem.CurrencyAmount);
-            CUserDataManager cuser = App.Common.Resolve<SyvaNix.SomethingIO.Managers.CUserDataManager>();
+            CUserDataManager userData = App.Common.Resolve<CUserDataManager>();
             // The coins are added to the live balance and then saved, so the new balance is
             // persisted immediately.
-            cuser._userSoftCurrency.Value += this._currencyItem.CurrencyAmount;
-            cuser.SaveUserData.Execute();
+            userData._userSoftCurrency.Value += this._currencyItem.CurrencyAmount;
+            userData.SaveUserData.Execute();
 
             this._priceText.text = "每天只能领一次";
             this._priceText.fontSize = 22;

@@ -119,12 +119,12 @@ namespace SyvaNix.SomethingIO.UI
 
         private void SelectGameMode(GameModes gm)
         {
-            var uds = App.Common.Resolve<CUserDataManager>();
+            var userData = App.Common.Resolve<CUserDataManager>();
 
             // Select, then save, then close, so the saved data already holds the new mode when the
             // menu closes.
-            uds.SelectMode.Execute(gm);
-            uds.SaveUserData.Execute();
+            userData.SelectMode.Execute(gm);
+            userData.SaveUserData.Execute();
 
             App.Common.Resolve<CUIManager>().CloseCurrentMenu.Execute(true);
         }

@@ -132,23 +132,23 @@ namespace SyvaNix.SomethingIO.UI
                 _inited = true;
             }
 
-            var i = App.Common.Resolve<CNetworkManager>();
-            var c = App.Common.Resolve<CConfig>();
-            var ui = App.Common.Resolve<CUIManager>();
+            var network = App.Common.Resolve<CNetworkManager>();
+            var config = App.Common.Resolve<CConfig>();
+            var uiManager = App.Common.Resolve<CUIManager>();
 
-            i.UpdateConnectionStatus.Execute(c.Core.CheckOnOpenWindowTimeout);
-            ui.ShowPopup.Execute(PopupType.LoadingProcess);
+            network.UpdateConnectionStatus.Execute(config.Core.CheckOnOpenWindowTimeout);
+            uiManager.ShowPopup.Execute(PopupType.LoadingProcess);
             ToggleComponents(true);
 
             // Waits for the first status above zero, i.e. any settled result; the check below
             // decides whether it was Connected.
-            await i.InternetStatus
+            await network.InternetStatus
                 .Where(val => val > 0)
                 .First();
 
-            ui.ClosePopup.Execute();
+            uiManager.ClosePopup.Execute();
             
-            if (i.InternetStatus.Value == NetworkManager.InternetStatus.Connected)
+            if (network.InternetStatus.Value == NetworkManager.InternetStatus.Connected)
             {
                 // Cloud results arrive through these streams rather than as return values; they
                 // are cleared on hide so results do not pile up across shows.
@@ -193,8 +193,8 @@ namespace SyvaNix.SomethingIO.UI
 
         private bool LoggedInPlayFab()
         {
-            var nm = App.Common.Resolve<CNetworkManager>();
-            if (_playFab.IsLogged && nm.InternetStatus.Value == NetworkManager.InternetStatus.Connected)
+            var network = App.Common.Resolve<CNetworkManager>();
+            if (_playFab.IsLogged && network.InternetStatus.Value == NetworkManager.InternetStatus.Connected)
             {
                return true;
             }

@@ -19,13 +19,13 @@ namespace SyvaNix.SomethingIO.UI
 
         public void SetWidthByNameLength()
         {
-            float tScale = _nameText.preferredWidth;
+            float nameWidth = _nameText.preferredWidth;
             // Width of one dot in pixels, e.g. a sprite 0.16 units wide at 100 px per unit gives
             // 16.
             _spriteX = _dotImage.sprite.bounds.size.x * _dotImage.sprite.pixelsPerUnit;
             // Rounds the name width down to whole dots: 150 with 16px dots leaves 144.
-            float Modulo = tScale % _spriteX;
-            _dotsWidth = Mathf.FloorToInt(tScale - Modulo);
+            float modulo = nameWidth % _spriteX;
+            _dotsWidth = Mathf.FloorToInt(nameWidth - modulo);
 
             _dotsWidth += _crestTransform.sizeDelta.x;
             // Crest width is added after the first rounding, so the sum is rounded again, this

@@ -288,21 +288,21 @@ namespace SyvaNix.SomethingIO.UI
         }
 
         /// <summary>
-        /// Rounds i up to the next multiple of j, above 0: i=4, j=3 gives 6, i=3 gives 3, i=0 gives
-        /// 0.
+        /// Rounds count up to the next multiple of step, above 0: count=4, step=3 gives 6, count=3
+        /// gives 3, count=0 gives 0.
         /// </summary>
-        private int GetConstraintCount(int i, int j)
+        private int GetConstraintCount(int count, int step)
         {
-            var result = -i;
-            var remainder = result % j;
+            var result = -count;
+            var remainder = result % step;
             // C# remainder keeps the sign of the dividend, so for a negative result this steps
             // toward zero by the remainder.
             if (remainder != 0)
-                result += result > -1 ? j - remainder : -remainder;
+                result += result > -1 ? step - remainder : -remainder;
 
             result = Mathf.Abs(result);
-            if (result < i)
-                result += j;
+            if (result < count)
+                result += step;
 
             return result;
         }

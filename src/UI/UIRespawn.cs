@@ -162,9 +162,9 @@ namespace SyvaNix.SomethingIO.UI
 			{
 				_skinGo = LeanPool.Spawn(_defaultSkinPrefab, _skinPosition, Quaternion.identity);
 			}
-			int num = App.Rules.SkinLevelIndexByPlayerLevel(killer.Level.Value);
+			int skinLevelIndex = App.Rules.SkinLevelIndexByPlayerLevel(killer.Level.Value);
 			// The skin level is one above the index returned by the rules.
-			_skinGo.GetComponent<UIBurger>().SetSkin(killer.SkinType.Value, num + 1, true, false);
+			_skinGo.GetComponent<UIBurger>().SetSkin(killer.SkinType.Value, skinLevelIndex + 1, true, false);
 			_killerNameText.text = killer.Name.Value;
 			_killerCrestImage.sprite = App.Common.Resolve<Managers.CMain>().ItemsData.Value.GetCrestSpriteById(killer.CrestId.Value);
 			_skinGo.SetActive(!_uiSettingsIsOn);

@@ -137,12 +137,12 @@ namespace SyvaNix.SomethingIO.UI
         /// </summary>
         public async void HideComics()
         {
-            var resolve = await App.Common.ResolveAsync<CUserDataManager>();
+            var userData = await App.Common.ResolveAsync<CUserDataManager>();
             // Saves only on the first hide, so later hides don't trigger another save.
-            if (!resolve.ComicsViewed.Value)
+            if (!userData.ComicsViewed.Value)
             {
-                resolve.ComicsViewed.Value = true;
-                resolve.SaveUserData.Execute();
+                userData.ComicsViewed.Value = true;
+                userData.SaveUserData.Execute();
             }
             
             if (_comicsCanvasGo != null)
