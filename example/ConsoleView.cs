@@ -38,7 +38,7 @@ namespace Example
         public static string Describe()
         {
             var text = new StringBuilder();
-            var menus = Object.FindObjectOfType<UIRoot>()?.AvialiableMenus ?? new System.Collections.Generic.List<UIBase>();
+            var menus = Object.FindObjectOfType<UIRoot>()?.AvailableMenus ?? new System.Collections.Generic.List<UIBase>();
             var shown = menus.Where(m => m && m.State == VisbilityStates.Shown).Select(m => m.MenuType.ToString());
             if (Object.FindObjectOfType<Comics>())
             {

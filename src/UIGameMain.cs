@@ -283,7 +283,7 @@ Debug.Log("zys8------------------------:035");
 		public void ShowRespawn(PlayerInfoComponent killer)
 		{
 			_uiRespawn.gameObject.SetActive(true);
-			_uiRespawn.BingLogic(_config.Core.RespawnTime);
+			_uiRespawn.StartCountdown(_config.Core.RespawnTime);
 			_uiRespawn.SetKiller(killer);
 		}
 

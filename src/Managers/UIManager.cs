@@ -123,7 +123,7 @@ namespace SyvaNix.SomethingIO.Managers {
         }
 
         private UIBase GetMenuByType(Menus menuType){
-            var menu = _uiRoot.AvialiableMenus.Find(x => x.MenuType == menuType);
+            var menu = _uiRoot.AvailableMenus.Find(x => x.MenuType == menuType);
             if (menu != null)
                 return menu;
             

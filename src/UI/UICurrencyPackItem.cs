@@ -171,7 +171,7 @@ namespace SyvaNix.SomethingIO.UI
       // currencyPackId.
       if(this._currencyItem.currencyPackDataElement.currencyPackId == "burger_pack_free")
       {
-            int nowDay = Get1970ToNowSeconds();
+            int nowDay = GetDaysSince1970();
             int freeDay = SaveSystem.LoadFreeCurrencyDay();
             // A pack can be claimed again only once the current UTC day number is greater than the
             // saved one. A stored day in the future also keeps the button disabled.
@@ -197,7 +197,7 @@ namespace SyvaNix.SomethingIO.UI
       }
       else
       {
-            int nowDay = Get1970ToNowSeconds();
+            int nowDay = GetDaysSince1970();
             int freeDay = SaveSystem.LoadCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId);
             if (nowDay <= freeDay)
             {
@@ -243,18 +243,17 @@ namespace SyvaNix.SomethingIO.UI
     }
 
     /// <summary>
-    /// Despite the name, the result is a day number, and it is compared with the day stored at the
-    /// last claim.
+    /// The result is compared with the day stored at the last claim.
     /// </summary>
-    private int Get1970ToNowSeconds()
+    private int GetDaysSince1970()
     {
         System.DateTime now = System.DateTime.UtcNow;
         now = now.ToUniversalTime();
         // Whole days since 1970-01-01, truncated: 86,400 seconds per day, so 1.5 days of ticks
         // gives 1. A new day starts at midnight UTC, not local midnight.
-        var seconds =( now.Ticks - new System.DateTime(1970, 1, 1).Ticks) / System.TimeSpan.TicksPerSecond / 3600 / 24 ;
+        var days =( now.Ticks - new System.DateTime(1970, 1, 1).Ticks) / System.TimeSpan.TicksPerSecond / 3600 / 24 ;
         
-        return (int)seconds;
+        return (int)days;
     }
 
     public void adsFunc_ts(SendInfo info)
@@ -276,16 +275,16 @@ namespace SyvaNix.SomethingIO.UI
             this._priceText.fontSize = 22;
             this._buyButton.interactable = false;
 
-            Debug.Log("dev26----------------------------------:day:"+(Get1970ToNowSeconds()));
+            Debug.Log("dev26----------------------------------:day:"+(GetDaysSince1970()));
             // The claim day is stored under the same key that BindItem2 reads, so the button stays
             // disabled after the panel is rebuilt on the same day.
             if (this._currencyItem.currencyPackDataElement.currencyPackId == "burger_pack_free")
             {
-                SaveSystem.SaveFreeCurrencyDay(Get1970ToNowSeconds());
+                SaveSystem.SaveFreeCurrencyDay(GetDaysSince1970());
             }
             else
             {
-                SaveSystem.SaveCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId , Get1970ToNowSeconds());
+                SaveSystem.SaveCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId , GetDaysSince1970());
             }
         }
     }

@@ -20,7 +20,7 @@ namespace SyvaNix.SomethingIO.UI
         public Sprite EmotionSprite => _emotionImage.sprite;
 
         private Button _emotionButton;
-        private readonly CompositeDisposable _lifeTifeDisposables = new CompositeDisposable();
+        private readonly CompositeDisposable _lifeTimeDisposables = new CompositeDisposable();
 
         private CUIManager _uiManager;
         private ReactiveProperty<int> _timeLeft;
@@ -40,14 +40,14 @@ namespace SyvaNix.SomethingIO.UI
             _emotionButton
                 .OnClickAsObservable()
                 .Subscribe(_ => OnEmotionButtonClick())
-                .AddTo(_lifeTifeDisposables);
+                .AddTo(_lifeTimeDisposables);
         }
 
         private void OnDisable()
         {
             // Clear, rather than Dispose, keeps the container usable so the next OnEnable can add
             // to it again.
-            _lifeTifeDisposables.Clear();
+            _lifeTimeDisposables.Clear();
         }
 
         private void OnEmotionButtonClick()

@@ -97,7 +97,7 @@ namespace SyvaNix.SomethingIO.UI
 			base.gameObject.SetActive(value: false);
 		}
 
-		public void BingLogic(int respawnTime)
+		public void StartCountdown(int respawnTime)
 		{
 			// Disposing earlier subscriptions first keeps a second call from running two
 			// countdowns at once.

@@ -58,7 +58,7 @@ namespace SyvaNix.SomethingIO.UI
 
         [SerializeField]
         private List<UIBase> _availableMenus;
-        public List<UIBase> AvialiableMenus => _availableMenus;
+        public List<UIBase> AvailableMenus => _availableMenus;
 
         public enum WindowBlocksEnum
         {

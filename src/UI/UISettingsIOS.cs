@@ -84,13 +84,13 @@ namespace SyvaNix.SomethingIO.UI
 		
 		private void OnMusicToggle(bool val)
 		{
-			_uiSettings.OnMusicToogle(val);
+			_uiSettings.OnMusicToggle(val);
 			ChangeSpriteOnToggle(_musicToggle.image, val);
 		}
 
 		private void OnSoundToggle(bool val)
 		{
-			_uiSettings.OnSoundToogle(val);
+			_uiSettings.OnSoundToggle(val);
 			ChangeSpriteOnToggle(_soundToggle.image, val);
 		}
 		

@@ -78,8 +78,8 @@ namespace SyvaNix.SomethingIO.UI
             }
 
             //привязываем события смены настроек
-            _musicToggle.OnValueChangedAsObservable().Subscribe(OnMusicToogle).AddTo(_lifeTimeDisposables);
-            _soundToggle.OnValueChangedAsObservable().Subscribe(OnSoundToogle).AddTo(_lifeTimeDisposables);
+            _musicToggle.OnValueChangedAsObservable().Subscribe(OnMusicToggle).AddTo(_lifeTimeDisposables);
+            _soundToggle.OnValueChangedAsObservable().Subscribe(OnSoundToggle).AddTo(_lifeTimeDisposables);
             _vibrationToggle.OnValueChangedAsObservable().Subscribe(OnVibrationToggle).AddTo(_lifeTimeDisposables);
 
             //биндим кнопки
@@ -118,14 +118,14 @@ namespace SyvaNix.SomethingIO.UI
             return Task.CompletedTask;
         }
 
-        public void OnMusicToogle(bool val)
+        public void OnMusicToggle(bool val)
         {
             // Settings are stored as integers: 1 means on, 0 means off; any other stored value
             // reads back as off.
             _userData.MusicSetting.Value = val ? 1 : 0;
         }
 
-        public void OnSoundToogle(bool val)
+        public void OnSoundToggle(bool val)
         {
             _userData.SoundSetting.Value = val ? 1 : 0;
         }

@@ -208,7 +208,7 @@ namespace SomethingIO.Tests
 
             // Asked at the next start before the rate-us window was ever switched on.
             game.Restart();
-            var rateUs = Object.FindObjectOfType<UIRoot>().AvialiableMenus.OfType<UIRateUs>().Single();
+            var rateUs = Object.FindObjectOfType<UIRoot>().AvailableMenus.OfType<UIRateUs>().Single();
             var need = rateUs.NeedToShowRateUs();
             TestGame.RunUntil(() => need.IsCompleted, 10, "rate-us rule");
             Assert.False(rateUs.isActiveAndEnabled);

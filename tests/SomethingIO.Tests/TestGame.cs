@@ -61,7 +61,7 @@ namespace SomethingIO.Tests
 
         public static bool Shown(SyvaNix.SomethingIO.Menus menu) =>
             Contract<CUIManager>()?.CurrentMenuType.Value == menu
-            && Object.FindObjectOfType<UIRoot>().AvialiableMenus.Single(m => m.MenuType == menu).State == VisbilityStates.Shown;
+            && Object.FindObjectOfType<UIRoot>().AvailableMenus.Single(m => m.MenuType == menu).State == VisbilityStates.Shown;
 
         /// <summary>Runs until the menu is the current one and shown.</summary>
         public static void WaitForMenu(SyvaNix.SomethingIO.Menus menu, float seconds = 60) => RunUntil(() => Shown(menu), seconds, menu.ToString());
