@@ -54,9 +54,8 @@ namespace SyvaNix.SomethingIO
 Debug.Log("zys8------------------------:001");
             // Services are resolved in order; settings and user data are used later in OnShowBegin
             // and button clicks.
-            var mainManager = await App.Common.ResolveAsync<CMain>();
+            _mainManager = await App.Common.ResolveAsync<CMain>();
 Debug.Log("zys8------------------------:002");
-            _mainManager = mainManager;
 Debug.Log("zys8------------------------:003");
             _mainManager.GameScenarios.MatchEnded.Subscribe(OnMatchEnded).AddTo(_lifetimeDisposables);
 Debug.Log("zys8------------------------:006");
@@ -91,9 +90,8 @@ Debug.Log("zys8------------------------:015");
 			if (_match == null)
 			{
 Debug.Log("zys8------------------------:016");
-				var match = await App.IngameVisibleOnly.ResolveAsync<CMatchManager>();
+				_match = await App.IngameVisibleOnly.ResolveAsync<CMatchManager>();
 Debug.Log("zys8------------------------:017");
-				_match = match;
 Debug.Log("zys8------------------------:018");
 			}
 Debug.Log("zys8------------------------:019");

@@ -165,12 +165,7 @@ namespace SyvaNix.SomethingIO.UI
         
         private ItemInstanceData GetItemInstanceData(string id)
         {
-            var itemInstanceData = _itemInstancesData.Find(i => i.ItemId == id);
-            if (itemInstanceData != null)
-            {
-                return itemInstanceData;
-            }
-            return null;
+            return _itemInstancesData.Find(i => i.ItemId == id);
         }
         
         /// <summary>

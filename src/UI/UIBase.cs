@@ -37,8 +37,7 @@ namespace SyvaNix.SomethingIO.UI
         /// </summary>
         protected virtual async void Awake()
         {
-            var uiManager = await App.Common.ResolveAsync<CUIManager>();
-            UIManager = uiManager;
+            UIManager = await App.Common.ResolveAsync<CUIManager>();
             CheckStartState();
         }
         #endregion
@@ -138,7 +137,7 @@ namespace SyvaNix.SomethingIO.UI
 
         private void SilentShow()
         {
-            _canvasGroup.alpha = 1; ;
+            _canvasGroup.alpha = 1;
             _canvasGroup.interactable = _canvasGroup.blocksRaycasts = true;
             State = VisbilityStates.Shown;
 

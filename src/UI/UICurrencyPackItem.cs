@@ -131,14 +131,14 @@ namespace SyvaNix.SomethingIO.UI
       this._gradient.Vertex2 = viewSettingsByQuality.gradientColor2;
       this._noAdsImage.enabled = false;
       ParticleSystem fx = main.ItemsData.Value.currencyPacks.Find((c => c.currencyPackId == this._currencyItem.Id )).fxPrefab;
-      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, (Transform) this._fxHolder);
+      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, this._fxHolder);
     }
 
     public void FxPlay()
     {
       // Nothing plays when no effect was spawned, for example when no view settings matched the
       // item's quality.
-      if ((Object) this._fx == (Object) null)
+      if (this._fx == null)
         return;
       this._fx.Play();
     }
@@ -151,11 +151,11 @@ namespace SyvaNix.SomethingIO.UI
         Debug.Log("dev16----------------------------------:001+2");
         UIManager.HideCurrentMenu.Execute();
         Debug.Log("dev16----------------------------------:001+3");
-        UIManager.GetReward.BindingItemReward.Execute((BaseStoreItem)this._currencyItem);
+        UIManager.GetReward.BindingItemReward.Execute(this._currencyItem);
         Debug.Log("dev16----------------------------------:001+4");
         UIManager.ShowMenu.Execute(Menus.GetReward);
         Debug.Log("dev16----------------------------------:001+5");
-        SyvaNix.SomethingIO.Systems.SaveSystem.SaveIncome(this._currencyItem.CurrencyAmount);
+        SaveSystem.SaveIncome(this._currencyItem.CurrencyAmount);
         Debug.Log("dev16----------------------------------:002+6");
     }
 
@@ -231,7 +231,7 @@ namespace SyvaNix.SomethingIO.UI
       // The effect comes from the pool and is parented under _fxHolder, keeping the prefab's local
       // position and rotation.
       ParticleSystem fx = this._currencyItem.currencyPackDataElement.fxPrefab;
-      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, (Transform)this._fxHolder);
+      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, this._fxHolder);
     }
 
     public override void  Buy2()
@@ -264,7 +264,7 @@ namespace SyvaNix.SomethingIO.UI
         {
             Debug.Log("dev16----------------------------------:001+1");
             _currencyTab.SetVisibilityFx(true);
-            SyvaNix.SomethingIO.Systems.SaveSystem.SaveIncome(_currencyItem.CurrencyAmount);
+            SaveSystem.SaveIncome(_currencyItem.CurrencyAmount);
             CUserDataManager userData = App.Common.Resolve<CUserDataManager>();
             // The coins are added to the live balance and then saved, so the new balance is
             // persisted immediately.

@@ -202,7 +202,7 @@ namespace SyvaNix.SomethingIO.UI
             ShowHideFX(false);
             // Restores full alpha and hides the button; the next show turns it on after its delay,
             // except for store items, which close through OK.
-            _collectButton.image.color = new Color(1f, 1f, 1f, 1f);
+            _collectButton.image.color = Color.white;
             _collectButton.gameObject.SetActive(false);
             _showTimeDisposables.Clear();
             // Resets the per-show state. _isStoreItem and _isStarterPack are reset only by the OK

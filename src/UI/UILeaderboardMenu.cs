@@ -1,5 +1,3 @@
-#pragma warning disable CS0618
-
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -144,8 +144,7 @@ namespace SyvaNix.SomethingIO.UI
 
             _background.enabled = true;
 
-            var sprite = App.Common.Resolve<CMain>().ItemsData.Value.GetBackForMenuByScene(map);
-            _background.sprite = sprite;
+            _background.sprite = App.Common.Resolve<CMain>().ItemsData.Value.GetBackForMenuByScene(map);
 
         }
     }

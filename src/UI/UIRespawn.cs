@@ -80,7 +80,7 @@ namespace SyvaNix.SomethingIO.UI
 			_backImage.enabled = true;
 			// Paired with closeNative in OnDisable, so the ad lives exactly as long as the screen
 			// is shown.
-			Managers.AdsManager.Instance.playNativeAds(base.gameObject, "", Managers.AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2);
+			Managers.AdsManager.Instance.playNativeAds(gameObject, "", Managers.AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2);
 		}
 
 		public void OnDisable()
@@ -94,7 +94,7 @@ namespace SyvaNix.SomethingIO.UI
 		{
 			DisposeShowTimeObjects();
 			DespawnSkinGo();
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 
 		public void StartCountdown(int respawnTime)
@@ -124,13 +124,13 @@ namespace SyvaNix.SomethingIO.UI
 			{
 				_haha.Dispose();
 				_waitingDisposables.Dispose();
-				base.gameObject.SetActive(value: false);
+				gameObject.SetActive(false);
 			});
 		}
 
 		private void DespawnSkinGo()
 		{
-			if (!(_skinGo == null))
+			if (_skinGo != null)
 			{
 				LeanPool.Despawn(_skinGo);
 				_skinGo = null;
@@ -154,8 +154,8 @@ namespace SyvaNix.SomethingIO.UI
 			// skin is left as it was.
 			if (killer == App.Common.Resolve<Managers.CPlayerManager>().SelfPlayer.Value)
 			{
-				_killerInfoBlock.SetActive(value: false);
-				_hahaBubble.SetActive(value: false);
+				_killerInfoBlock.SetActive(false);
+				_hahaBubble.SetActive(false);
 				return;
 			}
 			if (_skinGo == null)
