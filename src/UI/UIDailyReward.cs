@@ -219,8 +219,8 @@ namespace SyvaNix.SomethingIO.UI
                     _dailyRewards[i].SetupByState(dayIndex <= currentDay ? DailyRewardState.Collected : DailyRewardState.Blocked);
                 }
                 // The streak is passed as a zero-based index, so the coin animates on the element
-                // after the last collected day. With a streak of 3, the element at index 3 is day
-                // 4.
+                // after the last collected day. With a streak of 3, the element at index 3 is
+                // day 4.
                 SetDayForCoinFx(currentDay);
             }
         }

@@ -20,8 +20,8 @@ namespace SyvaNix.SomethingIO.UI
         public void SetWidthByNameLength()
         {
             float nameWidth = _nameText.preferredWidth;
-            // Width of one dot in pixels, e.g. a sprite 0.16 units wide at 100 px per unit gives
-            // 16.
+            // Width of one dot in pixels, e.g. a sprite 0.16 units wide at 100 px per unit
+            // gives 16.
             _spriteX = _dotImage.sprite.bounds.size.x * _dotImage.sprite.pixelsPerUnit;
             // Rounds the name width down to whole dots: 150 with 16px dots leaves 144.
             float modulo = nameWidth % _spriteX;
