@@ -54,9 +54,8 @@ namespace SyvaNix.SomethingIO
 Debug.Log("zys8------------------------:001");
             // Services are resolved in order; settings and user data are used later in OnShowBegin
             // and button clicks.
-            var mainManager = await App.Common.ResolveAsync<CMain>();
+            _mainManager = await App.Common.ResolveAsync<CMain>();
 Debug.Log("zys8------------------------:002");
-            _mainManager = mainManager;
 Debug.Log("zys8------------------------:003");
             _mainManager.GameScenarios.MatchEnded.Subscribe(OnMatchEnded).AddTo(_lifetimeDisposables);
 Debug.Log("zys8------------------------:006");
@@ -91,9 +90,8 @@ Debug.Log("zys8------------------------:015");
 			if (_match == null)
 			{
 Debug.Log("zys8------------------------:016");
-				var match = await App.IngameVisibleOnly.ResolveAsync<CMatchManager>();
+				_match = await App.IngameVisibleOnly.ResolveAsync<CMatchManager>();
 Debug.Log("zys8------------------------:017");
-				_match = match;
 Debug.Log("zys8------------------------:018");
 			}
 Debug.Log("zys8------------------------:019");
@@ -265,7 +263,7 @@ Debug.Log("zys8------------------------:035");
 			}
 		}
 
-		void OnMatchEnded(bool a)
+		void OnMatchEnded(bool showResults)
 		{
 			Debug.Log("zys8------------------------:004");
 			OnMatchEnded();
@@ -283,7 +281,7 @@ Debug.Log("zys8------------------------:035");
 		public void ShowRespawn(PlayerInfoComponent killer)
 		{
 			_uiRespawn.gameObject.SetActive(true);
-			_uiRespawn.BingLogic(_config.Core.RespawnTime);
+			_uiRespawn.StartCountdown(_config.Core.RespawnTime);
 			_uiRespawn.SetKiller(killer);
 		}
 
@@ -312,7 +310,7 @@ Debug.Log("zys8------------------------:035");
 			var rt = _topPanel.transform as RectTransform;
 			// Markers are offset by the top panel's height plus its distance from the anchor, so
 			// they sit below it.
-			float anchoredPosition = rt.sizeDelta.y + Mathf.Abs(rt.anchoredPosition.y);
+			float topOffset = rt.sizeDelta.y + Mathf.Abs(rt.anchoredPosition.y);
 
 			_botInfos = new List<UIBotInfo>();
 			// Copied with ToList so the loop works on a snapshot of AllPlayers. The local player
@@ -330,7 +328,7 @@ Debug.Log("zys8------------------------:035");
 				ui.transform.localRotation = Quaternion.identity;
 				ui.transform.localScale = Vector3.one;
 
-				ui.BindingInfo(bot, player.transform, anchoredPosition);
+				ui.BindingInfo(bot, player.transform, topOffset);
 				_botInfos.Add(ui);
 			}
 		}

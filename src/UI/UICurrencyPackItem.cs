@@ -131,14 +131,14 @@ namespace SyvaNix.SomethingIO.UI
       this._gradient.Vertex2 = viewSettingsByQuality.gradientColor2;
       this._noAdsImage.enabled = false;
       ParticleSystem fx = main.ItemsData.Value.currencyPacks.Find((c => c.currencyPackId == this._currencyItem.Id )).fxPrefab;
-      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, (Transform) this._fxHolder);
+      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, this._fxHolder);
     }
 
     public void FxPlay()
     {
       // Nothing plays when no effect was spawned, for example when no view settings matched the
       // item's quality.
-      if ((Object) this._fx == (Object) null)
+      if (this._fx == null)
         return;
       this._fx.Play();
     }
@@ -151,11 +151,11 @@ namespace SyvaNix.SomethingIO.UI
         Debug.Log("dev16----------------------------------:001+2");
         UIManager.HideCurrentMenu.Execute();
         Debug.Log("dev16----------------------------------:001+3");
-        UIManager.GetReward.BindingItemReward.Execute((BaseStoreItem)this._currencyItem);
+        UIManager.GetReward.BindingItemReward.Execute(this._currencyItem);
         Debug.Log("dev16----------------------------------:001+4");
         UIManager.ShowMenu.Execute(Menus.GetReward);
         Debug.Log("dev16----------------------------------:001+5");
-        SyvaNix.SomethingIO.Systems.SaveSystem.SaveIncome(this._currencyItem.CurrencyAmount);
+        SaveSystem.SaveIncome(this._currencyItem.CurrencyAmount);
         Debug.Log("dev16----------------------------------:002+6");
     }
 
@@ -171,7 +171,7 @@ namespace SyvaNix.SomethingIO.UI
       // currencyPackId.
       if(this._currencyItem.currencyPackDataElement.currencyPackId == "burger_pack_free")
       {
-            int nowDay = Get1970ToNowSeconds();
+            int nowDay = GetDaysSince1970();
             int freeDay = SaveSystem.LoadFreeCurrencyDay();
             // A pack can be claimed again only once the current UTC day number is greater than the
             // saved one. A stored day in the future also keeps the button disabled.
@@ -197,7 +197,7 @@ namespace SyvaNix.SomethingIO.UI
       }
       else
       {
-            int nowDay = Get1970ToNowSeconds();
+            int nowDay = GetDaysSince1970();
             int freeDay = SaveSystem.LoadCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId);
             if (nowDay <= freeDay)
             {
@@ -231,7 +231,7 @@ namespace SyvaNix.SomethingIO.UI
       // The effect comes from the pool and is parented under _fxHolder, keeping the prefab's local
       // position and rotation.
       ParticleSystem fx = this._currencyItem.currencyPackDataElement.fxPrefab;
-      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, (Transform)this._fxHolder);
+      this._fx = LeanPool.Spawn<ParticleSystem>(fx, fx.transform.localPosition, fx.transform.localRotation, this._fxHolder);
     }
 
     public override void  Buy2()
@@ -243,18 +243,17 @@ namespace SyvaNix.SomethingIO.UI
     }
 
     /// <summary>
-    /// Despite the name, the result is a day number, and it is compared with the day stored at the
-    /// last claim.
+    /// The result is compared with the day stored at the last claim.
     /// </summary>
-    private int Get1970ToNowSeconds()
+    private int GetDaysSince1970()
     {
         System.DateTime now = System.DateTime.UtcNow;
         now = now.ToUniversalTime();
         // Whole days since 1970-01-01, truncated: 86,400 seconds per day, so 1.5 days of ticks
         // gives 1. A new day starts at midnight UTC, not local midnight.
-        var seconds =( now.Ticks - new System.DateTime(1970, 1, 1).Ticks) / System.TimeSpan.TicksPerSecond / 3600 / 24 ;
+        var days =( now.Ticks - new System.DateTime(1970, 1, 1).Ticks) / System.TimeSpan.TicksPerSecond / 3600 / 24 ;
         
-        return (int)seconds;
+        return (int)days;
     }
 
     public void adsFunc_ts(SendInfo info)
@@ -265,27 +264,27 @@ namespace SyvaNix.SomethingIO.UI
         {
             Debug.Log("dev16----------------------------------:001+1");
             _currencyTab.SetVisibilityFx(true);
-            SyvaNix.SomethingIO.Systems.SaveSystem.SaveIncome(_currencyItem.CurrencyAmount);
-            CUserDataManager cuser = App.Common.Resolve<SyvaNix.SomethingIO.Managers.CUserDataManager>();
+            SaveSystem.SaveIncome(_currencyItem.CurrencyAmount);
+            CUserDataManager userData = App.Common.Resolve<CUserDataManager>();
             // The coins are added to the live balance and then saved, so the new balance is
             // persisted immediately.
-            cuser._userSoftCurrency.Value += this._currencyItem.CurrencyAmount;
-            cuser.SaveUserData.Execute();
+            userData._userSoftCurrency.Value += this._currencyItem.CurrencyAmount;
+            userData.SaveUserData.Execute();
 
             this._priceText.text = "每天只能领一次";
             this._priceText.fontSize = 22;
             this._buyButton.interactable = false;
 
-            Debug.Log("dev26----------------------------------:day:"+(Get1970ToNowSeconds()));
+            Debug.Log("dev26----------------------------------:day:"+(GetDaysSince1970()));
             // The claim day is stored under the same key that BindItem2 reads, so the button stays
             // disabled after the panel is rebuilt on the same day.
             if (this._currencyItem.currencyPackDataElement.currencyPackId == "burger_pack_free")
             {
-                SaveSystem.SaveFreeCurrencyDay(Get1970ToNowSeconds());
+                SaveSystem.SaveFreeCurrencyDay(GetDaysSince1970());
             }
             else
             {
-                SaveSystem.SaveCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId , Get1970ToNowSeconds());
+                SaveSystem.SaveCurrencyDay(_currencyItem.currencyPackDataElement.currencyPackId , GetDaysSince1970());
             }
         }
     }

@@ -80,7 +80,7 @@ namespace SyvaNix.SomethingIO.UI
 			_backImage.enabled = true;
 			// Paired with closeNative in OnDisable, so the ad lives exactly as long as the screen
 			// is shown.
-			Managers.AdsManager.Instance.playNativeAds(base.gameObject, "", Managers.AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2);
+			Managers.AdsManager.Instance.playNativeAds(gameObject, "", Managers.AdsManager.NATIVE_TYPE_INDEX.NATIVE_INDEX2);
 		}
 
 		public void OnDisable()
@@ -94,10 +94,10 @@ namespace SyvaNix.SomethingIO.UI
 		{
 			DisposeShowTimeObjects();
 			DespawnSkinGo();
-			base.gameObject.SetActive(value: false);
+			gameObject.SetActive(false);
 		}
 
-		public void BingLogic(int respawnTime)
+		public void StartCountdown(int respawnTime)
 		{
 			// Disposing earlier subscriptions first keeps a second call from running two
 			// countdowns at once.
@@ -124,13 +124,13 @@ namespace SyvaNix.SomethingIO.UI
 			{
 				_haha.Dispose();
 				_waitingDisposables.Dispose();
-				base.gameObject.SetActive(value: false);
+				gameObject.SetActive(false);
 			});
 		}
 
 		private void DespawnSkinGo()
 		{
-			if (!(_skinGo == null))
+			if (_skinGo != null)
 			{
 				LeanPool.Despawn(_skinGo);
 				_skinGo = null;
@@ -154,17 +154,17 @@ namespace SyvaNix.SomethingIO.UI
 			// skin is left as it was.
 			if (killer == App.Common.Resolve<Managers.CPlayerManager>().SelfPlayer.Value)
 			{
-				_killerInfoBlock.SetActive(value: false);
-				_hahaBubble.SetActive(value: false);
+				_killerInfoBlock.SetActive(false);
+				_hahaBubble.SetActive(false);
 				return;
 			}
 			if (_skinGo == null)
 			{
 				_skinGo = LeanPool.Spawn(_defaultSkinPrefab, _skinPosition, Quaternion.identity);
 			}
-			int num = App.Rules.SkinLevelIndexByPlayerLevel(killer.Level.Value);
+			int skinLevelIndex = App.Rules.SkinLevelIndexByPlayerLevel(killer.Level.Value);
 			// The skin level is one above the index returned by the rules.
-			_skinGo.GetComponent<UIBurger>().SetSkin(killer.SkinType.Value, num + 1, true, false);
+			_skinGo.GetComponent<UIBurger>().SetSkin(killer.SkinType.Value, skinLevelIndex + 1, true, false);
 			_killerNameText.text = killer.Name.Value;
 			_killerCrestImage.sprite = App.Common.Resolve<Managers.CMain>().ItemsData.Value.GetCrestSpriteById(killer.CrestId.Value);
 			_skinGo.SetActive(!_uiSettingsIsOn);
