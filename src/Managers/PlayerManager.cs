@@ -100,7 +100,7 @@ namespace SyvaNix.SomethingIO.Managers
             }
             
             var playerInfo = player.GetComponent<PlayerInfoComponent>();
-            // This reads Levels at whatever Level holds before line 94 resets it to 0.
+            // This reads Levels at whatever Level holds before it is reset to 0 below.
             playerInfo.SizeCoeff.Value = this._config.Core.PlayersConfig.Levels[playerInfo.Level.Value].SizeCoeff;
             playerInfo.IsPoisoned.Value = false;
             playerInfo.PoisonedTimestamp.Value = float.MinValue;
