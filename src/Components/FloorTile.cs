@@ -83,9 +83,9 @@ namespace SyvaNix.SomethingIO.Components {
 
       if (playerCollider.attachedRigidbody == null) return;
 
-      // Assumes every non-trigger body reaching this trigger carries a PlayerInfoComponent.
+      // Bodies without a PlayerInfoComponent, such as apocalypse pieces, do not count as stepping.
       var playerComponent = playerCollider.attachedRigidbody.GetComponent<PlayerInfoComponent>();
-      if (!playerComponent.IsAlive.Value) return;
+      if (playerComponent == null || !playerComponent.IsAlive.Value) return;
 
       var viewData = _mapManager.Data.Value.SetupData.ViewData;
       if (viewData.FloorTiles.ShakeRotation)

@@ -158,6 +158,13 @@ namespace SomethingIO.Tests
             using var game = Loaded();
             var tile = Object.FindObjectsOfType<FloorTile>().First(t => t.enabled);
             var spot = tile.transform.position;
+            // A body that is no player, such as an apocalypse piece landing first, does not step on the tile.
+            var piece = new GameObject("piece");
+            piece.transform.position = spot;
+            piece.AddComponent<Rigidbody>().isKinematic = true;
+            piece.AddComponent<BoxCollider>();
+            Engine.Run(0.2f);
+            Object.Destroy(piece);
             Self.transform.position = spot;
             TestGame.RunUntil(() => tile.State == FloorTileState.Fallen, 2, "tile fallen");
             TestGame.RunUntil(() => Self.IsUnderfloor.Value, 3, "under the floor");
